@@ -1,0 +1,55 @@
+using System.Threading;
+
+namespace BasicControls
+{
+	public class BCScanThread
+	{
+		private BCBasicUserControl m_MainControl;
+		private int m_ScanOnTime;
+		private int m_ScanOffTime;
+		private bool m_StopThread;
+
+		public BCScanThread(BCBasicUserControl MainControl, int ScanOnTime, int ScanOffTime) 
+		{
+			m_MainControl = MainControl;
+			m_ScanOnTime = ScanOnTime;
+			m_ScanOffTime = ScanOffTime;
+
+			// The thread starts at construction and is a foreground thread, so it keeps running
+			// until StopThread is called.
+			StartThread();
+		}
+
+		private void StartThread()
+		{
+			ThreadStart ThreadFunction = new ThreadStart(ScanThreadFunction);
+			Thread Thread = new Thread(ThreadFunction);
+
+			Thread.Start();
+		}
+
+		public void StopThread() 
+		{
+			m_StopThread = true;
+		}
+
+		private void ScanThreadFunction()
+		{
+			BCScanController ScanController = new BCScanController();
+
+			// The flag is checked before each send, so a stop takes effect after at most one
+			// sleep. Both times are in milliseconds.
+			while(!m_StopThread) 
+			{
+				if (m_StopThread) return;
+				m_MainControl.SendCommandToControls(ScanController);
+				System.Threading.Thread.Sleep(m_ScanOnTime);
+
+				if (m_StopThread) return;
+				m_MainControl.SendCommandToControls(ScanController);
+				System.Threading.Thread.Sleep(m_ScanOffTime);
+			}
+		}
+
+	}
+}

@@ -1,0 +1,23 @@
+using ErrorCollector;
+
+namespace ModbusCommunication
+{
+	public class MCModbusServiceMessageMeterAnswerSoftwareUpload : MCModbusServiceMessageMeterLoader
+	{
+		/// <summary>
+		/// The single status byte at byte 10 overlaps the SequenceID and OperationMode of its base.
+		/// </summary>
+		public uint Status
+		{
+            get { return (uint)GetLittleEndienData(m_MessageData, 0 + 10, 1); }
+            set { SetLittleEndienData(m_MessageData, 0 + 10, (int)value & 0xFF, 1); }
+        }
+
+        public MCModbusServiceMessageMeterAnswerSoftwareUpload(IECCollector ErrorCollector)
+            : base(ErrorCollector)
+		{
+			CommandID = T_ModbusCommandID.FunctionResponse;
+			SubCommandID = T_ModbusSubCommandID.AnswerCentralUnitSoftwareUpload;
+		}
+    }
+}

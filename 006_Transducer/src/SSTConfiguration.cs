@@ -1,0 +1,74 @@
+#region Using directives
+using BasicData;
+using System;
+using BasicControls;
+#endregion
+
+namespace Transducer
+{
+    /// <summary>
+    /// This class provides some parameters for the persistence of the configuration.
+    /// Generaly this class provides interfaces to the real application configuration XML-file
+    /// </summary>
+    [BDObject("SST_Configuration", BDObjectType.Global)]
+    public class SSTConfiguration : BDNode
+    {
+        [BDAttribute("LoaderCommunication")]
+        private String m_LoaderCommunication = "";
+
+        [BDAttribute("SerialComServer")]
+        private String m_SerialComServer = "";
+
+        /// <summary>
+        /// Always false here, whatever the configuration file holds.
+        /// </summary>
+        public Boolean Development
+        {
+            get
+            {
+                return false;
+            }
+        }
+
+        public Boolean LoaderCommunication
+        {
+            get
+            {
+                // The switch is on only for the text "true" in any letter case; any other text or
+                // an empty value counts as off.
+                if (this.m_LoaderCommunication.ToLower() == "true")
+                    return true;
+                return false;
+            }
+        }
+
+        public Boolean SerialComServer
+        {
+            get
+            {
+                // The same rule applies here: only "true" in any letter case turns the switch on.
+                if (this.m_SerialComServer.ToLower() == "true")
+                    return true;
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// This registers the type with the node manager, which has to happen before the
+        /// configuration node can be read from the XML file.
+        /// </summary>
+        public static void InitXML()
+        {
+            BDNodeManager.NodeManager.AddObjectType(typeof(SSTConfiguration));
+        }
+
+        public SSTConfiguration()
+        {
+        }
+
+        public SSTConfiguration(BDXMLManager XMLManager)
+            : base(XMLManager)
+        {
+        }
+    }
+}
