@@ -194,6 +194,13 @@ namespace ErrorCollector
             AddLog(new ECTextEntry(NewText));
         }
         /// <summary>
+        /// Information is kept and written with the logs.
+        /// </summary>
+        public void AddInfo(IECEntry NewEntry)
+        {
+            AddLog(NewEntry);
+        }
+        /// <summary>
         /// Stores the full exception text, stack trace included, as an error.
         /// </summary>
         public void AddException(Exception e)

@@ -25,7 +25,7 @@ namespace ErrorCollector
                 if (stackframe.GetFileName() != null)
                 {
                     var fi = new FileInfo(stackframe.GetFileName());
-                    if (fi.Name != "ECTextEntry.cs" && fi.Name != "ECBaseCollector.cs")
+                    if (fi.Name != "ECTextEntry.cs" && fi.Name != "ECInfoEntry.cs" && fi.Name != "ECBaseCollector.cs")
                     {
                         m_LineNumber = stackframe.GetFileLineNumber();
                         m_FileName = fi.Name;

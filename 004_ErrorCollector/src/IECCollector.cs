@@ -11,6 +11,7 @@ namespace ErrorCollector
         void AddWarning(string NewEntry);
         void AddLog(IECEntry NewEntry);
         void AddLog(string NewEntry);
+        void AddInfo(IECEntry NewEntry);
         bool HasErrors { get; }
         bool HasWarnings { get; }
         IECEntry[] ErrorEntries { get; }

@@ -22,6 +22,16 @@ namespace BasicControls
         public const int CANCEL = 0x1;
         public const int OK = 0x2;
         /// <summary>
+        /// Button sets given by name.
+        /// </summary>
+        public enum DialogButtonTypes
+        {
+            /// <summary>
+            /// OK and Cancel, and a Reset button that closes the dialog like Cancel.
+            /// </summary>
+            OK_Cancel_Reset = CANCEL | OK
+        }
+        /// <summary>
         /// Static, so one manager serves every dialog. Sizes are keyed by title, so dialogs sharing
         /// a title share a size.
         /// </summary>
@@ -93,6 +103,12 @@ namespace BasicControls
                 Height = 250;
             }
             FormClosed += new FormClosedEventHandler(BCDialog_FormClosed);
+        }
+        public BCDialog(Control TheControl, string Title, DialogButtonTypes Buttons)
+            : this(TheControl, Title, (int)Buttons, new BCButton[] { new BCButton() })
+        {
+            m_AdditionalButtons[0].Text = "Reset";
+            m_AdditionalButtons[0].Click += new EventHandler(m_CancelButton_Click);
         }
         private Panel m_MainPanel;
         private Control m_ButtonPanel;

@@ -34,6 +34,18 @@ namespace BasicControls
             }
         }
 
+        /// <summary>
+        /// Text IDs of the application's text table that the basic controls name themselves.
+        /// </summary>
+        public enum ID
+        {
+            Text146 = 146,
+            Text193 = 193,
+            NOT_CONNECTED = 162,
+            EXCEL_NOT_AVAILABLE = 115,
+            NO_REGISTER_OPENED = 233
+        }
+
         public delegate void LanguageChangedHandler(BCUserTextManager UserTextManager);
         public event LanguageChangedHandler LanguageChanged;
 
@@ -101,6 +113,10 @@ namespace BasicControls
             }
         }
 
+        public string GetFormatedText(Enum ID, object Parameter1 = null, object Parameter2 = null, object Parameter3 = null, object Parameter4 = null)
+        {
+            return GetFormatedText(Convert.ToInt32(ID), Parameter1, Parameter2, Parameter3, Parameter4);
+        }
 
         /// <summary>
         /// Builds the texts for every configured language. Keys are enum member names from EnumType

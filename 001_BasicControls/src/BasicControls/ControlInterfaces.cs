@@ -22,7 +22,13 @@ namespace BasicControls
 		Warning = 1,
 		Error = 2,
 		ACK_Error = 3,
-		ACK_Warning = 4
+		ACK_Warning = 4,
+		None = NoBlinking,
+		/// <summary>
+		/// Blinks in the colour of the control's state.
+		/// </summary>
+		Normal = 5,
+		Signal = Warning
 	}
 
 	public interface IBCBlinkable

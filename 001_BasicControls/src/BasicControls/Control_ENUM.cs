@@ -6,12 +6,6 @@ using System.Windows.Forms;
 namespace BasicControls
 {
     /// <summary>
-    /// Raised by every editor in this library with the editor itself as sender, so one handler can
-    /// serve editors of different value types.
-    /// </summary>
-    public delegate void ValueChangedHandler(IBCEditor Editor);
-
-    /// <summary>
     /// Labelled drop-down for one enum type, with the label at x 0 and the combo box at x 150
     /// inside a 300 by 30 control. Each item carries its enum value and shows either a fixed
     /// caption or a text looked up by ID.

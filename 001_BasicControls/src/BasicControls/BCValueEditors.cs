@@ -1,0 +1,265 @@
+using System;
+using System.Drawing;
+using System.Net;
+using System.Windows.Forms;
+
+namespace BasicControls
+{
+    /// <summary>
+    /// Labelled text box for a double, laid out like BCIntegerEditor.
+    /// </summary>
+    public class BCFloatEditor : Control, IBCEditor
+    {
+        public event ValueChangedHandler ValueChanged;
+
+        private BCLabel       m_Description;
+        private BCTextBox     m_Value;
+
+        public bool EditorEnabled
+        {
+            get { return ! m_Value.ReadOnly; }
+            set { m_Value.ReadOnly = ! value; }
+        }
+
+        public double Value
+        {
+            set { m_Value.Text = value.ToString(); }
+        }
+
+        public BCTextBox ValueControl
+        {
+            get { return m_Value; }
+        }
+
+        public BCFloatEditor(BCUserTextManager UserTextManager, int UserTextID, double Value)
+        {
+            Width = 300;
+            Height = 30;
+
+            m_Description = new BCLabel();
+            m_Description.Location = new Point(0, 0);
+            m_Description.SetUserTextID(UserTextManager, UserTextID);
+
+            m_Value = new BCTextBox();
+            m_Value.Location = new Point(150, 0);
+            m_Value.Text = Value.ToString();
+            m_Value.TextChanged += delegate { if (ValueChanged != null) ValueChanged(this); };
+
+            Controls.Add(m_Description);
+            Controls.Add(m_Value);
+            m_Description.TabStop = false;
+            this.TabStop = false;
+        }
+    }
+
+    /// <summary>
+    /// Labelled check box.
+    /// </summary>
+    public class BCBoolEditor : Control, IBCEditor
+    {
+        public event ValueChangedHandler ValueChanged;
+
+        private BCLabel       m_Description;
+        private CheckBox      m_Value;
+
+        public bool EditorEnabled
+        {
+            get { return m_Value.Enabled; }
+            set { m_Value.Enabled = value; }
+        }
+
+        public bool Value
+        {
+            get { return m_Value.Checked; }
+            set { m_Value.Checked = value; }
+        }
+
+        public BCBoolEditor(BCUserTextManager UserTextManager, int UserTextID, bool Value)
+        {
+            Width = 300;
+            Height = 30;
+
+            m_Description = new BCLabel();
+            m_Description.Location = new Point(0, 0);
+            m_Description.SetUserTextID(UserTextManager, UserTextID);
+
+            m_Value = new CheckBox();
+            m_Value.Location = new Point(150, 0);
+            m_Value.Checked = Value;
+            m_Value.CheckedChanged += delegate { if (ValueChanged != null) ValueChanged(this); };
+
+            Controls.Add(m_Description);
+            Controls.Add(m_Value);
+            m_Description.TabStop = false;
+            this.TabStop = false;
+        }
+    }
+
+    /// <summary>
+    /// Labelled IPv4 address editor on an IPAddressControl; a text that is no address reads as
+    /// 0.0.0.0.
+    /// </summary>
+    public class BCIPAddressEditor : Control, IBCEditor
+    {
+        public event ValueChangedHandler ValueChanged;
+
+        private BCLabel                                 m_Description;
+        private IPAddressControlLib.IPAddressControl    m_Value;
+
+        public bool EditorEnabled
+        {
+            get { return m_Value.Enabled; }
+            set { m_Value.Enabled = value; }
+        }
+
+        public IPAddress Value
+        {
+            get
+            {
+                IPAddress Address;
+                if (IPAddress.TryParse(m_Value.Text, out Address))
+                {
+                    return Address;
+                }
+                return new IPAddress(0);
+            }
+            set { m_Value.Text = value.ToString(); }
+        }
+
+        public BCIPAddressEditor(BCUserTextManager UserTextManager, int UserTextID, IPAddress Value)
+        {
+            Width = 300;
+            Height = 30;
+
+            m_Description = new BCLabel();
+            m_Description.Location = new Point(0, 0);
+            m_Description.SetUserTextID(UserTextManager, UserTextID);
+
+            m_Value = new IPAddressControlLib.IPAddressControl();
+            m_Value.Location = new Point(150, 0);
+            m_Value.Width = BCConstants.STANDARD_TEXTBOX_WIDTH;
+            m_Value.Text = Value.ToString();
+            m_Value.TextChanged += delegate { if (ValueChanged != null) ValueChanged(this); };
+
+            Controls.Add(m_Description);
+            Controls.Add(m_Value);
+            m_Description.TabStop = false;
+            this.TabStop = false;
+        }
+    }
+
+    /// <summary>
+    /// Labelled display of a MAC address.
+    /// </summary>
+    public class BCMACAdressEditor : Control, IBCEditor
+    {
+        public event ValueChangedHandler ValueChanged;
+
+        private BCLabel       m_Description;
+        private BCTextBox     m_Value;
+
+        public bool EditorEnabled
+        {
+            get { return ! m_Value.ReadOnly; }
+            set { m_Value.ReadOnly = ! value; }
+        }
+
+        public string Value
+        {
+            set { m_Value.Text = value; }
+        }
+
+        public BCMACAdressEditor(BCUserTextManager UserTextManager, int UserTextID, string Value)
+        {
+            Width = 300;
+            Height = 30;
+
+            m_Description = new BCLabel();
+            m_Description.Location = new Point(0, 0);
+            m_Description.SetUserTextID(UserTextManager, UserTextID);
+
+            m_Value = new BCTextBox();
+            m_Value.Location = new Point(150, 0);
+            m_Value.Text = Value;
+            m_Value.TextChanged += delegate { if (ValueChanged != null) ValueChanged(this); };
+
+            Controls.Add(m_Description);
+            Controls.Add(m_Value);
+            m_Description.TabStop = false;
+            this.TabStop = false;
+        }
+    }
+
+    /// <summary>
+    /// Label, path box and a "..." button that opens a file dialog in Directory; the chosen file's
+    /// folder becomes the new Directory.
+    /// </summary>
+    public class BCFileSelector : Control
+    {
+        public delegate void FileSelectorChanged();
+        public event FileSelectorChanged ValueChanged;
+
+        private BCLabel       m_Description;
+        private BCTextBox     m_Path;
+        private Button        m_Browse;
+
+        public string Filter { get; set; }
+
+        public string Directory { get; set; }
+
+        public string FilePath
+        {
+            get { return m_Path.Text; }
+        }
+
+        public BCFileSelector(string Description)
+        {
+            Width = 400;
+            Height = 30;
+
+            m_Description = new BCLabel();
+            m_Description.Location = new Point(0, 0);
+            m_Description.Text = Description;
+
+            m_Path = new BCTextBox();
+            m_Path.Location = new Point(150, 0);
+            m_Path.ReadOnly = true;
+
+            m_Browse = new Button();
+            m_Browse.Text = "...";
+            m_Browse.Width = 30;
+            m_Browse.Location = new Point(300, 0);
+            m_Browse.Click += new EventHandler(m_Browse_Click);
+
+            Controls.Add(m_Description);
+            Controls.Add(m_Path);
+            Controls.Add(m_Browse);
+        }
+
+        void m_Browse_Click(object sender, EventArgs e)
+        {
+            using (OpenFileDialog Dialog = new OpenFileDialog())
+            {
+                Dialog.Filter = Filter;
+                Dialog.InitialDirectory = Directory;
+                if (Dialog.ShowDialog() == DialogResult.OK)
+                {
+                    SelectFile(Dialog.FileName);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Takes a chosen file as the dialog does.
+        /// </summary>
+        public void SelectFile(string FileName)
+        {
+            m_Path.Text = FileName;
+            Directory = System.IO.Path.GetDirectoryName(FileName);
+            if (ValueChanged != null)
+            {
+                ValueChanged();
+            }
+        }
+    }
+}
