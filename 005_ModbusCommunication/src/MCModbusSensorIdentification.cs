@@ -617,7 +617,8 @@ namespace ModbusCommunication
         public enum T_ValidationType
         {
             CheckSum = 1,
-            SoftwareKey = 2
+            SoftwareKey = 2,
+            Key = SoftwareKey
         }
 
         public T_ValidationType ValidationType

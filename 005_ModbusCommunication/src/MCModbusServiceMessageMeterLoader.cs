@@ -12,6 +12,8 @@ namespace ModbusCommunication
         {
             OperationModeMeasuring = 0x00,
             OperationModeUpdate    = 0x01,
+            Operation              = OperationModeMeasuring,
+            Identification         = OperationModeUpdate,
         }
 
         public enum T_SyncState
@@ -52,6 +54,7 @@ namespace ModbusCommunication
         {
             CheckSum    = 0x1,
             SoftwareKey = 0x02,
+            Key         = SoftwareKey,
         }
 
         /// <summary>

@@ -10,7 +10,13 @@ namespace ModbusCommunication
             BlinkMode_Increasing = 2,
             BlinkMode_Identification = 3,
             BlinkMode_Off = 4,
-            BlinkMode_On = 5
+            BlinkMode_On = 5,
+            ShowPassive = BlinkMode_Standard,
+            ShowActive = BlinkMode_Identification,
+            /// <summary>
+            /// Ends the display and makes the central unit keep the changed configuration.
+            /// </summary>
+            ShowActiveAndStoreChanges = 6
         };
 
         /// <summary>
