@@ -443,7 +443,7 @@ namespace Transducer
                 MessageBox.Show("Flash Protection not executed");
             else
             {
-                switch (FlashRep.FlashProtectionStatus)
+                switch ((int)FlashRep.FlashProtectionStatus)
                 {
                     case 0:
                         MessageBox.Show("Flash Protection activated");

@@ -58,7 +58,7 @@ namespace Transducer
             }
 
             m_AutoDetectPhase=new BCButton();
-            m_AutoDetectPhase.SetUserTextID(SSTUserTextManager.UserText,SSTUserTextManager.ID.AUTOPHASEDETECTSTART);
+            m_AutoDetectPhase.SetUserTextID(SSTUserTextManager.UserText,(int)SSTUserTextManager.ID.DETECT);
             m_AutoDetectPhase.Location=BCConstants.GetLocation(5, CurrentCountRow);
             m_AutoDetectPhase.Click+=new EventHandler(m_AutoDetectPhase_Click);
             CurrentCountRow++;

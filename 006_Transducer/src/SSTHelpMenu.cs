@@ -23,7 +23,7 @@ namespace Transducer
 			//Help
 			//------------------------
 			BCMenuItem Manual = new BCMenuItem("Manual");
-			Manual.SetUserTextID(SSTUserTextManager.UserText, (int)SSTUserTextManager.ID.MENU_MANUAL);
+			Manual.SetUserTextID(SSTUserTextManager.UserText, (int)SSTUserTextManager.ID.MANUAL);
 			Manual.Click += new EventHandler(Manual_Click);
 			SSTSystem.TheSystem.ControlInterface.AddHelpMenuEntry(Manual);
 
@@ -31,7 +31,7 @@ namespace Transducer
 			//------------------------
 
 			BCMenuItem About = new BCMenuItem("About");
-			About.SetUserTextID(SSTUserTextManager.UserText, (int)SSTUserTextManager.ID.MENU_ABOUT);
+			About.SetUserTextID(SSTUserTextManager.UserText, (int)SSTUserTextManager.ID.VERSION);
 			About.Click += new EventHandler(About_Click);
 			SSTSystem.TheSystem.ControlInterface.AddHelpMenuEntry(About);
 

@@ -421,6 +421,15 @@ namespace Transducer
             }
         }
 
+        /// <summary>
+        /// This registers the type with the node manager, which has to happen before the
+        /// preferences can be read from the XML file.
+        /// </summary>
+        public static void InitXML()
+        {
+            BDNodeManager.NodeManager.AddObjectType(typeof(SSTPreferences));
+        }
+
 	    public SSTPreferences()
         {
         }

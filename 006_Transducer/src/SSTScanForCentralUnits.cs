@@ -134,7 +134,7 @@ namespace Transducer
 			int X = 0;
 
 			m_ScanAgainButton = new BCButton();
-			m_ScanAgainButton.SetUserTextID(SSTUserTextManager.UserText, (int)SSTUserTextManager.ID.LBL_SCAN_AGAIN);
+			m_ScanAgainButton.SetUserTextID(SSTUserTextManager.UserText, (int)SSTUserTextManager.ID.REFRESH);
 			m_ScanAgainButton.Location = BCConstants.GetLocation(X, 0);
 			m_ScanAgainButton.Click += new EventHandler(m_ScanAgainButton_Click);
 			m_ScanAgainButton.Enabled = true;

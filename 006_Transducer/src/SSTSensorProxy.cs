@@ -24,7 +24,8 @@ namespace Transducer
         {
             NoConnection = 0,
             Application,
-            Loader
+            Loader,
+            Off = NoConnection
         }
 
         public delegate void ProgressHandler(int Progress);
@@ -209,10 +210,10 @@ namespace Transducer
                     switch ( MessageType )
                     {
                         case 0:
-                            MessageBox.Show(SSTUserTextManager.UserText.GetFormatedText(SSTUserTextManager.ID.W_GW_SERIAL_SOFTWARE_OUTDATED, NecessaryVersion, ActualVersion, null, null), SSTUserTextManager.UserText.GetText(GlobalTextID.Error));
+                            MessageBox.Show(SSTUserTextManager.UserText.GetFormatedText(SSTUserTextManager.ID.ERROR_OLDSOFTWAREVERSION, NecessaryVersion, ActualVersion, null, null), SSTUserTextManager.UserText.GetText(GlobalTextID.Error));
                             break;
                         case 1:
-                            MessageBox.Show(SSTUserTextManager.UserText.GetFormatedText(SSTUserTextManager.ID.W_GW_SERIAL_SOFTWARE_OUTDATED2, NecessaryVersion, ActualVersion, null, null), SSTUserTextManager.UserText.GetText(GlobalTextID.Error));
+                            MessageBox.Show(SSTUserTextManager.UserText.GetFormatedText(SSTUserTextManager.ID.ERROR_OLDSOFTWAREVERSION_INTERVALLENGTH, NecessaryVersion, ActualVersion, null, null), SSTUserTextManager.UserText.GetText(GlobalTextID.Error));
                             break;
                     }
 
@@ -2008,7 +2009,7 @@ namespace Transducer
 
                 this.m_ErrorCollector.AddWarning("Firmware is outdated (" + encgetFirmwareVersion.GetVersion() + ").");
 
-                MessageBox.Show(SSTUserTextManager.UserText.GetFormatedText((SSTUserTextManager.ID.ERROR_FIRMWARE_OUTDATED), identString, null, null, null), SSTUserTextManager.UserText.GetText(GlobalTextID.Error));
+                MessageBox.Show(SSTUserTextManager.UserText.GetFormatedText((SSTUserTextManager.ID.ERROR_OLDFIRMWAREVERSION), identString, null, null, null), SSTUserTextManager.UserText.GetText(GlobalTextID.Error));
 
                 return false;
             }
@@ -2017,7 +2018,7 @@ namespace Transducer
 
             // The user must confirm the version change. Any answer other than Yes restores
             // application and operation mode and returns false.
-            DialogResult result = MessageBox.Show(string.Format("{0}: {1}{2}{3}: {4}{2}{5}", BCUserTextManager.UserTextManager.GetText(SSTUserTextManager.ID.ACTUAL_VERSION), oldversion, Environment.NewLine, BCUserTextManager.UserTextManager.GetText(SSTUserTextManager.ID.NEW_VERSION), newversion, BCUserTextManager.UserTextManager.GetText(SSTUserTextManager.ID.CONTINUE)),
+            DialogResult result = MessageBox.Show(string.Format("{0}: {1}{2}{3}: {4}{2}{5}", BCUserTextManager.UserTextManager.GetText(SSTUserTextManager.ID.CURRENTVERSION), oldversion, Environment.NewLine, BCUserTextManager.UserTextManager.GetText(SSTUserTextManager.ID.NEWVERSION), newversion, BCUserTextManager.UserTextManager.GetText(SSTUserTextManager.ID.REPLACE)),
                                                   SSTUserTextManager.UserText.GetText(GlobalTextID.Error),
                                                   MessageBoxButtons.YesNo);
 
@@ -2653,14 +2654,14 @@ namespace Transducer
 
                 this.m_ErrorCollector.AddWarning("Firmware is outdated (" + encgetFirmwareVersion.GetVersion() + ").");
 
-                MessageBox.Show(SSTUserTextManager.UserText.GetFormatedText((SSTUserTextManager.ID.ERROR_FIRMWARE_OUTDATED), IDSTring, null, null, null), SSTUserTextManager.UserText.GetText(GlobalTextID.Error));
+                MessageBox.Show(SSTUserTextManager.UserText.GetFormatedText((SSTUserTextManager.ID.ERROR_OLDFIRMWAREVERSION), IDSTring, null, null, null), SSTUserTextManager.UserText.GetText(GlobalTextID.Error));
 
                 return false;
             }
 
             string newversion = MCModbusServiceMessage.CreateVersionString(VersionElements[0], VersionElements[1], VersionElements[2]);
 
-            DialogResult result = MessageBox.Show(string.Format("{0}: {1}{2}{3}: {4}{2}{5}", BCUserTextManager.UserTextManager.GetText(SSTUserTextManager.ID.ACTUAL_VERSION), oldversion, Environment.NewLine, BCUserTextManager.UserTextManager.GetText(SSTUserTextManager.ID.NEW_VERSION), newversion, BCUserTextManager.UserTextManager.GetText(SSTUserTextManager.ID.CONTINUE)),
+            DialogResult result = MessageBox.Show(string.Format("{0}: {1}{2}{3}: {4}{2}{5}", BCUserTextManager.UserTextManager.GetText(SSTUserTextManager.ID.CURRENTVERSION), oldversion, Environment.NewLine, BCUserTextManager.UserTextManager.GetText(SSTUserTextManager.ID.NEWVERSION), newversion, BCUserTextManager.UserTextManager.GetText(SSTUserTextManager.ID.REPLACE)),
                                                   SSTUserTextManager.UserText.GetText(GlobalTextID.Error),
                                                   MessageBoxButtons.YesNo);
 

@@ -68,7 +68,7 @@ namespace Transducer
 			CurRow++;
 
 			m_UpdateSoftwareButton=new BasicControls.BCButton();
-			m_UpdateSoftwareButton.SetUserTextID(Transducer.SSTUserTextManager.UserText,(int)Transducer.SSTUserTextManager.ID.UPDATESOFTWARE);
+			m_UpdateSoftwareButton.SetUserTextID(Transducer.SSTUserTextManager.UserText,(int)Transducer.SSTUserTextManager.ID.UPDATE);
 			m_UpdateSoftwareButton.Location=BasicControls.BCConstants.GetLocation(5,CurRow);
 			m_UpdateSoftwareButton.Click+=new EventHandler(this.m_UpdateSoftwareButton_Click);
 			this.Controls.Add(m_UpdateSoftwareButton);

@@ -213,7 +213,7 @@ namespace Transducer
 			m_PluginInterface.ControlInterface.ErrorCollector.AddInfo(new ErrorCollector.ECInfoEntry(String.Format("Channels: {0}",SSTSensorValue.GetChannelValues().Length)));
 			// Setup the user text
 			SSTUserTextManager.UserText.Configure(m_TextConfiguration,typeof(SSTUserTextManager.ID),m_PluginInterface.ControlInterface.ErrorCollector);
-			// After each language switch, the plugin header is replaced by the CONTROLTEXT text,
+			// After each language switch, the plugin header is replaced by the PLUGINNAME text,
 			// overwriting the fixed header set above.
 			SSTUserTextManager.UserText.LanguageChanged += new BasicControls.BCUserTextManager.LanguageChangedHandler(UserText_LanguageChanged);
 
@@ -233,7 +233,7 @@ namespace Transducer
 
 		private void UserText_LanguageChanged(BasicControls.BCUserTextManager UserTextManager)
 		{
-			m_PluginInterface.ControlInterface.PluginHeader=UserTextManager.GetText((int)SSTUserTextManager.ID.CONTROLTEXT);
+			m_PluginInterface.ControlInterface.PluginHeader=UserTextManager.GetText((int)SSTUserTextManager.ID.PLUGINNAME);
 		}
 
 		/// <summary>

@@ -26,7 +26,7 @@ namespace Transducer
 		public SSTSystemPage(IECCollector ErrorCollector,SSTSensorProxy SensorProxy) : base(ErrorCollector)
 		{
 			// Setup the user text
-			this.SetUserTextID(Transducer.SSTUserTextManager.UserText,(int)Transducer.SSTUserTextManager.ID.SYSTEMCONTROLL);
+			this.SetUserTextID(Transducer.SSTUserTextManager.UserText,(int)Transducer.SSTUserTextManager.ID.MEASURINGSYSTEM);
 			// This repeats what the base constructor already set.
 			m_ErrorCollector=ErrorCollector;
 			m_SensorProxy=SensorProxy;

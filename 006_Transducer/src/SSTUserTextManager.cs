@@ -258,7 +258,28 @@ namespace Transducer
             /// <summary>
             /// Append new identifiers after this member so existing numbers keep their texts.
             /// </summary>
-            OPTIONS_CSV_DECIMALPOINT
+            OPTIONS_CSV_DECIMALPOINT,
+            /// <summary>
+            /// Caption of the button that uploads the IP configuration to the found central units.
+            /// </summary>
+            LBL_UPLOADIPCONFIG_CAPTION,
+            /// <summary>
+            /// The register configuration holds no register to read.
+            /// </summary>
+            NOCONFIGREGISTERS
+        }
+
+        /// <summary>
+        /// Texts that several applications share, under their ID in this application.
+        /// </summary>
+        public enum CommonID
+        {
+            SENSORID = ID.SENSORID
+        }
+
+        public static int CommonTextID(CommonID ID)
+        {
+            return (int)ID;
         }
 
         /// <summary>

@@ -149,7 +149,7 @@ namespace Transducer
 
         void m_ExecuteButton_Click(object sender, EventArgs e)
         {
-            if (m_SensorProxy.ConnectionAvailable == SSTSensorProxy.T_ConnectionAvailable.NotConnected)
+            if (m_SensorProxy.ConnectionAvailable == SSTSensorProxy.T_ConnectionType.NoConnection)
             {
                 System.Windows.Forms.MessageBox.Show(SC.UserTextManager.GetText(SC.ID.NOT_CONNECTED), SSTUserTextManager.UserText.GetText(GlobalTextID.USERERROR));
                 return;

@@ -162,9 +162,9 @@ namespace Transducer
 
 		void m_ExecuteButton_Click(object sender, EventArgs e)
 		{
-			if (m_SensorProxy.ConnectionAvailable != SSTSensorProxy.E_ConnectionAvailable.ConnectionAvailable)
+			if (m_SensorProxy.ConnectionAvailable != SSTSensorProxy.T_ConnectionType.Application)
 			{
-				MessageBox.Show(BCUserTextManager.UserTextManager.GetText((int)SSTUserTextManager.ID.NOCONNECTION), SSTUserTextManager.UserText.GetText(GlobalTextID.ERROR));
+				MessageBox.Show(BCUserTextManager.UserTextManager.GetText((int)SSTUserTextManager.ID.CONF_CONNECTION_ERROR), SSTUserTextManager.UserText.GetText(GlobalTextID.ERROR));
 				return;
 			}
 			if (m_ConfigurationBase.Registers.Count == 0)

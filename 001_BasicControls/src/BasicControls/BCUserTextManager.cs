@@ -43,7 +43,7 @@ namespace BasicControls
             Text193 = 193,
             NOT_CONNECTED = 162,
             EXCEL_NOT_AVAILABLE = 115,
-            NO_REGISTER_OPENED = 233
+            NO_REGISTER_OPENED = 232
         }
 
         public delegate void LanguageChangedHandler(BCUserTextManager UserTextManager);
