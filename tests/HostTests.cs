@@ -31,5 +31,16 @@ namespace Tests
             Assert.Contains("kann nicht gelesen werden", TestPaths.RunHostUntil(Folder, "Logs/Error_0.txt", "gelesen", "Fehlende Konfiguration"));
             Assert.True(TestPaths.LastHostEnded);
         }
+    
+        [Theory]
+        [InlineData("SSTConfiguration.xml")]
+        [InlineData("SSTTextConfiguration.xml")]
+        public void AMissingPluginFileIsReportedAndTheProgramEnds(string FileName)
+        {
+            string Folder = TestPaths.CopyOfBin();
+            File.Delete(Path.Combine(Folder, FileName));
+            Assert.Contains(FileName + " fehlt", TestPaths.RunHostUntil(Folder, "Logs/Error_0.txt", "fehlt", "Fehlendes File"));
+            Assert.True(TestPaths.LastHostEnded);
+        }
     }
 }

@@ -20,6 +20,7 @@ namespace BasicControls
 			m_BlinkOffTime = BlinkOffTime;
 
 			Thread Thread = new Thread(new ThreadStart(BlinkThreadFunction));
+			Thread.IsBackground = true;
 			Thread.Start();
 		}
 

@@ -15,8 +15,8 @@ namespace BasicControls
 			m_ScanOnTime = ScanOnTime;
 			m_ScanOffTime = ScanOffTime;
 
-			// The thread starts at construction and is a foreground thread, so it keeps running
-			// until StopThread is called.
+			// The thread starts at construction and runs until StopThread is called. It is a
+			// background thread, so it never keeps the process alive on its own.
 			StartThread();
 		}
 
@@ -24,6 +24,7 @@ namespace BasicControls
 		{
 			ThreadStart ThreadFunction = new ThreadStart(ScanThreadFunction);
 			Thread Thread = new Thread(ThreadFunction);
+			Thread.IsBackground = true;
 
 			Thread.Start();
 		}
