@@ -63,8 +63,9 @@ namespace Tests
         }
 
         /// <summary>
-        /// Starts Open on the UI thread without waiting, waits for the new form of type TForm that
-        /// it shows, hands it to Inspect on the UI thread and closes it.
+        /// Starts Open on the UI thread without waiting, waits for the new form (of the type named
+        /// TypeName) that it shows, hands it to Inspect on the UI thread and closes it, unless
+        /// Inspect did.
         /// </summary>
         public T WithDialog<T>(Action Open, Func<Form, T> Inspect, string TypeName = null)
         {
@@ -75,7 +76,7 @@ namespace Tests
                 && (TypeName == null || f.GetType().Name == TypeName)))) != null);
             Thread.Sleep(300);
             T Result = (T)Dialog.Invoke(new Func<T>(() => Inspect(Dialog)));
-            Dialog.Invoke(new Action(Dialog.Close));
+            if (UI(() => Application.OpenForms.Cast<Form>().Contains(Dialog))) Dialog.Invoke(new Action(Dialog.Close));
             WaitFor(() => UI(() => !Application.OpenForms.Cast<Form>().Contains(Dialog)));
             return Result;
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Threading;
 
 namespace Tests
@@ -47,6 +48,18 @@ namespace Tests
         }
 
         /// <summary>
+        /// Starts the host in Folder as the README does.
+        /// </summary>
+        public static Process StartHost(string Folder)
+        {
+            var Start = new ProcessStartInfo("mono", "ControlFramework.exe");
+            Start.WorkingDirectory = Folder;
+            Start.UseShellExecute = false;
+            Start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            return Process.Start(Start);
+        }
+
+        /// <summary>
         /// Whether the host of the last RunHostUntil ended by itself after the text appeared.
         /// </summary>
         public static bool LastHostEnded;
@@ -56,13 +69,13 @@ namespace Tests
         /// </summary>
         public static bool PressReturnIn(string Title)
         {
-            string Windows = Run("xdotool", "search --name \"^" + Title + "\"").Trim();
-            foreach (string Window in Windows.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
+            string[] Boxes = Windows(Title);
+            foreach (string Window in Boxes)
             {
                 Run("xdotool", "windowfocus --sync " + Window);
                 Run("xdotool", "key --window " + Window + " Return");
             }
-            return Windows != "";
+            return Boxes.Length > 0;
         }
 
         static string Run(string Program, string Arguments)
@@ -83,13 +96,9 @@ namespace Tests
         /// </summary>
         public static string RunHostUntil(string Folder, string LogFile, string Text, string BoxTitle = null, int Seconds = 30)
         {
-            var Start = new ProcessStartInfo("mono", "ControlFramework.exe");
-            Start.WorkingDirectory = Folder;
-            Start.UseShellExecute = false;
-            Start.EnvironmentVariables["MONO_IOMAP"] = "all";
             string FileName = Path.Combine(Folder, LogFile);
             string Content = "";
-            using (Process Host = Process.Start(Start))
+            using (Process Host = StartHost(Folder))
             {
                 DateTime End = DateTime.Now.AddSeconds(Seconds);
                 while (DateTime.Now < End && !Content.Contains(Text))
@@ -102,6 +111,41 @@ namespace Tests
                 if (!Host.HasExited) Host.Kill();
             }
             return Content;
+        }
+
+        [DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(IntPtr Name);
+        [DllImport("libX11.so.6")] static extern IntPtr XInternAtom(IntPtr Display, string Name, bool OnlyIfExists);
+        [DllImport("libX11.so.6")] static extern int XSendEvent(IntPtr Display, IntPtr Window, bool Propagate, IntPtr Mask, byte[] Event);
+        [DllImport("libX11.so.6")] static extern int XFlush(IntPtr Display);
+        [DllImport("libX11.so.6")] static extern int XCloseDisplay(IntPtr Display);
+
+        /// <summary>
+        /// The ids of the windows whose title starts with Title.
+        /// </summary>
+        public static string[] Windows(string Title)
+        {
+            return Run("xdotool", "search --name \"^" + Title + "\"").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        /// <summary>
+        /// Asks the first window titled Title that is not one of Others to close, as a window
+        /// manager does: a WM_DELETE_WINDOW client message.
+        /// </summary>
+        public static bool CloseWindow(string Title, string[] Others)
+        {
+            string Window = Array.Find(Windows(Title), w => Array.IndexOf(Others, w) < 0);
+            if (Window == null) return false;
+            IntPtr Display = XOpenDisplay(IntPtr.Zero);
+            var Event = new byte[192];
+            BitConverter.GetBytes(33).CopyTo(Event, 0);                          // ClientMessage
+            BitConverter.GetBytes(long.Parse(Window)).CopyTo(Event, 32);
+            BitConverter.GetBytes(XInternAtom(Display, "WM_PROTOCOLS", false).ToInt64()).CopyTo(Event, 40);
+            BitConverter.GetBytes(32).CopyTo(Event, 48);                         // format
+            BitConverter.GetBytes(XInternAtom(Display, "WM_DELETE_WINDOW", false).ToInt64()).CopyTo(Event, 56);
+            XSendEvent(Display, new IntPtr(long.Parse(Window)), false, IntPtr.Zero, Event);
+            XFlush(Display);
+            XCloseDisplay(Display);
+            return true;
         }
     }
 }
