@@ -8,6 +8,7 @@ using ControlFramework;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestFramework("Tests.Startup", "Tests")]
 
 namespace Tests
 {
@@ -22,11 +23,7 @@ namespace Tests
 
         public App()
         {
-            // The host loads the plug-in from this folder with LoadFile; the tests' own reference
-            // to it is not copied and resolves to that same assembly.
-            Folder = TestPaths.CopyOfBin();
-            AppDomain.CurrentDomain.AssemblyResolve += (Sender, Args) =>
-                AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.FullName == Args.Name);
+            Folder = Startup.Folder;
             string TextFile = Path.Combine(Folder, "SSTTextConfiguration.xml");
             File.WriteAllText(TextFile, File.ReadAllText(TextFile).Replace("  </Languages>",
                 "    <Language Name=\"Deutsch\"><Texts><Text Key=\"PLUGINNAME\" Text=\"Transducer Steuerung\" /><Text Key=\"CONNECT\" Text=\"Verbinden\" /></Texts></Language>\n  </Languages>"));
@@ -42,14 +39,27 @@ namespace Tests
 
         public Form MainForm { get { return CFSystem.TheSystem.MainForm; } }
 
+        /// <summary>
+        /// Runs Work on the UI thread. Should it not end within a minute, because it opened a box,
+        /// every form but the main window is closed and the test fails.
+        /// </summary>
         public T UI<T>(Func<T> Work)
         {
-            return (T)MainForm.Invoke(Work);
+            IAsyncResult Result = MainForm.BeginInvoke(Work);
+            if (!Result.AsyncWaitHandle.WaitOne(60000))
+            {
+                foreach (Form Other in Application.OpenForms.Cast<Form>().Where(f => f != MainForm).ToArray())
+                {
+                    Other.BeginInvoke(new Action(Other.Close));
+                }
+                throw new TimeoutException("the UI thread is blocked");
+            }
+            return (T)MainForm.EndInvoke(Result);
         }
 
         public void UI(Action Work)
         {
-            MainForm.Invoke(Work);
+            UI<object>(() => { Work(); return null; });
         }
 
         public static void WaitFor(Func<bool> Condition, int Seconds = 10)
@@ -119,6 +129,24 @@ namespace Tests
                 m_Thread.Join(10000);
             }
             catch (Exception) { }
+        }
+    }
+
+    /// <summary>
+    /// Runs before the tests are found: makes the copy of bin/ the program will run in and lets
+    /// the tests' reference to the plug-in resolve to the file the host loads from there, by the
+    /// very path the host gives.
+    /// </summary>
+    public class Startup : Xunit.Sdk.XunitTestFramework
+    {
+        public static string Folder;
+
+        public Startup(Xunit.Abstractions.IMessageSink MessageSink) : base(MessageSink)
+        {
+            if (Folder != null) return;
+            Folder = TestPaths.CopyOfBin();
+            AppDomain.CurrentDomain.AssemblyResolve += (Sender, Args) =>
+                new AssemblyName(Args.Name).Name == "Transducer" ? Assembly.LoadFile(Folder + "\\Transducer.dll") : null;
         }
     }
 

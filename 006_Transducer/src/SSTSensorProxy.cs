@@ -308,13 +308,13 @@ namespace Transducer
                         }
 
                         // On a settings change, the existing instance keeps its port and only gets
-                        // the new parameters. Otherwise a COM-port instance replaces any instance
-                        // created above.
+                        // the new parameters. Otherwise, without a COM server, a COM-port instance
+                        // is made.
                         if (Changed)
                         {
                             m_SerialSensor.SetCommunicationParameter(m_Baudrate, m_Stopbits, m_Parity);
                         }
-                        else
+                        else if (!SSTSystem.TheSystem.Configuration.SerialComServer)
                         {
                             m_SerialSensor = new MCTCPInterface(m_ErrorCollector, m_SystemConfiguration.COMPort, m_Baudrate, m_Stopbits, m_Parity);
                         }

@@ -93,6 +93,10 @@ namespace CentralUnitStandIn
         public List<Sensor> Sensors = new List<Sensor>();
         public List<int> SensorIDRequests = new List<int>();
         /// <summary>
+        /// Function and sub-command of each request taken, as function &lt;&lt; 8 | sub-command.
+        /// </summary>
+        public List<int> Requests = new List<int>();
+        /// <summary>
         /// Answer Modbus TCP requests with this unit id, or any unit id while negative.
         /// </summary>
         public int TCPUnitID = -1;
@@ -133,6 +137,7 @@ namespace CentralUnitStandIn
                 var a = new byte[300];
                 a[6] = m[6];
                 int Function = m[7];
+                Requests.Add(Function << 8 | (Function == 0x47 ? m[8] : 0));
                 if (Function == 0x03)
                 {
                     return ReadRegisters(m);
