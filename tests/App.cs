@@ -73,11 +73,10 @@ namespace Tests
         }
 
         /// <summary>
-        /// Starts Open on the UI thread without waiting, waits for the new form (of the type named
-        /// TypeName) that it shows, hands it to Inspect on the UI thread and closes it, unless
-        /// Inspect did.
+        /// Starts Open on the UI thread without waiting and gives the new form (of the type named
+        /// TypeName) that it shows.
         /// </summary>
-        public T WithDialog<T>(Action Open, Func<Form, T> Inspect, string TypeName = null)
+        public Form OpenDialog(Action Open, string TypeName = null)
         {
             Form[] Before = UI(() => Application.OpenForms.Cast<Form>().ToArray());
             MainForm.BeginInvoke(Open);
@@ -85,9 +84,26 @@ namespace Tests
             WaitFor(() => (Dialog = UI(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => !Before.Contains(f) && f.Visible
                 && (TypeName == null || f.GetType().Name == TypeName)))) != null);
             Thread.Sleep(300);
-            T Result = (T)Dialog.Invoke(new Func<T>(() => Inspect(Dialog)));
+            return Dialog;
+        }
+
+        /// <summary>
+        /// Closes Dialog, unless it is closed already, and waits until it is gone.
+        /// </summary>
+        public void CloseDialog(Form Dialog)
+        {
             if (UI(() => Application.OpenForms.Cast<Form>().Contains(Dialog))) Dialog.Invoke(new Action(Dialog.Close));
             WaitFor(() => UI(() => !Application.OpenForms.Cast<Form>().Contains(Dialog)));
+        }
+
+        /// <summary>
+        /// Opens a dialog as OpenDialog does, hands it to Inspect on the UI thread and closes it.
+        /// </summary>
+        public T WithDialog<T>(Action Open, Func<Form, T> Inspect, string TypeName = null)
+        {
+            Form Dialog = OpenDialog(Open, TypeName);
+            T Result = UI(() => Inspect(Dialog));
+            CloseDialog(Dialog);
             return Result;
         }
 
@@ -110,6 +126,17 @@ namespace Tests
             throw new MissingFieldException(Owner.GetType().Name, Name);
         }
 
+        public static T[] FindAll<T>(Control Parent) where T : Control
+        {
+            var Found = new System.Collections.Generic.List<T>();
+            foreach (Control Child in Parent.Controls)
+            {
+                if (Child is T) Found.Add((T)Child);
+                Found.AddRange(FindAll<T>(Child));
+            }
+            return Found.ToArray();
+        }
+
         public static T Find<T>(Control Parent) where T : Control
         {
             foreach (Control Child in Parent.Controls)
@@ -119,6 +146,39 @@ namespace Tests
                 if (Found != null) return Found;
             }
             return null;
+        }
+
+        public Transducer.SSTSensorProxy Proxy
+        {
+            get { return Field<Transducer.SSTSensorProxy>(Transducer.SSTSystem.TheSystem, "m_SensorProxy"); }
+        }
+
+        public Control Commands
+        {
+            get { return Find<Transducer.SSTSensorCommandControl>(MainForm); }
+        }
+
+        /// <summary>
+        /// Clicks a button of the command panel.
+        /// </summary>
+        public void Click(string Button)
+        {
+            UI(() => Field<BasicControls.BCButton>(Commands, Button).PerformClick());
+        }
+
+        public void ChooseTCP(string HostName)
+        {
+            UI(() =>
+            {
+                Field<BasicControls.BCEnumEditor>(Commands, "m_ConnectionSelector").ValueControl.SelectedIndex = 1;
+                Field<BasicControls.BCStringEditor>(Commands, "m_IPAdressEditor").Value = HostName;
+            });
+        }
+
+        public void ConnectTCP(int Port)
+        {
+            ChooseTCP("127.0.0.1:" + Port);
+            Click("m_ConnectButton");
         }
 
         public void Dispose()

@@ -36,42 +36,17 @@ namespace Tests
 
         public void Dispose()
         {
-            if (Proxy().ConnectionAvailable != SSTSensorProxy.T_ConnectionType.NoConnection)
+            if (m_App.Proxy.ConnectionAvailable != SSTSensorProxy.T_ConnectionType.NoConnection)
             {
-                Click("m_ConnectButton");
+                m_App.Click("m_ConnectButton");
             }
             m_App.UI(() => App.Field<CheckBox>(m_Commands, "m_AutomaticRefreshConfigCheckbox").Checked = false);
             m_Server.Dispose();
         }
 
-        SSTSensorProxy Proxy()
-        {
-            return App.Field<SSTSensorProxy>(SSTSystem.TheSystem, "m_SensorProxy");
-        }
-
-        void Click(string Button)
-        {
-            m_App.UI(() => App.Field<BCButton>(m_Commands, Button).PerformClick());
-        }
-
         bool Enabled(string Button)
         {
             return m_App.UI(() => App.Field<BCButton>(m_Commands, Button).Enabled);
-        }
-
-        void ChooseTCP(string HostName)
-        {
-            m_App.UI(() =>
-            {
-                App.Field<BCEnumEditor>(m_Commands, "m_ConnectionSelector").ValueControl.SelectedIndex = 1;
-                App.Field<BCStringEditor>(m_Commands, "m_IPAdressEditor").Value = HostName;
-            });
-        }
-
-        void ConnectTCP()
-        {
-            ChooseTCP("127.0.0.1:" + m_Server.TcpPort);
-            Click("m_ConnectButton");
         }
 
         /// <summary>
@@ -114,9 +89,9 @@ namespace Tests
         public void ConnectsOverTCPAndShowsTheSensorsOnTheirPlaces()
         {
             m_Server.Unit.Sensors.Add(new Sensor(20000012, 12, 12));
-            ConnectTCP();
+            m_App.ConnectTCP(m_Server.TcpPort);
 
-            Assert.Equal(SSTSensorProxy.T_ConnectionType.Application, Proxy().ConnectionAvailable);
+            Assert.Equal(SSTSensorProxy.T_ConnectionType.Application, m_App.Proxy.ConnectionAvailable);
             Assert.Equal((int)MCModbusServiceMessageMeterSetBlinkMode.T_BlinkMode.ShowPassive, m_Server.Unit.BlinkRequests[0][1]);
             Assert.Equal(new[] { 1, 2, 3 }, Assigned().Select(s => s.SensorID).ToArray());
             Assert.Equal(new[] { 20000012 }, Unassigned().Select(s => s.SerialNumber).ToArray());
@@ -131,12 +106,12 @@ namespace Tests
         [Fact]
         public void DisconnectingStoresTheChangesEmptiesTheListAndClosesTheLink()
         {
-            ConnectTCP();
-            Click("m_ConnectButton");
+            m_App.ConnectTCP(m_Server.TcpPort);
+            m_App.Click("m_ConnectButton");
 
             Assert.Equal((int)MCModbusServiceMessageMeterSetBlinkMode.T_BlinkMode.ShowActiveAndStoreChanges, m_Server.Unit.BlinkRequests.Last()[1]);
             Assert.Empty(Assigned());
-            Assert.Null(App.Field<string>(App.Field<MCTCPInterface>(Proxy(), "m_TCPSensor"), "m_ConnectedTo"));
+            Assert.Null(App.Field<string>(App.Field<MCTCPInterface>(m_App.Proxy, "m_TCPSensor"), "m_ConnectedTo"));
             Assert.Equal("Connect", m_App.UI(() => App.Field<BCButton>(m_Commands, "m_ConnectButton").Text));
             Assert.False(Enabled("m_RefreshButton"));
         }
@@ -144,12 +119,12 @@ namespace Tests
         [Fact]
         public void ClosingTheProgramWhileConnectedStoresTheChanges()
         {
-            ConnectTCP();
+            m_App.ConnectTCP(m_Server.TcpPort);
             // What CleanupPlugin does to the pages when the window closes.
             m_App.UI(() => SSTSystem.TheSystem.PluginControl.Cleanup());
             Assert.Equal((int)MCModbusServiceMessageMeterSetBlinkMode.T_BlinkMode.ShowActiveAndStoreChanges, m_Server.Unit.BlinkRequests.Last()[1]);
-            Assert.Null(App.Field<string>(App.Field<MCTCPInterface>(Proxy(), "m_TCPSensor"), "m_ConnectedTo"));
-            Click("m_ConnectButton");
+            Assert.Null(App.Field<string>(App.Field<MCTCPInterface>(m_App.Proxy, "m_TCPSensor"), "m_ConnectedTo"));
+            m_App.Click("m_ConnectButton");
         }
 
         [Fact]
@@ -161,14 +136,14 @@ namespace Tests
             try
             {
                 ChooseSerial("COM1", 1);
-                Click("m_ConnectButton");
+                m_App.Click("m_ConnectButton");
                 Assert.Equal(new[] { 1, 2, 3 }, Assigned().Select(s => s.SensorID).ToArray());
-                Click("m_ConnectButton");
+                m_App.Click("m_ConnectButton");
             }
             finally
             {
                 ComServer.SetValue(Configuration, "false");
-                Proxy().SerialConfiguration_ValuesChanged();
+                m_App.Proxy.SerialConfiguration_ValuesChanged();
             }
         }
 
@@ -180,14 +155,14 @@ namespace Tests
             Loader.SetValue(SSTSystem.TheSystem.Configuration, "true");
             try
             {
-                ConnectTCP();
-                Assert.Equal(SSTSensorProxy.T_ConnectionType.Loader, Proxy().ConnectionAvailable);
+                m_App.ConnectTCP(m_Server.TcpPort);
+                Assert.Equal(SSTSensorProxy.T_ConnectionType.Loader, m_App.Proxy.ConnectionAvailable);
                 Assert.True(Enabled("m_CentralUnitUpdateButton"));
                 Assert.False(Enabled("m_RefreshButton") || Enabled("m_ResetConfigButton") || Enabled("m_CentralUnitConfigButton"));
                 int Before = Requests(0x4734).Length;
                 Thread.Sleep(2500);
                 Assert.InRange(Requests(0x4734).Length - Before, 2, 4);
-                Click("m_ConnectButton");
+                m_App.Click("m_ConnectButton");
                 Before = Requests(0x4734).Length;
                 Thread.Sleep(2500);
                 Assert.Equal(Before, Requests(0x4734).Length);
@@ -201,9 +176,9 @@ namespace Tests
         [Fact]
         public void RefreshShowsAddedSensorsAndTheScanThreadDoesItAutomatically()
         {
-            ConnectTCP();
+            m_App.ConnectTCP(m_Server.TcpPort);
             lock (m_Server.Unit.Lock) m_Server.Unit.Sensors.Add(new Sensor(20000004, 4, 3));
-            Click("m_RefreshButton");
+            m_App.Click("m_RefreshButton");
             Assert.Equal(new[] { 1, 2, 3, 4 }, Assigned().Select(s => s.SensorID).ToArray());
 
             m_App.UI(() => App.Field<CheckBox>(m_Commands, "m_AutomaticRefreshConfigCheckbox").Checked = true);
@@ -231,9 +206,9 @@ namespace Tests
         [Fact]
         public void RestartingTheIdentificationPollsUntilItEndsAndRebuildsTheTiles()
         {
-            ConnectTCP();
+            m_App.ConnectTCP(m_Server.TcpPort);
             SSTConfigurationSensor Before = Assigned()[0];
-            Click("m_ResetConfigButton");
+            m_App.Click("m_ResetConfigButton");
             int[] Requests;
             lock (m_Server.Unit.Lock) Requests = m_Server.Unit.Requests.ToArray();
             int Start = Array.IndexOf(Requests, 0x4717);
@@ -248,7 +223,7 @@ namespace Tests
         [Fact]
         public void HoveringATileShowsItsSensor()
         {
-            ConnectTCP();
+            m_App.ConnectTCP(m_Server.TcpPort);
             SSTConfigurationSensor Tile = Assigned()[1];
             MethodInfo Enter = typeof(SSTConfigurationSensor).GetMethod("SSTConfigurationSensor_MouseEnter", BindingFlags.Instance | BindingFlags.NonPublic);
             MethodInfo Leave = typeof(SSTConfigurationSensor).GetMethod("SSTConfigurationSensor_MouseLeave", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -284,7 +259,7 @@ namespace Tests
         public void DraggingATileSetsTheIDsOfTheSensorsThatMove()
         {
             lock (m_Server.Unit.Lock) { m_Server.Unit.Sensors[0].SensorID = 9; m_Server.Unit.Sensors[1].SensorID = 10; }
-            ConnectTCP();
+            m_App.ConnectTCP(m_Server.TcpPort);
             Assert.Equal(new[] { 3, 9, 10 }, Assigned().Select(s => s.SensorID).ToArray());
 
             Drag(Assigned()[0], Assigned()[1]);
@@ -302,12 +277,12 @@ namespace Tests
         public void AFailedConnectionShowsTheErrorWithTheIDAndStaysDisconnected()
         {
             m_Server.Dispose();
-            ChooseTCP("127.0.0.1:" + m_Server.TcpPort);
+            m_App.ChooseTCP("127.0.0.1:" + m_Server.TcpPort);
             Button Connect = App.Field<BCButton>(m_Commands, "m_ConnectButton");
             Assert.Equal("The central unit cannot be reached.127.0.0.1:" + m_Server.TcpPort,
                 m_App.WithDialog(() => Connect.PerformClick(), App.MessageText));
             App.WaitFor(() => m_App.UI(() => Connect.Text) == "Connect");
-            Assert.Equal(SSTSensorProxy.T_ConnectionType.NoConnection, Proxy().ConnectionAvailable);
+            Assert.Equal(SSTSensorProxy.T_ConnectionType.NoConnection, m_App.Proxy.ConnectionAvailable);
 
             m_Server = new Server(0, 0, 0);
             ChooseSerial("COM1", 5);
@@ -316,14 +291,14 @@ namespace Tests
             ComServer.SetValue(Configuration, "true");
             try
             {
-                Proxy().SerialConfiguration_ValuesChanged();
+                m_App.Proxy.SerialConfiguration_ValuesChanged();
                 Assert.Equal("The central unit cannot be reached.5", m_App.WithDialog(() => Connect.PerformClick(), App.MessageText));
-                Assert.Equal(SSTSensorProxy.T_ConnectionType.NoConnection, Proxy().ConnectionAvailable);
+                Assert.Equal(SSTSensorProxy.T_ConnectionType.NoConnection, m_App.Proxy.ConnectionAvailable);
             }
             finally
             {
                 ComServer.SetValue(Configuration, "false");
-                Proxy().SerialConfiguration_ValuesChanged();
+                m_App.Proxy.SerialConfiguration_ValuesChanged();
             }
         }
     }

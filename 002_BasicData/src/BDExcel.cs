@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using Excel = Microsoft.Office.Interop.Excel;
 using System.Runtime.InteropServices;
+using Marshal = BasicData.BDMarshal;
 using System.Reflection;
 
 namespace BasicData
@@ -89,14 +90,13 @@ namespace BasicData
         }
 
         /// <summary>
-        /// Creates the application by its COM class id, so no specific interop version has to be
-        /// bound at compile time.
+        /// Creates the application through the interop type, which stands for its COM class.
         /// </summary>
         public bool CreateApplication(bool Visible, ref string Error)
         {
             try
             {
-                m_Application = (Microsoft.Office.Interop.Excel.Application)System.Activator.CreateInstance(System.Type.GetTypeFromCLSID(new System.Guid("00024500-0000-0000-C000-000000000046")));
+                m_Application = new Excel.Application();
                 if (m_Application == null)
                 {
                     Error = "EXCEL could not be started. Check that your office installation and project references are correct.";

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Excel = Microsoft.Office.Interop.Excel;
 using System.Runtime.InteropServices;
+using Marshal = BasicData.BDMarshal;
 using System.Reflection;
 
 namespace BasicData

@@ -5,6 +5,7 @@ using System.Linq;
 
 using Excel = Microsoft.Office.Interop.Excel;
 using System.Runtime.InteropServices;
+using Marshal = BasicData.BDMarshal;
 
 using System.Drawing;
 using System.Data;

@@ -127,9 +127,8 @@ namespace Transducer
 			if (OFDialog.ShowDialog() == DialogResult.OK)
 			{
 				string FileName = OFDialog.FileName;
-				// Keeps only the folder part of the chosen path as the next initial directory; a
-				// name without a backslash would make LastIndexOf return -1 and Substring throw.
-				SSTSystem.TheSystem.Preferences.FilePath_Registerconfiguration = OFDialog.FileName.Substring(0, OFDialog.FileName.LastIndexOf("\\")); ;
+				// Keeps only the folder part of the chosen path as the next initial directory.
+				SSTSystem.TheSystem.Preferences.FilePath_Registerconfiguration = System.IO.Path.GetDirectoryName(OFDialog.FileName);
 
 				bool LoadSuccess = false;
 				BDXMLManager XMLManager = new BDXMLManager();
@@ -169,7 +168,7 @@ namespace Transducer
 				string FileName = SFDialog.FileName;
 				// Same folder extraction as in Load; the chosen directory becomes the default for
 				// the next dialog.
-				SSTSystem.TheSystem.Preferences.FilePath_Registerconfiguration = SFDialog.FileName.Substring(0, SFDialog.FileName.LastIndexOf("\\")); ;
+				SSTSystem.TheSystem.Preferences.FilePath_Registerconfiguration = System.IO.Path.GetDirectoryName(SFDialog.FileName);
 
 				BDXMLManager XMLManager = new BDXMLManager();
 				XMLManager.Save(m_ErrorCollector, FileName, this);

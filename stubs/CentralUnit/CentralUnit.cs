@@ -398,7 +398,7 @@ namespace CentralUnitStandIn
                 int k = (Address - 0xC000) / 2;
                 int Quantity = k % 16;
                 // Divider 10^n by quantity, as the tool's register table scales them.
-                double Scale = Quantity == 4 ? 1000 : Quantity == 8 ? 100 : Quantity == 9 ? 1000 : 10;
+                double Scale = Quantity >= 1 && Quantity <= 3 ? 10 : Quantity == 8 ? 100 : 1000;
                 return (int)Math.Round(DeviceValue(k / 16, Quantity) * Scale);
             }
             int Func = Address >> 13, ID = ((Address >> 7) & 0x3F) + 1, Channel = ((Address >> 3) & 0xF) + 1;

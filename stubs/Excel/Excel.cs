@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using System.Windows.Forms;
 
 namespace Microsoft.Office.Interop.Excel
@@ -38,28 +37,20 @@ namespace Microsoft.Office.Interop.Excel
             {
                 if (value && m_Window == null)
                 {
-                    var ready = new ManualResetEvent(false);
-                    var thread = new Thread(() =>
-                    {
-                        m_Window = new Form { Text = "Excel (stand-in)", Width = 900, Height = 500 };
-                        m_List = new ListView { Dock = DockStyle.Fill, View = View.Details, GridLines = true };
-                        m_Window.Controls.Add(m_List);
-                        var timer = new System.Windows.Forms.Timer { Interval = 500 };
-                        timer.Tick += (s, e) => ShowCells();
-                        timer.Start();
-                        m_Window.Shown += (s, e) => ready.Set();
-                        System.Windows.Forms.Application.Run(m_Window);
-                    });
-                    thread.SetApartmentState(ApartmentState.STA);
-                    thread.IsBackground = true;
-                    thread.Start();
-                    ready.WaitOne(5000);
+                    // Shown on the calling thread, whose message loop runs the window.
+                    m_Window = new Form { Text = "Excel (stand-in)", Width = 900, Height = 500 };
+                    m_List = new ListView { Dock = DockStyle.Fill, View = View.Details, GridLines = true };
+                    m_Window.Controls.Add(m_List);
+                    var timer = new System.Windows.Forms.Timer { Interval = 500 };
+                    timer.Tick += (s, e) => ShowCells();
+                    timer.Start();
+                    m_Window.FormClosed += (s, e) => timer.Dispose();
+                    m_Window.Show();
                 }
                 else if (!value && m_Window != null)
                 {
-                    Form window = m_Window;
+                    m_Window.Close();
                     m_Window = null;
-                    window.BeginInvoke((Action)window.Close);
                 }
             }
         }
