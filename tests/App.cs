@@ -108,6 +108,36 @@ namespace Tests
         }
 
         /// <summary>
+        /// Starts Open on the UI thread and answers every message box it shows, Yes where there
+        /// is a choice, until Open has returned. Gives the texts of the boxes.
+        /// </summary>
+        public string[] AnswerBoxes(Action Open, int Seconds = 120)
+        {
+            Form[] Before = UI(() => Application.OpenForms.Cast<Form>().ToArray());
+            IAsyncResult Running = MainForm.BeginInvoke(Open);
+            var Texts = new System.Collections.Generic.List<string>();
+            DateTime End = DateTime.Now.AddSeconds(Seconds);
+            while (!Running.IsCompleted)
+            {
+                if (DateTime.Now > End) throw new TimeoutException("still running");
+                Form Box = UI(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => !Before.Contains(f) && f.Visible && f.GetType().Name.Contains("MessageBox")));
+                if (Box != null)
+                {
+                    Thread.Sleep(200);
+                    Texts.Add(MessageText(Box));
+                    Box.Invoke(new Action(() =>
+                    {
+                        Button[] Buttons = FindAll<Button>(Box);
+                        (Buttons.FirstOrDefault(b => b.Text.Replace("&", "") == "Yes") ?? Buttons.First()).PerformClick();
+                    }));
+                    WaitFor(() => UI(() => !Application.OpenForms.Cast<Form>().Contains(Box)));
+                }
+                Thread.Sleep(100);
+            }
+            return Texts.ToArray();
+        }
+
+        /// <summary>
         /// The text of a message box as Mono's box keeps it.
         /// </summary>
         public static string MessageText(Form Box)
@@ -156,6 +186,25 @@ namespace Tests
         public Control Commands
         {
             get { return Find<Transducer.SSTSensorCommandControl>(MainForm); }
+        }
+
+        /// <summary>
+        /// What the editors below Parent show: the texts of its text boxes, combo boxes, check
+        /// boxes and address fields.
+        /// </summary>
+        public static string Shown(Control Parent)
+        {
+            var Texts = new System.Collections.Generic.List<string>();
+            foreach (Control Child in Parent.Controls)
+            {
+                if (Child is IPAddressControlLib.IPAddressControl) Texts.Add(Child.Text);
+                else if (Child is BasicControls.NullableDateTimePicker) Texts.Add(string.Format("{0:dd.MM.yyyy}", ((BasicControls.NullableDateTimePicker)Child).Value));
+                else if (Child is CheckBox) Texts.Add(((CheckBox)Child).Checked.ToString());
+                else if (Child is ComboBox) Texts.Add(Convert.ToString(((ComboBox)Child).SelectedItem));
+                else if (Child is TextBox) Texts.Add(Child.Text);
+                else if (Child.Controls.Count > 0) Texts.Add(Shown(Child));
+            }
+            return string.Join("|", Texts.Where(t => t != ""));
         }
 
         /// <summary>

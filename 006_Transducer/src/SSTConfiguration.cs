@@ -19,6 +19,9 @@ namespace Transducer
         [BDAttribute("SerialComServer")]
         private String m_SerialComServer = "";
 
+        [BDAttribute("DiscoveryAddress")]
+        private String m_DiscoveryAddress = "";
+
         /// <summary>
         /// Always false here, whatever the configuration file holds.
         /// </summary>
@@ -40,6 +43,19 @@ namespace Transducer
                     return true;
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Where the search for central units is sent: "address" or "address:port" from the
+        /// attribute DiscoveryAddress; empty means the broadcast address. The port defaults to
+        /// DefaultPort.
+        /// </summary>
+        public System.Net.IPEndPoint DiscoveryEndPoint(int DefaultPort)
+        {
+            if (this.m_DiscoveryAddress == "")
+                return new System.Net.IPEndPoint(System.Net.IPAddress.Broadcast, DefaultPort);
+            string[] Parts = this.m_DiscoveryAddress.Split(':');
+            return new System.Net.IPEndPoint(System.Net.IPAddress.Parse(Parts[0]), Parts.Length > 1 ? Convert.ToInt32(Parts[1]) : DefaultPort);
         }
 
         public Boolean SerialComServer

@@ -34,7 +34,7 @@ namespace Transducer
 		private BCButton m_ScanAgainButton;
 		private BCButton m_UploadIPConfigButton;
 
-		private IPEndPoint m_udpCommandBroadcast = new IPEndPoint(IPAddress.Broadcast, UDP_COMMAND_PORT);
+		private IPEndPoint m_udpCommandBroadcast = SSTSystem.TheSystem.Configuration.DiscoveryEndPoint(UDP_COMMAND_PORT);
 		private IPEndPoint m_udpCommandBoardcastAnswer = new IPEndPoint(IPAddress.Any, UDP_COMMAND_PORT);
 
 		public byte[] UDP_DATAKEY = new byte[] { 8, 7, 6, 5, 4, 3, 2, 1 };
@@ -50,6 +50,8 @@ namespace Transducer
 		private string[] m_CentralUnitGatewayStringArray;
 
 		public static UdpClient m_ReceiveClient;
+		// A receive that outlived its wait; the next wait takes it over, so its datagram is not lost.
+		private static IAsyncResult m_PendingReceive;
 
 
 		public SSTScanForCentralUnits(IECCollector ErrorCollector, SSTSensorProxy SensorProxy, SSTConfigurationSensor ConfigurationSensor)
@@ -288,7 +290,8 @@ namespace Transducer
 					while (!QuitReceiving_Loop)
 					{
 						TimeSpan Time_OUT = TimeSpan.FromSeconds(2.0);
-						IAsyncResult Result = m_ReceiveClient.BeginReceive(null, null);
+						IAsyncResult Result = m_PendingReceive ?? m_ReceiveClient.BeginReceive(null, null);
+						m_PendingReceive = null;
 						// Waits at most two seconds per packet; packets that are not an upload
 						// answer restart the wait, so the loop ends only on a matching answer or
 						// on a silent period.
@@ -320,6 +323,7 @@ namespace Transducer
 						}
 						else
 						{
+							m_PendingReceive = Result;
 							m_ScanGridView.Rows[RowIndex].Cells[m_UploadStatusColumn.Index].Value = SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.UPLOAD_STATUS_NOANSWER);
 							QuitReceiving_Loop = true;
 						}
@@ -409,7 +413,8 @@ namespace Transducer
 				while (!QuitReceiving_Loop)
 				{
 					TimeSpan Time_OUT = TimeSpan.FromSeconds(1.0);
-					IAsyncResult Result = m_ReceiveClient.BeginReceive(null, null);
+					IAsyncResult Result = m_PendingReceive ?? m_ReceiveClient.BeginReceive(null, null);
+					m_PendingReceive = null;
 					Result.AsyncWaitHandle.WaitOne(Time_OUT);
 					if (Result.IsCompleted)
 					{
@@ -461,6 +466,7 @@ namespace Transducer
 					} //end result completed
 					else
 					{
+						m_PendingReceive = Result;
 						QuitReceiving_Loop = true;
 					}
 				}
@@ -473,6 +479,7 @@ namespace Transducer
 		public static void CloseUdpPort()
 		{
 			m_ReceiveClient.Close();
+			m_PendingReceive = null;
 		}
 	}
 }

@@ -1,0 +1,180 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using BasicControls;
+using CentralUnitStandIn;
+using Transducer;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The central unit and sensor dialogs, firmware updates and the search for central units,
+    /// against the stand-in.
+    /// </summary>
+    [Collection("App")]
+    public class DialogsTests : IDisposable
+    {
+        App m_App;
+        Server m_Server = new Server(0, 0, 0);
+
+        public DialogsTests(App App)
+        {
+            m_App = App;
+        }
+
+        public void Dispose()
+        {
+            if (m_App.Proxy.ConnectionAvailable != SSTSensorProxy.T_ConnectionType.NoConnection)
+            {
+                m_App.Click("m_ConnectButton");
+            }
+            m_Server.Dispose();
+        }
+
+        void Connect()
+        {
+            m_App.ConnectTCP(m_Server.TcpPort);
+            Assert.Equal(SSTSensorProxy.T_ConnectionType.Application, m_App.Proxy.ConnectionAvailable);
+        }
+
+        Form OpenCentralUnit()
+        {
+            BCButton Button = App.Field<BCButton>(m_App.Commands, "m_CentralUnitConfigButton");
+            return m_App.OpenDialog(() => Button.PerformClick(), "BCDialog");
+        }
+
+        static void Press(Control Parent, string Text)
+        {
+            foreach (BCButton Button in App.FindAll<BCButton>(Parent).Where(b => b.Text == Text)) Button.PerformClick();
+        }
+
+        [Fact]
+        public void TheCentralUnitDialogReadsEveryRow()
+        {
+            Connect();
+            Form Dialog = OpenCentralUnit();
+            Control Detail = App.Find<SSTConfigurationCentralUnitDetail>(Dialog);
+            string Shown = m_App.UI(() =>
+            {
+                App.Field<Control>(Detail, "m_SerialNumberEditor").Controls.OfType<BCButton>().First().PerformClick();
+                Press(Detail, "Read");
+                return App.Shown(Detail);
+            });
+            m_App.CloseDialog(Dialog);
+            Assert.StartsWith("1|127.0.0.1|255.0.0.0|0.0.0.0|0|00-1A-2B-3C-4D-5E|False|0.0.0.0|0.0.0.0|115200|Even|One|9GZ000241|V2.00.001|V2.01.005|1|7|2|0|10000001|", Shown);
+            Assert.EndsWith("|15.06.2023", Shown);
+        }
+
+        [Fact]
+        public void TheCentralUnitDialogWritesItsSettingsAndResetsTheUnit()
+        {
+            Connect();
+            Form Dialog = OpenCentralUnit();
+            Control Detail = App.Find<SSTConfigurationCentralUnitDetail>(Dialog);
+            m_App.UI(() =>
+            {
+                App.Field<Control>(Detail, "m_SerialNumberEditor").Controls.OfType<BCButton>().First().PerformClick();
+                App.Find<BCTextBox>(App.Field<Control>(Detail, "m_ModbusIDEditor")).Text = "4";
+                App.Field<BCIPAddressEditor>(Detail, "m_IPAddressEditor").Value = System.Net.IPAddress.Parse("127.0.0.2");
+                App.Field<BCIPAddressEditor>(Detail, "m_SubnetMaskEditor").Value = System.Net.IPAddress.Parse("255.255.0.0");
+                App.Field<BCIPAddressEditor>(Detail, "m_GatewayEditor").Value = System.Net.IPAddress.Parse("127.0.0.1");
+                App.Field<BCIntegerEditor>(Detail, "m_SerialResponseDelayEditor").Value = 7;
+                App.Field<BCBoolEditor>(Detail, "m_NTP_ServerFunctionEditor").Value = true;
+                App.Field<BCIPAddressEditor>(Detail, "m_NTP_ServerIPAddressEditor_1").Value = System.Net.IPAddress.Parse("127.0.0.3");
+                App.Field<BCIPAddressEditor>(Detail, "m_NTP_ServerIPAddressEditor_2").Value = System.Net.IPAddress.Parse("127.0.0.4");
+                App.Field<BCEnumEditor>(Detail, "m_SerialBaudEditor").ValueControl.SelectedIndex = 5;
+                App.Field<BCEnumEditor>(Detail, "m_SerialParityEditor").ValueControl.SelectedIndex = 1;
+                App.Field<BCEnumEditor>(Detail, "m_SerialStopbitsEditor").ValueControl.SelectedIndex = 3;
+                Press(Detail, "Write");
+            });
+            CentralUnit Unit = m_Server.Unit;
+            Assert.Equal(new object[] { 4, 0x7F000002u, 0xFFFF0000u, 0x7F000001u, 7, 1u, 0x7F000003u, 0x7F000004u, 5, 1, 3 },
+                new object[] { Unit.ModbusID, Unit.IP, Unit.Mask, Unit.Gateway, Unit.SerialResponseDelay, Unit.NTPMode, Unit.NTPServer1, Unit.NTPServer2, Unit.BaudIndex, Unit.ParityIndex, Unit.StopIndex });
+
+            m_App.UI(() => App.Field<BCButton>(Detail, "m_ResetCentralUnitButton").PerformClick());
+            Assert.Contains(0x4751, Unit.Requests);
+            m_App.CloseDialog(Dialog);
+        }
+
+        [Fact]
+        public void AnImplausibleIPConfigurationIsRefused()
+        {
+            Connect();
+            Form Dialog = OpenCentralUnit();
+            Control Detail = App.Find<SSTConfigurationCentralUnitDetail>(Dialog);
+            m_App.UI(() => App.Field<BCIPAddressEditor>(Detail, "m_IPAddressEditor").Value = System.Net.IPAddress.Parse("0.0.0.0"));
+            string[] Boxes = m_App.AnswerBoxes(() => App.Field<BCButton>(Detail, "m_WriteIPAdressButton").PerformClick());
+            m_App.CloseDialog(Dialog);
+            Assert.Equal(new[] { "The IP configuration is not plausible." }, Boxes);
+            Assert.Equal(0x7F000001u, m_Server.Unit.IP);
+            Assert.DoesNotContain(0x4725, m_Server.Unit.Requests);
+        }
+
+        SSTConfigurationSensor Tile(int SensorID)
+        {
+            Control List = App.Find<SSTSensorListControl>(m_App.MainForm);
+            return m_App.UI(() => App.Field<System.Collections.Generic.List<SSTConfigurationSensor>>(List, "m_AssignedSensors").Single(s => s.SensorID == SensorID));
+        }
+
+        /// <summary>
+        /// Opens an entry of a tile's menu.
+        /// </summary>
+        Form OpenTileMenu(SSTConfigurationSensor Tile, string Handler)
+        {
+            MethodInfo Click = typeof(SSTConfigurationSensor).GetMethod(Handler, BindingFlags.Instance | BindingFlags.NonPublic);
+            return m_App.OpenDialog(() => Click.Invoke(Tile, new object[] { Tile, EventArgs.Empty }), "BCDialog");
+        }
+
+        [Fact]
+        public void TheMeteringPointsOfASensorAreReadAndWritten()
+        {
+            Connect();
+            Form Dialog = OpenTileMenu(Tile(2), "ConfigurePhase_Click");
+            Assert.Equal("2|L1|L2|L3", m_App.UI(() => App.Shown(Dialog.Controls[0])));
+            m_App.UI(() =>
+            {
+                App.FindAll<BCEnumEditor>(Dialog)[0].ValueControl.SelectedIndex = 3;
+                ((BCDialog)Dialog).CloseOK();
+            });
+            App.WaitFor(() => m_Server.Unit.Sensors[1].Phase[1] == 3);
+            Assert.Equal(new[] { 0, 3, 2, 3 }, m_Server.Unit.Sensors[1].Phase);
+        }
+
+        [Fact]
+        public void TheSensorConfigurationIsRead()
+        {
+            Connect();
+            Form Dialog = OpenTileMenu(Tile(1), "ConfigureSensor_Click");
+            string Shown = m_App.UI(() =>
+            {
+                Press(Dialog, "Read");
+                return App.Shown(Dialog);
+            });
+            m_App.CloseDialog(Dialog);
+            Assert.Equal("1|9GZ000242|V2.00.001|V2.01.003|1|5|1|20000001|10.03.2024", Shown);
+        }
+
+        [Fact]
+        public void TheMeasurementsShowTheComputedValuesEverySecondUntilClosed()
+        {
+            Connect();
+            Form Dialog = OpenTileMenu(Tile(1), "GetValues_Click");
+            Control Values = App.Find<SSTConfigurationSensorValues>(Dialog);
+            App.WaitFor(() => m_App.UI(() => App.Field<BCFloatEditor>(Values, "m_CurrentEditorSecond").ValueControl.Text) != "0");
+            string First = m_App.UI(() => App.Shown(Values));
+            Thread.Sleep(2500);
+            string Later = m_App.UI(() => App.Shown(Values));
+            Assert.NotEqual(First, Later);
+            Assert.InRange(double.Parse(m_App.UI(() => App.Field<BCFloatEditor>(Values, "m_VoltageEditor1Second").ValueControl.Text)), 230.0, 232.0);
+            Assert.InRange(double.Parse(m_App.UI(() => App.Field<BCFloatEditor>(Values, "m_CurrentEditorSecond").ValueControl.Text)), 2.4, 2.6);
+            m_App.CloseDialog(Dialog);
+            int Reads = m_Server.Unit.Requests.Count(r => r == 0x0300);
+            Thread.Sleep(2000);
+            Assert.Equal(Reads, m_Server.Unit.Requests.Count(r => r == 0x0300));
+        }
+    }
+}
