@@ -194,11 +194,13 @@ namespace Tests
             Form Excel = m_App.UI(() => Application.OpenForms.Cast<Form>().Single(f => f.Text == "Excel (stand-in)"));
             RunLogger(Logger);
             BDWorksheet Sheet = App.Field<BDWorksheet>(Logger, "m_Worksheet");
+            object[] Header = Enumerable.Range(1, 5).Select(c => Sheet.GetCellValue(c, 1)).ToArray();
+            object[] Voltages = { Sheet.GetCellValue(5, 5), Sheet.GetCellValue(5, 6) };
             m_App.CloseDialog(Dialog);
 
-            Assert.Equal(new object[] { "Date", "Time", "Pump Active energy", "Fan Active energy", "Pump L1" }, Enumerable.Range(1, 5).Select(c => Sheet.GetCellValue(c, 1)).ToArray());
-            Assert.InRange(Convert.ToDouble(Sheet.GetCellValue(5, 5)), 230.0, 232.0);
-            Assert.NotNull(Sheet.GetCellValue(5, 6));
+            Assert.Equal(new object[] { "Date", "Time", "Pump Active energy", "Fan Active energy", "Pump L1" }, Header);
+            Assert.InRange(Convert.ToDouble(Voltages[0]), 230.0, 232.0);
+            Assert.NotNull(Voltages[1]);
             Assert.True(m_App.UI(() => App.Find<ListView>(Excel).Items.Count) >= 6);
             m_App.CloseDialog(Excel);
         }

@@ -176,5 +176,104 @@ namespace Tests
             Thread.Sleep(2000);
             Assert.Equal(Reads, m_Server.Unit.Requests.Count(r => r == 0x0300));
         }
+    
+        /// <summary>
+        /// An update file as SSTSoftwareUpdate reads it; the check sum is the CRC-32 of the code,
+        /// by which the stand-in's sensors find the end of their image.
+        /// </summary>
+        static string UpdateFile(int BoardType, int Length, string Root = "Software")
+        {
+            var Code = new byte[Length];
+            new Random(Length).NextBytes(Code);
+            string File = Path.Combine(TestPaths.NewFolder(), "update.ssu");
+            System.IO.File.WriteAllText(File, string.Format("<{0} Version=\"V2.02.000\" BoardType=\"{1}\" SoftwareKey=\"1234\" Startaddress=\"4096\" Endaddress=\"{2}\" CheckSum=\"{3}\" Code=\"{4}\" />",
+                Root, BoardType, 4096 + Length, CentralUnit.CRC32(Code), Convert.ToBase64String(Code)));
+            return File;
+        }
+
+        /// <summary>
+        /// Chooses the file in the update dialog and presses its Update button; gives the texts of
+        /// the boxes on the way, each answered Yes or OK.
+        /// </summary>
+        string[] Update(Form Dialog, string File)
+        {
+            m_App.UI(() => App.Find<BCFileSelector>(Dialog).SelectFile(File));
+            BCButton Button = m_App.UI(() => App.FindAll<BCButton>(Dialog).Single(b => b.Text == "Update"));
+            string[] Boxes = m_App.AnswerBoxes(() => Button.PerformClick());
+            m_App.CloseDialog(Dialog);
+            return Boxes;
+        }
+
+        Form OpenCentralUnitUpdate()
+        {
+            BCButton Button = App.Field<BCButton>(m_App.Commands, "m_CentralUnitUpdateButton");
+            return m_App.OpenDialog(() => Button.PerformClick(), "BCDialog");
+        }
+
+        [Fact]
+        public void TheCentralUnitTakesANewFirmware()
+        {
+            Connect();
+            m_Server.Unit.Requests.Clear();
+            string[] Boxes = Update(OpenCentralUnitUpdate(), UpdateFile(7, 600));
+            Assert.Equal(2, Boxes.Length);
+            Assert.Contains("New version: V2.02.000", Boxes[0]);
+            Assert.Equal("The software was uploaded.", Boxes[1]);
+            Assert.Equal(new[] { 0, 2, 1, 6 }, new[] { m_Server.Unit.ApplicationType }.Concat(m_Server.Unit.AppVersion).ToArray());
+            Assert.Equal(3, m_Server.Unit.Requests.Count(r => r == 0x4747));
+            Assert.Contains(0x4719, m_Server.Unit.Requests.SkipWhile(r => r != 0x4747));
+        }
+
+        [Fact]
+        public void ASensorTakesANewFirmware()
+        {
+            Connect();
+            string[] Boxes = Update(OpenTileMenu(Tile(3), "UpdateSoftware_Click"), UpdateFile(5, 100));
+            Assert.Equal("The software was uploaded.", Boxes.Last());
+            Sensor Updated = m_Server.Unit.Sensors[2];
+            Assert.Equal(new[] { 0, 1, 2, 2, 0 }, new[] { Updated.ApplicationType, Updated.Mode }.Concat(Updated.AppVersion).ToArray());
+            Assert.True(Updated.FlashLocked);
+        }
+
+        [Fact]
+        public void AWrongBoardTypeOrAMalformedFileIsRefused()
+        {
+            Connect();
+            Assert.Equal("The update file is for another board type.127.0.0.1:" + m_Server.TcpPort, Update(OpenCentralUnitUpdate(), UpdateFile(8, 600)).Single());
+            Assert.Equal(0, m_Server.Unit.ApplicationType);
+            Assert.Equal(new[] { "The update file has a wrong format." }, Update(OpenCentralUnitUpdate(), UpdateFile(7, 600, "Firmware")));
+            Assert.Equal(new[] { 2, 1, 5 }, m_Server.Unit.AppVersion);
+        }
+
+        [Fact]
+        public void FindsTheCentralUnitAndUploadsItsIPConfiguration()
+        {
+            SSTConfiguration Configuration = SSTSystem.TheSystem.Configuration;
+            FieldInfo Address = typeof(SSTConfiguration).GetField("m_DiscoveryAddress", BindingFlags.Instance | BindingFlags.NonPublic);
+            string Shipped = (string)Address.GetValue(Configuration);
+            Address.SetValue(Configuration, "127.0.0.1:" + m_Server.UdpPort);
+            try
+            {
+                BCButton Find = App.Field<BCButton>(m_App.Commands, "m_ScanForCentralUnitsButton");
+                Form Dialog = m_App.OpenDialog(() => Find.PerformClick(), "BCDialog");
+                DataGridView Grid = App.Find<BCGridView>(Dialog);
+                Func<string> Row = () => m_App.UI(() => string.Join("|", Grid.Rows[0].Cells.Cast<DataGridViewCell>().Select(c => Convert.ToString(c.Value))));
+                Assert.Equal("iPSensor|10000001|127.0.0.1|255.0.0.0|0.0.0.0|0-1A-2B-3C-4D-5E|", Row());
+                BCButton Upload = m_App.UI(() => App.FindAll<BCButton>(Dialog).Single(b => b.Text == "Upload IP configuration"));
+
+                m_App.UI(() => { Grid.Rows[0].Cells[3].Value = "255.255.0.0"; Grid.Rows[0].Cells[4].Value = "127.0.0.1"; Upload.PerformClick(); });
+                Assert.EndsWith("|Success", Row());
+                Assert.Equal(new[] { 0x7F000001u, 0xFFFF0000u, 0x7F000001u }, new[] { m_Server.Unit.IP, m_Server.Unit.Mask, m_Server.Unit.Gateway });
+
+                m_App.UI(() => { Grid.Rows[0].Cells[2].Value = "0.0.0.0"; Upload.PerformClick(); });
+                Assert.EndsWith("|Not plausible", Row());
+                Assert.Equal(0x7F000001u, m_Server.Unit.IP);
+                m_App.CloseDialog(Dialog);
+            }
+            finally
+            {
+                Address.SetValue(Configuration, Shipped);
+            }
+        }
     }
 }
