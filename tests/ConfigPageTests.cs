@@ -170,8 +170,9 @@ namespace Tests
             string CSV = Path.Combine(m_App.Folder, "default.csv");
             Assert.Equal(4, File.ReadAllLines(CSV).Length);
             RunLogger(Logger);
-            Thread.Sleep(1500);
             string[] Lines = File.ReadAllLines(CSV);
+            Thread.Sleep(1500);
+            Assert.Equal(Lines.Length, File.ReadAllLines(CSV).Length);
             m_App.CloseDialog(Dialog);
             try { ((SSTWriteDataSimple)Logger).DefaultProcess.Kill(); } catch (Exception) { }
 
