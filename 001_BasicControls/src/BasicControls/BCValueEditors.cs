@@ -6,13 +6,36 @@ using System.Windows.Forms;
 namespace BasicControls
 {
     /// <summary>
+    /// The layout the editors share: 300 by 30, the localised label at x 0 and the value control
+    /// at x 150.
+    /// </summary>
+    internal static class BCEditorLayout
+    {
+        public static void Arrange(Control Editor, BCUserTextManager UserTextManager, int UserTextID, Control Value)
+        {
+            Editor.Width = 300;
+            Editor.Height = 30;
+
+            BCLabel Description = new BCLabel();
+            Description.Location = new Point(0, 0);
+            Description.SetUserTextID(UserTextManager, UserTextID);
+            Description.TabStop = false;
+
+            Value.Location = new Point(150, 0);
+
+            Editor.Controls.Add(Description);
+            Editor.Controls.Add(Value);
+            Editor.TabStop = false;
+        }
+    }
+
+    /// <summary>
     /// Labelled text box for a double, laid out like BCIntegerEditor.
     /// </summary>
     public class BCFloatEditor : Control, IBCEditor
     {
         public event ValueChangedHandler ValueChanged;
 
-        private BCLabel       m_Description;
         private BCTextBox     m_Value;
 
         public bool EditorEnabled
@@ -33,22 +56,10 @@ namespace BasicControls
 
         public BCFloatEditor(BCUserTextManager UserTextManager, int UserTextID, double Value)
         {
-            Width = 300;
-            Height = 30;
-
-            m_Description = new BCLabel();
-            m_Description.Location = new Point(0, 0);
-            m_Description.SetUserTextID(UserTextManager, UserTextID);
-
             m_Value = new BCTextBox();
-            m_Value.Location = new Point(150, 0);
             m_Value.Text = Value.ToString();
             m_Value.TextChanged += delegate { if (ValueChanged != null) ValueChanged(this); };
-
-            Controls.Add(m_Description);
-            Controls.Add(m_Value);
-            m_Description.TabStop = false;
-            this.TabStop = false;
+            BCEditorLayout.Arrange(this, UserTextManager, UserTextID, m_Value);
         }
     }
 
@@ -59,7 +70,6 @@ namespace BasicControls
     {
         public event ValueChangedHandler ValueChanged;
 
-        private BCLabel       m_Description;
         private CheckBox      m_Value;
 
         public bool EditorEnabled
@@ -76,22 +86,10 @@ namespace BasicControls
 
         public BCBoolEditor(BCUserTextManager UserTextManager, int UserTextID, bool Value)
         {
-            Width = 300;
-            Height = 30;
-
-            m_Description = new BCLabel();
-            m_Description.Location = new Point(0, 0);
-            m_Description.SetUserTextID(UserTextManager, UserTextID);
-
             m_Value = new CheckBox();
-            m_Value.Location = new Point(150, 0);
             m_Value.Checked = Value;
             m_Value.CheckedChanged += delegate { if (ValueChanged != null) ValueChanged(this); };
-
-            Controls.Add(m_Description);
-            Controls.Add(m_Value);
-            m_Description.TabStop = false;
-            this.TabStop = false;
+            BCEditorLayout.Arrange(this, UserTextManager, UserTextID, m_Value);
         }
     }
 
@@ -103,7 +101,6 @@ namespace BasicControls
     {
         public event ValueChangedHandler ValueChanged;
 
-        private BCLabel                                 m_Description;
         private IPAddressControlLib.IPAddressControl    m_Value;
 
         public bool EditorEnabled
@@ -128,23 +125,11 @@ namespace BasicControls
 
         public BCIPAddressEditor(BCUserTextManager UserTextManager, int UserTextID, IPAddress Value)
         {
-            Width = 300;
-            Height = 30;
-
-            m_Description = new BCLabel();
-            m_Description.Location = new Point(0, 0);
-            m_Description.SetUserTextID(UserTextManager, UserTextID);
-
             m_Value = new IPAddressControlLib.IPAddressControl();
-            m_Value.Location = new Point(150, 0);
             m_Value.Width = BCConstants.STANDARD_TEXTBOX_WIDTH;
             m_Value.Text = Value.ToString();
             m_Value.TextChanged += delegate { if (ValueChanged != null) ValueChanged(this); };
-
-            Controls.Add(m_Description);
-            Controls.Add(m_Value);
-            m_Description.TabStop = false;
-            this.TabStop = false;
+            BCEditorLayout.Arrange(this, UserTextManager, UserTextID, m_Value);
         }
     }
 
@@ -155,7 +140,6 @@ namespace BasicControls
     {
         public event ValueChangedHandler ValueChanged;
 
-        private BCLabel       m_Description;
         private BCTextBox     m_Value;
 
         public bool EditorEnabled
@@ -171,22 +155,10 @@ namespace BasicControls
 
         public BCMACAdressEditor(BCUserTextManager UserTextManager, int UserTextID, string Value)
         {
-            Width = 300;
-            Height = 30;
-
-            m_Description = new BCLabel();
-            m_Description.Location = new Point(0, 0);
-            m_Description.SetUserTextID(UserTextManager, UserTextID);
-
             m_Value = new BCTextBox();
-            m_Value.Location = new Point(150, 0);
             m_Value.Text = Value;
             m_Value.TextChanged += delegate { if (ValueChanged != null) ValueChanged(this); };
-
-            Controls.Add(m_Description);
-            Controls.Add(m_Value);
-            m_Description.TabStop = false;
-            this.TabStop = false;
+            BCEditorLayout.Arrange(this, UserTextManager, UserTextID, m_Value);
         }
     }
 
