@@ -51,7 +51,7 @@ namespace Tests
             Assert.StartsWith("ControlFramework 1.0.0.0", Rows[0]);
             foreach (string Library in Directory.GetFiles(m_App.Folder, "*.dll"))
             {
-                Assert.Contains(Rows, r => r.StartsWith(Library + " ") || r.StartsWith(Path.GetFileName(Library) + " "));
+                Assert.Contains(Rows, r => r.StartsWith(Path.GetFileName(Library) + " "));
             }
         }
 

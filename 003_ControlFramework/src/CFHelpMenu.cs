@@ -60,8 +60,8 @@ namespace ControlFramework
                 try
                 {
                     CurrentVersion = Assembly.LoadFrom(FileName).GetName().Version;
-                    // Shows only the file name after the last backslash.
-                    NewStringEditor = new BCStringEditor(FileName.Substring(FileName.LastIndexOf('\\') + 1), CurrentVersion.ToString());
+                    // Shows only the file name, without its folder.
+                    NewStringEditor = new BCStringEditor(Path.GetFileName(FileName), CurrentVersion.ToString());
                     NewStringEditor.ValueControl.ReadOnly = true;
                     EditorList.Add(NewStringEditor);
                 }
