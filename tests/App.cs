@@ -88,12 +88,15 @@ namespace Tests
         }
 
         /// <summary>
-        /// Closes Dialog, unless it is closed already, and waits until it is gone.
+        /// Closes Dialog, unless it is closed already, and waits until it is gone and the handler
+        /// that opened it has gone on.
         /// </summary>
         public void CloseDialog(Form Dialog)
         {
             if (UI(() => Application.OpenForms.Cast<Form>().Contains(Dialog))) Dialog.Invoke(new Action(Dialog.Close));
             WaitFor(() => UI(() => !Application.OpenForms.Cast<Form>().Contains(Dialog)));
+            // Queued behind the rest of the handler that opened the dialog.
+            UI(() => { });
         }
 
         /// <summary>
