@@ -23,6 +23,11 @@ namespace Tests
         Server m_Server = new Server(0, 0, 0);
         SSTConfigurationPage m_Page;
 
+        SSTConfigurationBase Configuration
+        {
+            get { return App.Field<SSTConfigurationBase>(m_Page, "m_ConfigurationBase"); }
+        }
+
         public ConfigPageTests(App App)
         {
             m_App = App;
@@ -37,7 +42,7 @@ namespace Tests
             {
                 m_App.Click("m_ConnectButton");
             }
-            m_App.UI(() => m_Page.ConfigurationBase.New());
+            m_App.UI(() => Configuration.New());
             m_Server.Dispose();
         }
 
@@ -80,9 +85,9 @@ namespace Tests
                     Added.Cells["ID"].Value = Row[0];
                     Added.Cells["Name"].Value = Row[1];
                 }
-                m_Page.ConfigurationBase.Registers.Add(new SSTConfigurationRegister { Address = 9, Device = 1, Quantity = 9 });
-                m_Page.ConfigurationBase.Registers.Add(new SSTConfigurationRegister { Address = 16 + 9, Device = 2, Quantity = 9 });
-                m_Page.ConfigurationBase.Registers.Add(new SSTConfigurationRegister { Address = 5, Device = 1, Quantity = 5 });
+                Configuration.Registers.Add(new SSTConfigurationRegister { Address = 9, Device = 1, Quantity = 9 });
+                Configuration.Registers.Add(new SSTConfigurationRegister { Address = 16 + 9, Device = 2, Quantity = 9 });
+                Configuration.Registers.Add(new SSTConfigurationRegister { Address = 5, Device = 1, Quantity = 5 });
             });
         }
 
@@ -90,14 +95,14 @@ namespace Tests
         public void AConfigurationMadeInTheGridsIsSavedClearedAndLoadedBack()
         {
             TypeConfiguration();
-            Assert.Equal(new[] { "1 Pump", "2 Fan" }, m_Page.ConfigurationBase.Devices.Select(d => d.ID + " " + d.Name).ToArray());
+            Assert.Equal(new[] { "1 Pump", "2 Fan" }, Configuration.Devices.Select(d => d.ID + " " + d.Name).ToArray());
             BCGridView Registers = Grid("m_RegisterGrid");
             Assert.Equal("Address", m_App.UI(() => Registers.Columns["Address"].HeaderText));
             Assert.Equal(3, m_App.UI(() => Registers.Rows.Count));
 
             // Save and Load write and read the file through BDXMLManager, as here.
             string File = Path.Combine(TestPaths.NewFolder(), "test.ipsconf");
-            Assert.True(new BDXMLManager().Save(new ECBaseCollector(), File, m_Page.ConfigurationBase));
+            Assert.True(new BDXMLManager().Save(new ECBaseCollector(), File, Configuration));
             BCButton New = Button(m_Page, "New");
             m_App.UI(() => New.PerformClick());
             Assert.Equal(0, m_App.UI(() => Grid("m_DeviceGrid").Rows.Count));

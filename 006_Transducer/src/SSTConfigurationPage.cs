@@ -59,14 +59,6 @@ namespace Transducer
 			SSTUserTextManager.UserText.LanguageChanged+=new BCUserTextManager.LanguageChangedHandler(UserText_LanguageChanged);
 		}
 
-		public SSTConfigurationBase ConfigurationBase
-		{
-			get
-			{
-				return m_ConfigurationBase;
-			}
-		}
-
 		/// <summary>
 		/// Inits the controls: the command row on top, the three grids below it
 		/// </summary>

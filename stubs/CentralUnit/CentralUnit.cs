@@ -85,21 +85,15 @@ namespace CentralUnitStandIn
         public int ApplicationType;
         public int BoardType = 7, BoardVersion = 2, ConfigVersion = 1;
         public int OperationMode;
-        public int LastBlinkSerial, LastBlinkMode;
         public List<int[]> BlinkRequests = new List<int[]>();
         public int IdentificationPollsLeft;
         public Upload Upload = new Upload();
         public double[] EnergyWh = new double[16];
         public List<Sensor> Sensors = new List<Sensor>();
-        public List<int> SensorIDRequests = new List<int>();
         /// <summary>
         /// Function and sub-command of each request taken, as function &lt;&lt; 8 | sub-command.
         /// </summary>
         public List<int> Requests = new List<int>();
-        /// <summary>
-        /// Answer Modbus TCP requests with this unit id, or any unit id while negative.
-        /// </summary>
-        public int TCPUnitID = -1;
         DateTime m_LastEnergyUpdate = DateTime.Now;
         DateTime m_Started = DateTime.Now;
         public readonly object Lock = new object();
@@ -153,8 +147,7 @@ namespace CentralUnitStandIn
                 switch (Sub)
                 {
                     case 0x15:
-                        LastBlinkSerial = LE(m, 13, 4); LastBlinkMode = m[17];
-                        BlinkRequests.Add(new[] { LastBlinkSerial, LastBlinkMode });
+                        BlinkRequests.Add(new[] { LE(m, 13, 4), (int)m[17] });
                         a[8] = 0x16; Array.Copy(m, 13, a, 13, 5); break;
                     case 0x34:
                         a[8] = 0x35; PutVersion(a, ApplicationType == 1 ? LoaderVersion : AppVersion); a[15] = (byte)ApplicationType; break;
@@ -240,7 +233,7 @@ namespace CentralUnitStandIn
                     case 0x02:
                         s = SensorBySerial(LE(m, 13, 4));
                         if (s == null) return null;
-                        if (Sub == 0x01) { s.SensorID = m[17]; SensorIDRequests.Add(s.SerialNumber); }
+                        if (Sub == 0x01) s.SensorID = m[17];
                         a[8] = 0x03; a[12] = (byte)s.ChannelCount; PutLE(a, 13, s.SerialNumber, 4); a[17] = (byte)s.SensorID; break;
                     default:
                         s = SensorByID(Sub == 0x4F ? m[11] : m[17]);
@@ -541,7 +534,6 @@ namespace CentralUnitStandIn
                 int Length = (Header[4] << 8) | Header[5];
                 var Pdu = new byte[Length];
                 if (!ReadFully(Stream, Pdu, 0, Length)) return;
-                if (Unit.TCPUnitID >= 0 && Pdu[0] != Unit.TCPUnitID) continue;
                 byte[] Answer = Unit.Handle(Pdu);
                 if (Answer == null) continue;
                 var Frame = new byte[6 + Answer.Length];
