@@ -268,7 +268,15 @@ namespace Tests
                 m_App.UI(() => { Grid.Rows[0].Cells[2].Value = "0.0.0.0"; Upload.PerformClick(); });
                 Assert.EndsWith("|Not plausible", Row());
                 Assert.Equal(0x7F000001u, m_Server.Unit.IP);
+
+                // A key on the answer grid, then OK as a user presses it: the click moves the focus first.
+                bool KeyArrived = false;
+                m_App.UI(() => { Grid.KeyDown += delegate { KeyArrived = true; }; Grid.CurrentCell = Grid.Rows[0].Cells[1]; Grid.Focus(); });
+                TestPaths.PressKey(m_App.UI(() => Dialog.Handle.ToString()), "F2");
+                App.WaitFor(() => KeyArrived);
+                m_App.UI(() => { Button OK = App.FindAll<Button>(Dialog).Single(b => b.Text == "OK"); OK.Focus(); OK.PerformClick(); });
                 m_App.CloseDialog(Dialog);
+                Connect();
             }
             finally
             {

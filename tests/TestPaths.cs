@@ -72,10 +72,18 @@ namespace Tests
             string[] Boxes = Windows(Title);
             foreach (string Window in Boxes)
             {
-                Run("xdotool", "windowfocus --sync " + Window);
-                Run("xdotool", "key --window " + Window + " Return");
+                PressKey(Window, "Return");
             }
             return Boxes.Length > 0;
+        }
+
+        /// <summary>
+        /// Gives the X window Window the focus and presses Key in it.
+        /// </summary>
+        public static void PressKey(string Window, string Key)
+        {
+            Run("xdotool", "windowfocus --sync " + Window);
+            Run("xdotool", "key --window " + Window + " " + Key);
         }
 
         static string Run(string Program, string Arguments)

@@ -20,7 +20,7 @@ namespace Transducer
 		private SSTConfigurationSensor m_ConfigurationSensor;
 		private IECCollector m_ErrorCollector;
 
-		private System.Windows.Forms.DataGrid m_ScanAnswerGrid;
+		private System.Windows.Forms.Panel m_ScanAnswerGrid;
 		private System.Windows.Forms.Panel m_ScanAnswerPanel;
 		private BCGridView m_ScanGridView;
 		private DataGridViewColumn m_HardwareProviderColumn;
@@ -76,7 +76,7 @@ namespace Transducer
 		{
 			//
 			//Create components
-			m_ScanAnswerGrid = new System.Windows.Forms.DataGrid();
+			m_ScanAnswerGrid = new System.Windows.Forms.Panel();
 			m_ScanAnswerGrid.Dock = DockStyle.Fill;
 			m_ScanAnswerGrid.Height = 300;
 			m_ScanAnswerGrid.Width = 300;
