@@ -65,6 +65,7 @@ namespace Tests
                 SSTServiceToolConfig Config = App.Find<SSTServiceToolConfig>(Dialog);
                 App.Field<BCStringEditor>(Config, "m_COMPortEditor").Value = COMPort;
                 App.Field<BCStringEditor>(Config, "m_HostAdressEditor").Value = "127.0.0.1:" + m_Server.RtuPort;
+                App.Field<BCEnumEditor>(Config, "m_ServiceToolParityEditor").ValueControl.SelectedIndex = 1;
                 ((BCDialog)Dialog).CloseOK();
                 return 0;
             });
@@ -127,12 +128,21 @@ namespace Tests
             m_App.Click("m_ConnectButton");
         }
 
+        /// <summary>
+        /// Sets SerialComServer as SSTConfiguration.xml gives it and makes the serial interface
+        /// anew, as the start does.
+        /// </summary>
+        void UseComServer(bool ComServer)
+        {
+            typeof(SSTConfiguration).GetField("m_SerialComServer", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(SSTSystem.TheSystem.Configuration, ComServer ? "true" : "false");
+            typeof(SSTSensorProxy).GetField("m_SerialSensor", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(m_App.Proxy, null);
+            m_App.UI(() => typeof(SSTSensorProxy).GetMethod("SetSensorInterface", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(m_App.Proxy, new object[] { false }));
+        }
+
         [Fact]
         public void ConnectsOverTheComServer()
         {
-            SSTConfiguration Configuration = SSTSystem.TheSystem.Configuration;
-            FieldInfo ComServer = typeof(SSTConfiguration).GetField("m_SerialComServer", BindingFlags.Instance | BindingFlags.NonPublic);
-            ComServer.SetValue(Configuration, "true");
+            UseComServer(true);
             try
             {
                 ChooseSerial("COM1", 1);
@@ -142,8 +152,29 @@ namespace Tests
             }
             finally
             {
-                ComServer.SetValue(Configuration, "false");
-                m_App.Proxy.SerialConfiguration_ValuesChanged();
+                UseComServer(false);
+            }
+        }
+
+        [Fact]
+        public void ConnectsOverASerialDeviceFile()
+        {
+            string Device = Path.Combine(TestPaths.NewFolder(), "ttyCU");
+            using (Process Socat = Process.Start(new ProcessStartInfo("socat", "pty,link=" + Device + ",raw,echo=0 tcp:127.0.0.1:" + m_Server.RtuPort) { UseShellExecute = false }))
+            {
+                try
+                {
+                    App.WaitFor(() => File.Exists(Device));
+                    ChooseSerial(Device, 1);
+                    m_App.Click("m_ConnectButton");
+                    Assert.Equal(new[] { 1, 2, 3 }, Assigned().Select(s => s.SensorID).ToArray());
+                    SSTConfigurationSensor Third = Assigned()[2];
+                    Assert.Equal(m_App.UI(() => App.Field<SSTConfigurationSensorPlace[]>(m_List, "m_SensorPlaces")[2].Location), m_App.UI(() => Third.Location));
+                }
+                finally
+                {
+                    Socat.Kill();
+                }
             }
         }
 
@@ -286,19 +317,15 @@ namespace Tests
 
             m_Server = new Server(0, 0, 0);
             ChooseSerial("COM1", 5);
-            SSTConfiguration Configuration = SSTSystem.TheSystem.Configuration;
-            FieldInfo ComServer = typeof(SSTConfiguration).GetField("m_SerialComServer", BindingFlags.Instance | BindingFlags.NonPublic);
-            ComServer.SetValue(Configuration, "true");
+            UseComServer(true);
             try
             {
-                m_App.Proxy.SerialConfiguration_ValuesChanged();
                 Assert.Equal("The central unit cannot be reached.5", m_App.WithDialog(() => Connect.PerformClick(), App.MessageText));
                 Assert.Equal(SSTSensorProxy.T_ConnectionType.NoConnection, m_App.Proxy.ConnectionAvailable);
             }
             finally
             {
-                ComServer.SetValue(Configuration, "false");
-                m_App.Proxy.SerialConfiguration_ValuesChanged();
+                UseComServer(false);
             }
         }
     }
