@@ -40,13 +40,30 @@ namespace ModbusCommunication
         private string m_ConnectedTo;
         private int m_TransactionID;
         private object m_Lock = new object();
+        private int m_ModbusID;
+        private string m_COMPort;
+        private string m_HostName;
 
-        public int ModbusID { get; set; }
-        public string COMPort { get; set; }
+        public int ModbusID
+        {
+            get { return m_ModbusID; }
+            set { m_ModbusID = value; }
+        }
+
+        public string COMPort
+        {
+            get { return m_COMPort; }
+            set { m_COMPort = value; }
+        }
+
         /// <summary>
         /// "host" or "host:port".
         /// </summary>
-        public string HostName { get; set; }
+        public string HostName
+        {
+            get { return m_HostName; }
+            set { m_HostName = value; }
+        }
 
         public MCTCPInterface(IECCollector ErrorCollector, SSTInterfaceType InterfaceType)
         {

@@ -47,8 +47,9 @@ namespace Transducer
 		private BCGridView					m_SensorGrid=null;
 		// the file type of the measured values
 		private BCEnumEditor				m_DataFileTypeEditor=null;
-		// stops the logger of the open write data dialog
-		private Action						m_StopLogger=null;
+		// the logger of the open write data dialog
+		private SSTWriteDataExcel			m_ExcelLogger=null;
+		private SSTWriteDataSimple			m_SimpleLogger=null;
 
 		public SSTConfigurationPage(IECCollector ErrorCollector,SSTSensorProxy SensorProxy) : base(ErrorCollector)
 		{
@@ -69,24 +70,24 @@ namespace Transducer
 			Panel Commands=new Panel();
 			Commands.Dock=DockStyle.Top;
 			Commands.Height=BCConstants.GetLocation(0,2).Y;
-			AddButton(Commands,SSTUserTextManager.ID.NEWFILE,0,0,delegate { m_ConfigurationBase.New(); });
-			AddButton(Commands,SSTUserTextManager.ID.LOADFFILE,4,0,delegate { m_ConfigurationBase.Load(); });
-			AddButton(Commands,SSTUserTextManager.ID.SAVEFFILE,8,0,delegate { m_ConfigurationBase.Save(); });
-			AddButton(Commands,SSTUserTextManager.ID.RESET_COUNTER,14,0,ResetCounter_Click);
+			AddButton(Commands,SSTUserTextManager.ID.NEWFILE,0,0,new EventHandler(this.NewFile_Click));
+			AddButton(Commands,SSTUserTextManager.ID.LOADFFILE,4,0,new EventHandler(this.LoadFile_Click));
+			AddButton(Commands,SSTUserTextManager.ID.SAVEFFILE,8,0,new EventHandler(this.SaveFile_Click));
+			AddButton(Commands,SSTUserTextManager.ID.RESET_COUNTER,14,0,new EventHandler(this.ResetCounter_Click));
 			m_DataFileTypeEditor=new BCEnumEditor(SSTUserTextManager.UserText,(int)SSTUserTextManager.ID.WRITEFILETYPE,typeof(T_DataFileType),T_DataFileType.CSV);
 			m_DataFileTypeEditor.Location=BCConstants.GetLocation(0,1);
 			Commands.Controls.Add(m_DataFileTypeEditor);
-			AddButton(Commands,SSTUserTextManager.ID.WRITE_DATA,14,1,WriteData_Click);
+			AddButton(Commands,SSTUserTextManager.ID.WRITE_DATA,14,1,new EventHandler(this.WriteData_Click));
 
-			m_SensorGrid=AddGrid(SSTUserTextManager.ID.CONFIGURATIONSENSOR,m_ConfigurationBase.Sensors,()=>new SSTConfigurationMeasuringSensor());
-			m_SensorGrid.AddColumnEnumDescriptor("Type",typeof(SSTConfigurationMeasuringSensor.T_SensorType),false);
+			m_SensorGrid=AddGrid(SSTUserTextManager.ID.CONFIGURATIONSENSOR,m_ConfigurationBase.Sensors,new EventHandler(this.AddSensor_Click));
+			m_SensorGrid.AddColumnEnumDescriptor(SSTConfigurationMeasuringSensor.COLUMN_TYPE,typeof(SSTConfigurationMeasuringSensor.T_SensorType),false);
 			for(int i=1;i<=12;i++)
 			{
-				m_SensorGrid.AddColumnEnumDescriptor(string.Format("Current{0:00}",i),typeof(SSTConfigurationMeasuringSensor.T_Phase),false);
+				m_SensorGrid.AddColumnEnumDescriptor(SSTConfigurationMeasuringSensor.COLUMN_CURRENT+i.ToString("00"),typeof(SSTConfigurationMeasuringSensor.T_Phase),false);
 			}
-			m_DeviceGrid=AddGrid(SSTUserTextManager.ID.CONFIGURATIONDEVICE,m_ConfigurationBase.Devices,()=>new SSTConfigurationDevice());
-			m_DeviceGrid.AddColumnEnumDescriptor("Type",typeof(SSTConfigurationDevice.T_DeviceType),false);
-			m_RegisterGrid=AddGrid(SSTUserTextManager.ID.CONFIGURATIONREGISTER,m_ConfigurationBase.Registers,()=>new SSTConfigurationRegister());
+			m_DeviceGrid=AddGrid(SSTUserTextManager.ID.CONFIGURATIONDEVICE,m_ConfigurationBase.Devices,new EventHandler(this.AddDevice_Click));
+			m_DeviceGrid.AddColumnEnumDescriptor(SSTConfigurationDevice.COLUMN_TYPE,typeof(SSTConfigurationDevice.T_DeviceType),false);
+			m_RegisterGrid=AddGrid(SSTUserTextManager.ID.CONFIGURATIONREGISTER,m_ConfigurationBase.Registers,new EventHandler(this.AddRegister_Click));
 			m_RegisterGrid.AddColumnEnumDescriptor(SSTConfigurationRegister.COLUMN_QUANTITY,typeof(SSTConfigurationRegister.T_Quantity),false);
 			m_RegisterGrid.AddColumnEnumDescriptor(SSTConfigurationRegister.COLUMN_VALUE_OR_TYPE,typeof(SSTConfigurationRegister.T_Value),false);
 			// Added last, so the command row docks first on top.
@@ -104,11 +105,26 @@ namespace Transducer
 			Parent.Controls.Add(Button);
 		}
 
+		private void NewFile_Click(object sender,EventArgs e)
+		{
+			m_ConfigurationBase.New();
+		}
+
+		private void LoadFile_Click(object sender,EventArgs e)
+		{
+			m_ConfigurationBase.Load();
+		}
+
+		private void SaveFile_Click(object sender,EventArgs e)
+		{
+			m_ConfigurationBase.Save();
+		}
+
 		/// <summary>
 		/// A heading with an Add button and a grid bound to List, docked below the ones added
 		/// before. Rows are added with the button, not through the grid's new row.
 		/// </summary>
-		private BCGridView AddGrid(SSTUserTextManager.ID Heading,System.Collections.IList List,Func<object> NewElement)
+		private BCGridView AddGrid(SSTUserTextManager.ID Heading,System.Collections.IList List,EventHandler AddElement)
 		{
 			BCGridView Grid=new BCGridView();
 			Grid.Dock=DockStyle.Top;
@@ -116,7 +132,7 @@ namespace Transducer
 			Grid.AllowUserToAddRows=false;
 			Grid.DataSource=List;
 			// The columns come with the binding, once the grid is shown.
-			Grid.DataBindingComplete+=delegate { SetColumnTexts(); };
+			Grid.DataBindingComplete+=new DataGridViewBindingCompleteEventHandler(this.Grid_DataBindingComplete);
 			this.Controls.Add(Grid);
 			Panel Header=new Panel();
 			Header.Dock=DockStyle.Top;
@@ -125,9 +141,29 @@ namespace Transducer
 			Label.SetUserTextID(SSTUserTextManager.UserText,(int)Heading);
 			Label.Location=BCConstants.GetLocation(0,0);
 			Header.Controls.Add(Label);
-			AddButton(Header,SSTUserTextManager.ID.CONFIGURATIONADDELEMENT,5,0,delegate { List.Add(NewElement()); });
+			AddButton(Header,SSTUserTextManager.ID.CONFIGURATIONADDELEMENT,5,0,AddElement);
 			this.Controls.Add(Header);
 			return Grid;
+		}
+
+		private void AddSensor_Click(object sender,EventArgs e)
+		{
+			m_ConfigurationBase.Sensors.Add(new SSTConfigurationMeasuringSensor());
+		}
+
+		private void AddDevice_Click(object sender,EventArgs e)
+		{
+			m_ConfigurationBase.Devices.Add(new SSTConfigurationDevice());
+		}
+
+		private void AddRegister_Click(object sender,EventArgs e)
+		{
+			m_ConfigurationBase.Registers.Add(new SSTConfigurationRegister());
+		}
+
+		private void Grid_DataBindingComplete(object sender,DataGridViewBindingCompleteEventArgs e)
+		{
+			SetColumnTexts();
 		}
 
 		private void UserText_LanguageChanged(BCUserTextManager UserTextManager)
@@ -150,8 +186,8 @@ namespace Transducer
 			SetColumnText(m_DeviceGrid,SSTConfigurationDevice.COLUMN_ID,SSTUserTextManager.ID.CONF_COLUMN_ID,"");
 			SetColumnText(m_DeviceGrid,SSTConfigurationDevice.COLUMN_NAME,SSTUserTextManager.ID.CONF_COLUMN_NAME,"");
 			SetColumnText(m_DeviceGrid,SSTConfigurationDevice.COLUMN_TYPE,SSTUserTextManager.ID.CONF_COLUMN_TYPE,"");
-			SetColumnText(m_SensorGrid,"ID",SSTUserTextManager.ID.CONF_COLUMN_ID,"");
-			SetColumnText(m_SensorGrid,"Type",SSTUserTextManager.ID.CONF_COLUMN_TYPE,"");
+			SetColumnText(m_SensorGrid,SSTConfigurationMeasuringSensor.COLUMN_ID,SSTUserTextManager.ID.CONF_COLUMN_ID,"");
+			SetColumnText(m_SensorGrid,SSTConfigurationMeasuringSensor.COLUMN_TYPE,SSTUserTextManager.ID.CONF_COLUMN_TYPE,"");
 			for(int i=1;i<=3;i++)
 			{
 				SetColumnText(m_DeviceGrid,SSTConfigurationDevice.COLUMN_SENSOR+i,SSTUserTextManager.ID.CONF_COLUMN_SENSOR," "+i);
@@ -159,7 +195,7 @@ namespace Transducer
 			}
 			for(int i=1;i<=12;i++)
 			{
-				SetColumnText(m_SensorGrid,string.Format("Current{0:00}",i),SSTUserTextManager.ID.CONF_COLUMN_METERINGPOINT," "+i);
+				SetColumnText(m_SensorGrid,SSTConfigurationMeasuringSensor.COLUMN_CURRENT+i.ToString("00"),SSTUserTextManager.ID.CONF_COLUMN_METERINGPOINT," "+i);
 			}
 		}
 
@@ -186,15 +222,13 @@ namespace Transducer
 			Control Logger;
 			if((T_DataFileType)m_DataFileTypeEditor.Value==T_DataFileType.Excel)
 			{
-				SSTWriteDataExcel ExcelLogger=new SSTWriteDataExcel(m_ErrorCollector,m_SensorProxy,m_ConfigurationBase);
-				m_StopLogger=ExcelLogger.Cleanup;
-				Logger=ExcelLogger;
+				m_ExcelLogger=new SSTWriteDataExcel(m_ErrorCollector,m_SensorProxy,m_ConfigurationBase);
+				Logger=m_ExcelLogger;
 			}
 			else
 			{
-				SSTWriteDataSimple SimpleLogger=new SSTWriteDataSimple(m_ErrorCollector,m_SensorProxy,m_ConfigurationBase);
-				m_StopLogger=SimpleLogger.Cleanup;
-				Logger=SimpleLogger;
+				m_SimpleLogger=new SSTWriteDataSimple(m_ErrorCollector,m_SensorProxy,m_ConfigurationBase);
+				Logger=m_SimpleLogger;
 			}
 			BCDialog Dialog=new BCDialog(Logger,SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.WRITE_DATA),BCDialog.OK);
 			Dialog.ShowDialog();
@@ -203,10 +237,15 @@ namespace Transducer
 
 		private void StopLogger()
 		{
-			if(m_StopLogger!=null)
+			if(m_ExcelLogger!=null)
 			{
-				m_StopLogger();
-				m_StopLogger=null;
+				m_ExcelLogger.Cleanup();
+				m_ExcelLogger=null;
+			}
+			if(m_SimpleLogger!=null)
+			{
+				m_SimpleLogger.Cleanup();
+				m_SimpleLogger=null;
 			}
 		}
 

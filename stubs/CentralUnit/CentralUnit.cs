@@ -607,11 +607,11 @@ namespace CentralUnitStandIn
     public static class Program
     {
         /// <summary>
-        /// CentralUnit.exe --tcp 1502 --rtu 1503 --udp 38514 [--modbus-id 1] [--lifetime seconds]
+        /// CentralUnit.exe --tcp 1502 --rtu 1503 --udp 38514 [--modbus-id 1]
         /// </summary>
         public static int Main(string[] Arguments)
         {
-            int Tcp = 1502, Rtu = 1503, Udp = 38514, Lifetime = 0, ModbusID = 1;
+            int Tcp = 1502, Rtu = 1503, Udp = 38514, ModbusID = 1;
             for (int i = 0; i + 1 < Arguments.Length; i += 2)
             {
                 int Value = int.Parse(Arguments[i + 1]);
@@ -621,7 +621,6 @@ namespace CentralUnitStandIn
                     case "--rtu": Rtu = Value; break;
                     case "--udp": Udp = Value; break;
                     case "--modbus-id": ModbusID = Value; break;
-                    case "--lifetime": Lifetime = Value; break;
                     default: Console.Error.WriteLine("unknown option " + Arguments[i]); return 2;
                 }
             }
@@ -630,7 +629,7 @@ namespace CentralUnitStandIn
                 Server.Unit.ModbusID = ModbusID;
                 Console.WriteLine("Central unit stand-in: Modbus TCP 127.0.0.1:{0}, RTU over TCP 127.0.0.1:{1}, UDP discovery 127.0.0.1:{2}, Modbus ID {3}",
                     Server.TcpPort, Server.RtuPort, Server.UdpPort, ModbusID);
-                if (Lifetime > 0) Thread.Sleep(Lifetime * 1000); else Thread.Sleep(Timeout.Infinite);
+                Thread.Sleep(Timeout.Infinite);
             }
             return 0;
         }

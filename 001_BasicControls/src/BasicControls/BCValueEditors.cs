@@ -58,8 +58,16 @@ namespace BasicControls
         {
             m_Value = new BCTextBox();
             m_Value.Text = Value.ToString();
-            m_Value.TextChanged += delegate { if (ValueChanged != null) ValueChanged(this); };
+            m_Value.TextChanged += new EventHandler(m_Value_TextChanged);
             BCEditorLayout.Arrange(this, UserTextManager, UserTextID, m_Value);
+        }
+
+        void m_Value_TextChanged(object sender, EventArgs e)
+        {
+            if (ValueChanged != null)
+            {
+                ValueChanged(this);
+            }
         }
     }
 
@@ -88,8 +96,16 @@ namespace BasicControls
         {
             m_Value = new CheckBox();
             m_Value.Checked = Value;
-            m_Value.CheckedChanged += delegate { if (ValueChanged != null) ValueChanged(this); };
+            m_Value.CheckedChanged += new EventHandler(m_Value_CheckedChanged);
             BCEditorLayout.Arrange(this, UserTextManager, UserTextID, m_Value);
+        }
+
+        void m_Value_CheckedChanged(object sender, EventArgs e)
+        {
+            if (ValueChanged != null)
+            {
+                ValueChanged(this);
+            }
         }
     }
 
@@ -128,8 +144,16 @@ namespace BasicControls
             m_Value = new IPAddressControlLib.IPAddressControl();
             m_Value.Width = BCConstants.STANDARD_TEXTBOX_WIDTH;
             m_Value.Text = Value.ToString();
-            m_Value.TextChanged += delegate { if (ValueChanged != null) ValueChanged(this); };
+            m_Value.TextChanged += new EventHandler(m_Value_TextChanged);
             BCEditorLayout.Arrange(this, UserTextManager, UserTextID, m_Value);
+        }
+
+        void m_Value_TextChanged(object sender, EventArgs e)
+        {
+            if (ValueChanged != null)
+            {
+                ValueChanged(this);
+            }
         }
     }
 
@@ -157,8 +181,16 @@ namespace BasicControls
         {
             m_Value = new BCTextBox();
             m_Value.Text = Value;
-            m_Value.TextChanged += delegate { if (ValueChanged != null) ValueChanged(this); };
+            m_Value.TextChanged += new EventHandler(m_Value_TextChanged);
             BCEditorLayout.Arrange(this, UserTextManager, UserTextID, m_Value);
+        }
+
+        void m_Value_TextChanged(object sender, EventArgs e)
+        {
+            if (ValueChanged != null)
+            {
+                ValueChanged(this);
+            }
         }
     }
 
@@ -174,10 +206,20 @@ namespace BasicControls
         private BCLabel       m_Description;
         private BCTextBox     m_Path;
         private Button        m_Browse;
+        private string        m_Filter;
+        private string        m_Directory;
 
-        public string Filter { get; set; }
+        public string Filter
+        {
+            get { return m_Filter; }
+            set { m_Filter = value; }
+        }
 
-        public string Directory { get; set; }
+        public string Directory
+        {
+            get { return m_Directory; }
+            set { m_Directory = value; }
+        }
 
         public string FilePath
         {
