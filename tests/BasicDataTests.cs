@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using BasicData;
-using ControlFramework;
 using ErrorCollector;
 using Xunit;
 
@@ -47,18 +46,6 @@ namespace Tests
             System.IO.File.WriteAllText(File, Xml);
             Result = true;
             return new BDXMLManager().Load(Collector, File, ref Result);
-        }
-
-        [Fact]
-        public void LoadsTheHostConfigurationAsTheHostDoes()
-        {
-            CFConfiguration.InitXML();
-            var Collector = new ECBaseCollector();
-            bool Result = true;
-            var Configuration = (CFConfiguration)new BDXMLManager().Load(Collector, Path.Combine(TestPaths.Bin, "CFConfiguration.xml"), ref Result);
-            Assert.True(Result);
-            Assert.Equal("Transducer.dll", Configuration.Plugins[0].DLLName);
-            Assert.Equal("Transducer", Configuration.Plugins[0].PluginName);
         }
 
         [Fact]

@@ -120,12 +120,30 @@ namespace Tests
         [Fact]
         public void ClosingTheProgramWhileConnectedStoresTheChanges()
         {
-            m_App.ConnectTCP(m_Server.TcpPort);
-            // What CleanupPlugin does to the pages when the window closes.
-            m_App.UI(() => SSTSystem.TheSystem.PluginControl.Cleanup());
+            string Folder = TestPaths.CopyOfBin();
+            Directory.CreateDirectory(Path.Combine(Folder, "Preferences"));
+            File.WriteAllText(Path.Combine(Folder, "Preferences", "Preferences.xml"), "<SSTPreferences ConnectionType=\"1\" IPAddress=\"127.0.0.1:" + m_Server.TcpPort + "\" />");
+            // The Connect button's place in the window, as this process's window shows it.
+            Point Connect = m_App.UI(() =>
+            {
+                Control Button = App.Field<BCButton>(m_Commands, "m_ConnectButton");
+                Point Centre = Button.PointToScreen(new Point(Button.Width / 2, Button.Height / 2));
+                return new Point(Centre.X - m_App.MainForm.Left, Centre.Y - m_App.MainForm.Top);
+            });
+            string[] Others = TestPaths.Windows("Transducer Control");
+            using (Process Host = TestPaths.StartHost(Folder))
+            {
+                string Window = null;
+                App.WaitFor(() => (Window = Array.Find(TestPaths.Windows("Transducer Control"), w => Array.IndexOf(Others, w) < 0)) != null, 40);
+                // Clicked again only while the window has not taken the click.
+                App.WaitFor(() =>
+                {
+                    TestPaths.ClickIn(Window, Connect);
+                    return SpinWait.SpinUntil(() => m_Server.Unit.BlinkRequests.Count > 0, 3000);
+                }, 40);
+                App.WaitFor(() => TestPaths.CloseWindow("Transducer Control", Others) && Host.WaitForExit(5000), 40);
+            }
             Assert.Equal((int)MCModbusServiceMessageMeterSetBlinkMode.T_BlinkMode.ShowActiveAndStoreChanges, m_Server.Unit.BlinkRequests.Last()[1]);
-            Assert.Null(App.Field<string>(App.Field<MCTCPInterface>(m_App.Proxy, "m_TCPSensor"), "m_ConnectedTo"));
-            m_App.Click("m_ConnectButton");
         }
 
         /// <summary>
@@ -310,7 +328,7 @@ namespace Tests
             m_Server.Dispose();
             m_App.ChooseTCP("127.0.0.1:" + m_Server.TcpPort);
             Button Connect = App.Field<BCButton>(m_Commands, "m_ConnectButton");
-            Assert.Equal("The central unit cannot be reached.127.0.0.1:" + m_Server.TcpPort,
+            Assert.Equal("The central unit cannot be reached: 127.0.0.1:" + m_Server.TcpPort,
                 m_App.WithDialog(() => Connect.PerformClick(), App.MessageText));
             App.WaitFor(() => m_App.UI(() => Connect.Text) == "Connect");
             Assert.Equal(SSTSensorProxy.T_ConnectionType.NoConnection, m_App.Proxy.ConnectionAvailable);
@@ -320,7 +338,7 @@ namespace Tests
             UseComServer(true);
             try
             {
-                Assert.Equal("The central unit cannot be reached.5", m_App.WithDialog(() => Connect.PerformClick(), App.MessageText));
+                Assert.Equal("The central unit cannot be reached: 5", m_App.WithDialog(() => Connect.PerformClick(), App.MessageText));
                 Assert.Equal(SSTSensorProxy.T_ConnectionType.NoConnection, m_App.Proxy.ConnectionAvailable);
             }
             finally

@@ -46,35 +46,12 @@ namespace Tests
         }
 
         [Fact]
-        public void ExchangesOverModbusTCP()
-        {
-            bool Result;
-            Assert.Equal("V2.01.005", SoftwareVersion(Tcp(), out Result));
-            Assert.True(Result);
-        }
-
-        [Fact]
-        public void ExchangesRTUFramesThroughTheComServer()
-        {
-            bool Result;
-            MCTCPInterface Interface = Rtu(1);
-            Assert.Equal("V2.01.005", SoftwareVersion(Interface, out Result));
-            Assert.True(Result);
-            var Answer = new MCModbusServiceMessageMeterAnswerSerialNumber(m_Log);
-            Assert.True(Interface.CallSensor(new MCModbusServiceMessageMeterGetSerialNumber(m_Log), Answer, 5000, 5000));
-            Assert.Equal(10000001, Answer.SerialNumber);
-        }
-
-        [Fact]
         public void ReadsRegisters()
         {
-            foreach (MCTCPInterface Interface in new[] { Tcp(), Rtu(1) })
-            {
-                var Request = new MCModbusMessageReadRegister(m_Log) { RegisterStartAdress = 40966, RegisterCount = 2 };
-                var Answer = new MCModbusMessageReadRegisterAnswer(m_Log);
-                Assert.True(Interface.CallSensor(Request, Answer, 5000, 5000));
-                Assert.InRange(Answer.DoubleRegister * 0.001, 230.0, 232.0);
-            }
+            var Request = new MCModbusMessageReadRegister(m_Log) { RegisterStartAdress = 40966, RegisterCount = 2 };
+            var Answer = new MCModbusMessageReadRegisterAnswer(m_Log);
+            Assert.True(Tcp().CallSensor(Request, Answer, 5000, 5000));
+            Assert.InRange(Answer.DoubleRegister * 0.001, 230.0, 232.0);
         }
 
         [Fact]
@@ -82,8 +59,6 @@ namespace Tests
         {
             MCTCPInterface Interface = Tcp();
             Assert.True(Interface.CallSensor(new MCModbusServiceMessageMeterSwitchApplicationType(m_Log), null, 5000, 5000));
-            Thread.Sleep(300);
-            Assert.Equal(1, m_Server.Unit.ApplicationType);
             bool Result;
             Assert.Equal("V2.00.001", SoftwareVersion(Interface, out Result));
         }

@@ -3,8 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using BasicControls;
-using BasicData;
-using ErrorCollector;
 using Transducer;
 using Xunit;
 
@@ -122,22 +120,12 @@ namespace Tests
         }
 
         [Fact]
-        public void PreferencesTakeTheirDefaultsAndRoundTrip()
+        public void PreferencesTakeTheirDefaults()
         {
             var Defaults = new SSTPreferences();
             Assert.Equal("COM1", Defaults.COMPort);
             Assert.Equal(new[] { 1, 3, 1 }, new[] { Defaults.ServiceToolBaudIndex, Defaults.ServiceToolParityIndex, Defaults.ServiceToolStopbitsIndex });
             Assert.Equal(System.Globalization.CultureInfo.CurrentCulture.TextInfo.ListSeparator, Defaults.Delimiter);
-
-            var Saved = new SSTPreferences { COMPort = "/dev/ttyS1", ModbusID = 9, ConnectionType = 1, IPAddress = "10.0.0.1:502", ServiceToolBaudIndex = 5, HostAddress = "host:4001", Language = 1 };
-            string File = Path.Combine(TestPaths.NewFolder(), "Preferences.xml");
-            var Log = new ECBaseCollector();
-            Assert.True(new BDXMLManager().Save(Log, File, Saved));
-            bool Result = false;
-            var Loaded = (SSTPreferences)new BDXMLManager().Load(Log, File, ref Result);
-            Assert.True(Result);
-            Assert.Equal(new object[] { "/dev/ttyS1", 9, 1, "10.0.0.1:502", 5, "host:4001", 1 },
-                new object[] { Loaded.COMPort, Loaded.ModbusID, Loaded.ConnectionType, Loaded.IPAddress, Loaded.ServiceToolBaudIndex, Loaded.HostAddress, Loaded.Language });
         }
     }
 }

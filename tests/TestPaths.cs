@@ -86,6 +86,15 @@ namespace Tests
             Run("xdotool", "key --window " + Window + " " + Key);
         }
 
+        /// <summary>
+        /// Raises the X window Window and clicks at Place, counted from its top left corner.
+        /// </summary>
+        public static void ClickIn(string Window, System.Drawing.Point Place)
+        {
+            Run("xdotool", "windowraise " + Window);
+            Run("xdotool", "mousemove --window " + Window + " " + Place.X + " " + Place.Y + " click 1");
+        }
+
         static string Run(string Program, string Arguments)
         {
             var Start = new ProcessStartInfo(Program, Arguments) { UseShellExecute = false, RedirectStandardOutput = true };
@@ -132,7 +141,7 @@ namespace Tests
         /// </summary>
         public static string[] Windows(string Title)
         {
-            return Run("xdotool", "search --name \"^" + Title + "\"").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            return Run("xdotool", "search --onlyvisible --name \"^" + Title + "\"").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
         }
 
         /// <summary>
