@@ -134,7 +134,7 @@ namespace Tests
             using (Process Host = TestPaths.StartHost(Folder))
             {
                 string Window = null;
-                App.WaitFor(() => (Window = Array.Find(TestPaths.Windows("Transducer Control"), w => Array.IndexOf(Others, w) < 0)) != null, 40);
+                App.WaitFor(() => (Window = TestPaths.NewWindow("Transducer Control", Others)) != null, 40);
                 // Clicked again only while the window has not taken the click.
                 App.WaitFor(() =>
                 {

@@ -145,12 +145,20 @@ namespace Tests
         }
 
         /// <summary>
+        /// The first window titled Title that is not one of Others, or null.
+        /// </summary>
+        public static string NewWindow(string Title, string[] Others)
+        {
+            return Array.Find(Windows(Title), w => Array.IndexOf(Others, w) < 0);
+        }
+
+        /// <summary>
         /// Asks the first window titled Title that is not one of Others to close, as a window
         /// manager does: a WM_DELETE_WINDOW client message.
         /// </summary>
         public static bool CloseWindow(string Title, string[] Others)
         {
-            string Window = Array.Find(Windows(Title), w => Array.IndexOf(Others, w) < 0);
+            string Window = NewWindow(Title, Others);
             if (Window == null) return false;
             IntPtr Display = XOpenDisplay(IntPtr.Zero);
             var Event = new byte[192];
