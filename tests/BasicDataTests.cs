@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 using BasicData;
 using ErrorCollector;
 using Xunit;
@@ -99,6 +100,12 @@ namespace Tests
             Assert.Equal("", Loaded.m_Name);
             Assert.Equal(0, Loaded.m_Count);
             Assert.False(Loaded.m_Enabled);
+        }
+
+        [Fact]
+        public void TheChecksumIsCRC32()
+        {
+            Assert.Equal(0xCBF43926u, BDCRC32.ComputeChecksum(Encoding.ASCII.GetBytes("123456789")));
         }
     }
 }

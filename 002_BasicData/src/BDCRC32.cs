@@ -5,10 +5,9 @@ namespace BasicData
         private static readonly uint[] table;
 
         /// <summary>
-        /// This is the normal CRC-32 polynomial but not bit-reversed; with the right shifts below
-        /// the table does not match the usual reflected CRC-32.
+        /// The CRC-32 polynomial 0x04C11DB7 bit-reversed, as the right shifts below need it.
         /// </summary>
-        private const uint CRC32MASK = 0x04C11DB7;
+        private const uint CRC32MASK = 0xEDB88320;
 
         static BDCRC32()
         {
@@ -35,9 +34,8 @@ namespace BasicData
 
         public static uint ComputeChecksum(byte[] bytes)
         {
-            // Starts at 0 with no final inversion, so an empty array gives 0 and results differ
-            // from the common zlib-style CRC-32.
-            uint crc = 0;
+            // Starts at 0xFFFFFFFF and is inverted at the end, as the common zlib-style CRC-32.
+            uint crc = 0xFFFFFFFF;
             for (int i = 0; i < bytes.Length; ++i)
             {
                 // Uses the low byte of the running CRC combined with the next input byte as the
@@ -45,7 +43,7 @@ namespace BasicData
                 byte index = (byte)(crc ^ bytes[i]);
                 crc = (uint)((crc >> 8) ^ table[index]);
             }
-            return crc;
+            return ~crc;
         }
     }
 }

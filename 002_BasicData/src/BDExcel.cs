@@ -196,9 +196,14 @@ namespace BasicData
             if (Excel.CreateApplication(false, ref Error))
             {
                 BDWorkbook Workbook = Excel.CreateWorkbook(ref Error);
-                // Return values are not checked here, so a failure in either call ends in a null
-                // reference.
-                BDWorksheet Worksheet = Workbook.GetCreateWorksheet(1, ref Error);
+                // Without a workbook or a worksheet nothing is written, and the application is
+                // released.
+                BDWorksheet Worksheet = (Workbook == null) ? null : Workbook.GetCreateWorksheet(1, ref Error);
+                if (Worksheet == null)
+                {
+                    Excel.RelaseObjects();
+                    return;
+                }
 
                 for(int i=0;i<Values.Columns.Count;i++)
                 {

@@ -126,6 +126,11 @@ namespace BasicData
         public void SetCellValues(int Column, int Row, object[,] Values)
         {
             string StartAsLetter = ColumnLetter(Column);
+            // An empty array writes nothing, and leaves the cells below and beside alone.
+            if (Values.Length == 0)
+            {
+                return;
+            }
             // Upper bounds, not counts: a 3x2 array at column 1, row 5 covers A5:B7.
             int ColumnCount = Values.GetLength(1) - 1;
             int RowCount = Values.GetLength(0) - 1;

@@ -152,6 +152,7 @@ namespace BasicControls
         /// </summary>
         public new DialogResult ShowDialog()
         {
+            m_Result = DialogResult.Cancel;
             base.ShowDialog();
             return m_Result;
         }

@@ -30,6 +30,7 @@ namespace BasicControls
         List<ColumnColorDescriptor> m_ColumnColorDescriptors = new List<ColumnColorDescriptor>();
         List<ColumnEnumDescriptor> m_ColumnEnumDescriptors = new List<ColumnEnumDescriptor>();
         Color m_DefaultBackgroundColor = Color.White;
+        static Bitmap s_ByteArrayBitmap;
 
 
         public BCGridView()
@@ -53,8 +54,19 @@ namespace BasicControls
             Refresh();
         }
         /// <summary>
-        /// Any byte[] value is shown as a new 10 x 10 bitmap with a one-pixel black border and a
-        /// transparent interior. A bitmap is created on every formatting pass.
+        /// Unsubscribing stops the manager from holding the disposed grid and refreshing it.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (BCUserTextManager.UserTextManager != null)
+            {
+                BCUserTextManager.UserTextManager.LanguageChanged -= new BCUserTextManager.LanguageChangedHandler(UserTextManager_LanguageChanged);
+            }
+            base.Dispose(disposing);
+        }
+        /// <summary>
+        /// Any byte[] value is shown as a 10 x 10 bitmap with a one-pixel black border and a
+        /// transparent interior. The one bitmap is created on the first formatting pass and shared.
         /// </summary>
         void BCGridView_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
         {
@@ -63,7 +75,7 @@ namespace BasicControls
                 Type TestType = e.Value.GetType();
                 if (TestType == typeof(byte[]))
                 {
-                    Bitmap TestBitmap = new Bitmap(10, 10);
+                    Bitmap TestBitmap = (s_ByteArrayBitmap != null) ? s_ByteArrayBitmap : new Bitmap(10, 10);
                     for (int x = 0; x < 10; x++)
                     {
                         TestBitmap.SetPixel(0, x, Color.Black);
@@ -71,6 +83,7 @@ namespace BasicControls
                         TestBitmap.SetPixel(x, 0, Color.Black);
                         TestBitmap.SetPixel(x, 9, Color.Black);
                     }
+                    s_ByteArrayBitmap = TestBitmap;
                     e.Value = TestBitmap;
                     e.FormattingApplied = true;
                 }
@@ -395,6 +408,8 @@ namespace BasicControls
                                 return;
                             }
                         }
+                        // A value without a caption shows as itself.
+                        CurrentCell.Style.Format = "";
                     }
                 }
             }
@@ -494,7 +509,11 @@ namespace BasicControls
                 // KeyPress delivers control characters: Ctrl+C arrives as 3 and Ctrl+V as 22.
                 case (char)3:// CTRL-C
                     DataObject TheData = GetClipboardContent();
-                    Clipboard.SetDataObject(TheData);
+                    // With no cell selected there is nothing to copy.
+                    if (TheData != null)
+                    {
+                        Clipboard.SetDataObject(TheData);
+                    }
                     break;
                 case (char)22://CTRL-V
                     PasteClipboard();
@@ -511,13 +530,17 @@ namespace BasicControls
             try
             {
                 String TheClipboard = Clipboard.GetText();
-                // Removing \n and then splitting on \r handles \r\n line ends. For example,
-                // "a\tb\r\nc\td" becomes the lines "a\tb" and "c\td". Text using only \n line ends
-                // becomes a single line.
-                TheClipboard = TheClipboard.Replace("\n", ""); // Remove Line Feeds
+                // \r\n and a lone \n both become \r before splitting on \r. For example,
+                // "a\tb\r\nc\td" and "a\tb\nc\td" both become the lines "a\tb" and "c\td".
+                TheClipboard = TheClipboard.Replace("\r\n", "\r").Replace("\n", "\r"); // One line end
                 string[] Lines = TheClipboard.Split('\r');
 
                 int FailedUpdates = 0;
+                // Without a current cell, e.g. in an empty grid, there is no place to paste to.
+                if (CurrentCell == null)
+                {
+                    return;
+                }
                 int RowIndex = CurrentCell.RowIndex;
                 int ColIndex = CurrentCell.ColumnIndex;
                 DataGridViewCell TheCell;

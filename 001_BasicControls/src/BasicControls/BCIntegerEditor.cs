@@ -86,8 +86,8 @@ namespace BasicControls
             this.TabStop = false;
         }
         /// <summary>
-        /// The empty string or a lone "-" also fail to parse. Clearing the field therefore snaps
-        /// back to the last value, so a number cannot be retyped from an empty box.
+        /// The empty string or a lone "-" also fail to parse. They are left standing, so a number
+        /// can be retyped from an empty box or begun with a minus sign.
         /// </summary>
         void m_Value_TextChanged(object sender, EventArgs e)
         {
@@ -110,7 +110,7 @@ namespace BasicControls
                     ValueChanged(this);
                 }
             }
-            else
+            else if ((m_Value.Text != "") && (m_Value.Text != "-"))
             {
                 // Setting Text here raises TextChanged again. That second pass parses successfully
                 // and fires ValueChanged with the old value.

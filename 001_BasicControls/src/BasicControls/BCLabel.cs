@@ -49,6 +49,7 @@ namespace BasicControls
         protected override void Dispose(bool disposing)
         {
             base.Dispose(disposing);
+            m_ToolTip.Dispose();
             if ((m_LanguageChangedHandler != null) && (m_UserTextManager != null))
             {
                 m_UserTextManager.LanguageChanged -= m_LanguageChangedHandler;

@@ -75,8 +75,8 @@ namespace BasicControls
             Controls.Add(m_Value);
         }
         /// <summary>
-        /// An edit that does not parse, including an empty box or a value outside the long range,
-        /// restores the last valid value.
+        /// An edit that does not parse, such as a value outside the long range, restores the last
+        /// valid value. An empty box or a lone "-" is left standing while a new value is typed.
         /// </summary>
         void m_Value_TextChanged(object sender, EventArgs e)
         {
@@ -99,7 +99,7 @@ namespace BasicControls
                     ValueChanged(this);
                 }
             }
-            else
+            else if ((m_Value.Text != "") && (m_Value.Text != "-"))
             {
                 // This assignment re-enters the handler. The restored text parses, so ValueChanged
                 // fires once with the unchanged value.

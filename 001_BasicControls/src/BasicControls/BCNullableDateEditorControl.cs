@@ -34,6 +34,11 @@ namespace BasicControls
 			set
 			{
 				this._customFormat = value;
+				// A Custom format shows the new pattern at once, unless the field is empty.
+				if ((this._format == DateTimePickerFormat.Custom) && ! this._isNull)
+				{
+					this.SetFormat();
+				}
 			}
 		}
 	
@@ -200,7 +205,7 @@ namespace BasicControls
 		private struct NMHDR 
 		{
 			public IntPtr HwndFrom;
-			public int IdFrom;
+			public IntPtr IdFrom;
 			public int Code; 
 		}
 

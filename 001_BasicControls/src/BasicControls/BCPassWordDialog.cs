@@ -105,6 +105,7 @@ namespace BasicControls
             // a wrong password.
             PrincipalContext p = new PrincipalContext(ContextType.Domain);
             bool valid = p.ValidateCredentials(m_UserBox.Text, m_PWBox.Text);
+            p.Dispose();
             if (valid)
             {
                 m_Result = DialogResult.OK;

@@ -168,18 +168,26 @@ namespace BasicControls
         void UserTextManager_LanguageChanged(BCUserTextManager UserTextManager)
         {
             int SelectedIndex_Backup = m_Value.SelectedIndex;
+            // The rebuild keeps the value, so it raises no ValueChanged.
+            m_Value.SelectedValueChanged -= new EventHandler(m_Value_SelectedValueChanged);
             m_Value.Items.Clear();
             Array Values = Enum.GetValues(m_EnumType);
             foreach (Enum value in Values)
             {
-                // Every value is rebuilt as a text-ID item, even values that had a
-                // CaptionAttribute at construction time.
+                // A value with a CaptionAttribute keeps its fixed caption, as at construction time.
+                string Caption = value.GetAttributeValue<CaptionAttribute, string>(x => x.Caption);
+                if (Caption != null)
+                {
+                    m_Value.Items.Add(new ListElement(Caption, value));
+                    continue;
+                }
                 int TextID = (int)value.GetAttributeValue<TextIDAttribute, int>(x => x.TextID);
                 // Uses the global manager, not the instance passed to the constructor.
                 m_Value.Items.Add(new ListElement(BCUserTextManager.UserTextManager, TextID, value));
             }
 
             m_Value.SelectedIndex = SelectedIndex_Backup;
+            m_Value.SelectedValueChanged += new EventHandler(m_Value_SelectedValueChanged);
         }
 
         private void InitControl(Type EnumType, Enum SelectedValue)
