@@ -167,6 +167,8 @@ namespace Tests
         public void WritesTheMeasuredValuesToCSV()
         {
             TypeConfiguration();
+            // A register outside the polled addresses keeps an empty column under its header.
+            m_App.UI(() => Configuration.Registers.Add(new SSTConfigurationRegister { Address = 3000, Device = 1, Quantity = 9 }));
             Connect();
             SSTPreferences Preferences = SSTSystem.TheSystem.Preferences;
             m_App.UI(() => { Preferences.Delimiter = ";"; Preferences.DecimalPoint = ","; });
@@ -181,11 +183,11 @@ namespace Tests
             m_App.CloseDialog(Dialog);
             try { ((SSTWriteDataSimple)Logger).DefaultProcess.Kill(); } catch (Exception) { }
 
-            Assert.Equal("Date;Time;Pump;Fan;Pump;", Lines[0]);
-            Assert.Equal(6, Lines[1].Split(';').Length);
+            Assert.Equal("Date;Time;Pump;Fan;Pump;Pump;", Lines[0]);
+            Assert.Equal(7, Lines[1].Split(';').Length);
             Assert.InRange(Lines.Length - 4, 2, 4);
             string[] Row = Lines[4].Split(';');
-            Assert.Equal(6, Row.Length);
+            Assert.Equal(7, Row.Length);
             Assert.InRange(double.Parse(Row[4], new NumberFormatInfo { NumberDecimalSeparator = "," }), 230.0, 232.0);
             Assert.Contains(",", Row[4]);
         }

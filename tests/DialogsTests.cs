@@ -95,7 +95,11 @@ namespace Tests
             Assert.Equal(new object[] { 4, 0x7F000002u, 0xFFFF0000u, 0x7F000001u, 7, 1u, 0x7F000003u, 0x7F000004u, 5, 1, 3 },
                 new object[] { Unit.ModbusID, Unit.IP, Unit.Mask, Unit.Gateway, Unit.SerialResponseDelay, Unit.NTPMode, Unit.NTPServer1, Unit.NTPServer2, Unit.BaudIndex, Unit.ParityIndex, Unit.StopIndex });
 
-            m_App.UI(() => App.Field<BCButton>(Detail, "m_ResetCentralUnitButton").PerformClick());
+            // The reset takes a double click, as its text says.
+            BCButton Reset = App.Field<BCButton>(Detail, "m_ResetCentralUnitButton");
+            m_App.UI(() => Reset.PerformClick());
+            Assert.DoesNotContain(0x4751, Unit.Requests);
+            m_App.UI(() => Reset.PerformClick());
             Assert.Contains(0x4751, Unit.Requests);
             m_App.CloseDialog(Dialog);
         }
@@ -137,11 +141,14 @@ namespace Tests
             Assert.Equal("2|L1|L2|L3", m_App.UI(() => App.Shown(Dialog.Controls[0])));
             m_App.UI(() =>
             {
+                App.FindAll<BCEnumEditor>(Dialog)[2].ValueControl.SelectedIndex = 0;
                 App.FindAll<BCEnumEditor>(Dialog)[0].ValueControl.SelectedIndex = 3;
+                // Detection keeps the first metering point as chosen and gives the others L1, L2.
+                App.FindAll<BCButton>(Dialog).Single(b => b.Text == "Detect").PerformClick();
                 ((BCDialog)Dialog).CloseOK();
             });
             App.WaitFor(() => m_Server.Unit.Sensors[1].Phase[1] == 3);
-            Assert.Equal(new[] { 0, 3, 2, 3 }, m_Server.Unit.Sensors[1].Phase);
+            Assert.Equal(new[] { 0, 3, 1, 2 }, m_Server.Unit.Sensors[1].Phase);
         }
 
         [Fact]
@@ -156,6 +163,18 @@ namespace Tests
             });
             m_App.CloseDialog(Dialog);
             Assert.Equal("1|9GZ000242|V2.00.001|V2.01.003|1|5|1|20000001|10.03.2024", Shown);
+
+            // In development mode the serial number can be written.
+            typeof(SSTConfigurationSensor).GetField("m_Development", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Tile(1), true);
+            Dialog = OpenTileMenu(Tile(1), "ConfigureSensor_Click");
+            m_App.UI(() =>
+            {
+                Control Serial = App.Field<Control>(App.Find<SSTConfigurationSensorDetail>(Dialog), "m_SerialNumberEditor");
+                App.Find<BCIntegerEditor>(Serial).Value = 20000099;
+                Press(Serial, "Write");
+            });
+            m_App.CloseDialog(Dialog);
+            Assert.Equal(20000099, m_Server.Unit.Sensors[0].SerialNumber);
         }
 
         [Fact]
@@ -186,7 +205,7 @@ namespace Tests
             var Code = new byte[Length];
             new Random(Length).NextBytes(Code);
             string File = Path.Combine(TestPaths.NewFolder(), "update.ssu");
-            System.IO.File.WriteAllText(File, string.Format("<{0} Version=\"V2.02.000\" BoardType=\"{1}\" SoftwareKey=\"1234\" Startaddress=\"4096\" Endaddress=\"{2}\" CheckSum=\"{3}\" Code=\"{4}\" />",
+            System.IO.File.WriteAllText(File, string.Format("<?xml version=\"1.0\"?><{0} Version=\"V2.02.000\" BoardType=\"{1}\" SoftwareKey=\"1234\" Startaddress=\"4096\" Endaddress=\"{2}\" CheckSum=\"{3}\" Code=\"{4}\" />",
                 Root, BoardType, 4096 + Length, CentralUnit.CRC32(Code), Convert.ToBase64String(Code)));
             return File;
         }
@@ -239,10 +258,21 @@ namespace Tests
         public void AWrongBoardTypeOrAMalformedFileIsRefused()
         {
             Connect();
-            Assert.Equal("The update file is for another board type.127.0.0.1:" + m_Server.TcpPort, Update(OpenCentralUnitUpdate(), UpdateFile(8, 600)).Single());
-            Assert.Equal(0, m_Server.Unit.ApplicationType);
-            Assert.Equal(new[] { "The update file has a wrong format." }, Update(OpenCentralUnitUpdate(), UpdateFile(7, 600, "Firmware")));
-            Assert.Equal(new[] { 2, 1, 5 }, m_Server.Unit.AppVersion);
+            SSTPreferences Preferences = SSTSystem.TheSystem.Preferences;
+            m_App.UI(() => Preferences.AutomaticRefresh = true);
+            try
+            {
+                Assert.Equal("The update file is for another board type.127.0.0.1:" + m_Server.TcpPort, Update(OpenCentralUnitUpdate(), UpdateFile(8, 600)).Single());
+                Assert.Equal(0, m_Server.Unit.ApplicationType);
+                Assert.True(Preferences.AutomaticRefresh);
+                Assert.Equal(new[] { "The update file has a wrong format." }, Update(OpenCentralUnitUpdate(), UpdateFile(7, 600, "Firmware")));
+                Assert.Equal(new[] { 2, 1, 5 }, m_Server.Unit.AppVersion);
+                Assert.True(Preferences.AutomaticRefresh);
+            }
+            finally
+            {
+                m_App.UI(() => Preferences.AutomaticRefresh = false);
+            }
         }
 
         [Fact]

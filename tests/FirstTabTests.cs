@@ -164,6 +164,8 @@ namespace Tests
             try
             {
                 ChooseSerial("COM1", 1);
+                SSTSensorCommandControl Chosen = (SSTSensorCommandControl)m_Commands;
+                Assert.Equal(new object[] { 1, "127.0.0.1:" + m_Server.RtuPort }, m_App.UI(() => new object[] { Chosen.ServiceToolParityIndex, Chosen.ServiceToolHostAddress }));
                 m_App.Click("m_ConnectButton");
                 Assert.Equal(new[] { 1, 2, 3 }, Assigned().Select(s => s.SensorID).ToArray());
                 m_App.Click("m_ConnectButton");
@@ -320,6 +322,9 @@ namespace Tests
             Drag(Unassigned()[0], m_App.UI(() => App.Field<SSTConfigurationSensorPlace[]>(m_List, "m_SensorPlaces")[0]));
             Assert.Equal(1, m_Server.Unit.Sensors[1].SensorID);
             Assert.Equal(new[] { 1, 9, 10 }, Assigned().Select(s => s.SensorID).ToArray());
+            // A sensor in normal mode no longer shows the error it had while unassigned.
+            SSTConfigurationSensor Moved = Assigned()[0];
+            Assert.Equal(BlinkIndicatorType.Normal, m_App.UI(() => Moved.BlinkIndicatorType));
         }
 
         [Fact]

@@ -78,6 +78,7 @@ namespace ControlFramework
             BCDialog VersionBox = new BCDialog(Editors, BoxTitle, BCDialogButtonType.OK);
 
             VersionBox.ShowDialog();
+            VersionBox.Dispose();
 
         }
 

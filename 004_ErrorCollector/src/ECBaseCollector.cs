@@ -257,11 +257,17 @@ namespace ErrorCollector
                 }
                 writer = f.CreateText();
             }
-            writer.Write(Text);
-            writer.Flush();
-            // Closing after every write releases the file between entries so other readers can
-            // open it.
-            writer.Close();
+            // Closing after every write, also after a failed one, releases the file between entries
+            // so other readers can open it.
+            try
+            {
+                writer.Write(Text);
+                writer.Flush();
+            }
+            finally
+            {
+                writer.Close();
+            }
         }
 
 
@@ -277,17 +283,33 @@ namespace ErrorCollector
 
         public IECEntry[] ErrorEntries
         {
-            get { return m_Errors.ToArray(); }
+            get
+            {
+                // Copied under the lock, so an entry added meanwhile cannot disturb the copy.
+                mutex.WaitOne();
+                try { return m_Errors.ToArray(); }
+                finally { mutex.ReleaseMutex(); }
+            }
         }
 
         public IECEntry[] WarningEntries
         {
-            get { return m_Warnings.ToArray(); }
+            get
+            {
+                mutex.WaitOne();
+                try { return m_Warnings.ToArray(); }
+                finally { mutex.ReleaseMutex(); }
+            }
         }
 
         public IECEntry[] LogEntries
         {
-            get { return m_Logs.ToArray(); }
+            get
+            {
+                mutex.WaitOne();
+                try { return m_Logs.ToArray(); }
+                finally { mutex.ReleaseMutex(); }
+            }
         }
 
         /// <summary>

@@ -425,7 +425,7 @@ namespace ModbusCommunication
         public MCModbusServiceMessageSensorAnswerBoardType(IECCollector ErrorCollector) :
             base(ErrorCollector)
         {
-            CommandID = T_ModbusCommandID.FunctionRequest;
+            CommandID = T_ModbusCommandID.FunctionResponse;
             SubCommandID = T_ModbusSubCommandID.SensorBoardInfo;
         }
     }
@@ -445,7 +445,7 @@ namespace ModbusCommunication
         public MCModbusServiceMessageSensorAnswerBoardVersion(IECCollector ErrorCollector) :
             base(ErrorCollector)
         {
-            CommandID = T_ModbusCommandID.FunctionRequest;
+            CommandID = T_ModbusCommandID.FunctionResponse;
             SubCommandID = T_ModbusSubCommandID.SensorBoardInfo;
         }
     }

@@ -111,8 +111,7 @@ namespace ModbusCommunication
         private const int MODBUS_METERDATECODE_INDEX                         = 14;
         private const int MODBUS_CENTRAL_UNIT_CONFIG_VERSION_INDEX           = 14;
         /// <summary>
-        /// BoardType covers bytes 12..13. That is the same span as ConfigurationVersion
-        /// (ConfigVersion index - 2) and the first bytes of the MAC.
+        /// BoardType covers bytes 12..13. That is the same span as the first bytes of the MAC.
         /// </summary>
         private const int MODBUS_CENTRAL_UNIT_BOARD_TYPE_INDEX               = 12;
         private const int MODBUS_CENTRAL_UNIT_BOARD_VERSION_INDEX            = 10;
@@ -528,13 +527,12 @@ namespace ModbusCommunication
         {
             get
             {
-                // Offset 14 - 2 = 12, so bytes 12..13 are used, the same span as BoardType. This
-                // is separate from ConfigVersion at 14..15.
-                return (GetLittleEndienData(m_MessageData, MODBUS_CENTRAL_UNIT_CONFIG_VERSION_INDEX - 2, 2));
+                // Bytes 14..15, as ConfigVersion, beside BoardType at 12..13.
+                return (GetLittleEndienData(m_MessageData, MODBUS_CENTRAL_UNIT_CONFIG_VERSION_INDEX, 2));
             }
             set
             {
-                SetLittleEndienData(m_MessageData, MODBUS_CENTRAL_UNIT_CONFIG_VERSION_INDEX - 2, value, 2);
+                SetLittleEndienData(m_MessageData, MODBUS_CENTRAL_UNIT_CONFIG_VERSION_INDEX, value, 2);
             }
         }
 
@@ -763,7 +761,7 @@ namespace ModbusCommunication
         public MCModbusServiceMessageMeterAnswerBoardType(IECCollector ErrorCollector)
             : base(ErrorCollector)
         {
-            this.CommandID    = T_ModbusCommandID.FunctionRequest; ;
+            this.CommandID    = T_ModbusCommandID.FunctionResponse; ;
             this.SubCommandID = T_ModbusSubCommandID.MeterBoardInfo;
         }
     }
@@ -794,7 +792,7 @@ namespace ModbusCommunication
         public MCModbusServiceMessageMeterAnswerBoardVersion(IECCollector ErrorCollector)
             : base(ErrorCollector)
         {
-            this.CommandID    = T_ModbusCommandID.FunctionRequest; ;
+            this.CommandID    = T_ModbusCommandID.FunctionResponse; ;
             this.SubCommandID = T_ModbusSubCommandID.MeterBoardInfo;
         }
     }
@@ -1165,8 +1163,7 @@ namespace ModbusCommunication
         {
             this.CommandID          = T_ModbusCommandID.FunctionRequest;
             this.SubCommandID       = T_ModbusSubCommandID.SetMeterBoardInfo;
-            // ConfigurationVersion and BoardType both write bytes 12..13. The value assigned last
-            // is what ends up in the message.
+            // ConfigurationVersion writes bytes 14..15 and BoardType bytes 12..13.
             this.ConfigurationVersion   = ConfigurationVersion;
             this.BoardType          = BoardType;
             // BoardVersion writes bytes 10..11, which are separate from the two fields above.

@@ -9,7 +9,7 @@ namespace ModbusCommunication
 	{
         public MCModbusServiceMessageMeterAnswerOperationMode(IECCollector ErrorCollector) : base(ErrorCollector)
 		{
-			CommandID = T_ModbusCommandID.FunctionRequest;
+			CommandID = T_ModbusCommandID.FunctionResponse;
 			SubCommandID = T_ModbusSubCommandID.MeterOperationMode;
 		}
     }

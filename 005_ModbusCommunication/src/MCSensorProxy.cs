@@ -555,6 +555,7 @@ namespace ModbusCommunication
                                     5000))
             {
                 ShowConnectionError();
+                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
                 return false;
             }
 
@@ -589,6 +590,7 @@ namespace ModbusCommunication
                                                 5000))
             {
                 ShowConnectionError();
+                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
                 return false;
             }
 
@@ -598,6 +600,7 @@ namespace ModbusCommunication
             if (VersionSplit.Length != 3)
             {
                 m_ErrorCollector.AddWarning(new ECTextEntry(String.Format("Version attribute has wrong format ({0})", FirmwareVersionMessage.GetVersion())));
+                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
                 return false;
             }
 
@@ -794,10 +797,12 @@ namespace ModbusCommunication
                             }
 
                             // A device that is not ahead of the current block makes the attempt be
-                            // repeated; this path does not decrement Repeat, so it repeats until
-                            // another answer changes the outcome.
+                            // repeated, and costs one of the three attempts.
                             if (Delta <= 0)
+                            {
+                                Repeat--;
                                 continue;
+                            }
 
                             // A device that reports a later sequence is treated as having accepted
                             // this block, so the flag is cleared and the loop moves on to the next
@@ -860,9 +865,9 @@ namespace ModbusCommunication
                         return false;
                     case 3:
 
-                        // Progress is computed with integer division and can stop at 99 before the
-                        // finish flag, so 100 is reported here only in that case.
-                        if ((LastProgress == 99) && (UploadProgress != null))
+                        // Progress is computed with integer division after each block and has not
+                        // counted the last one yet, so 100 is reported here.
+                        if ((LastProgress < 100) && (UploadProgress != null))
                             UploadProgress(100);
 
                         // The connection is dropped and three seconds pass before the mode switch,
@@ -962,10 +967,13 @@ namespace ModbusCommunication
                                 m_ErrorCollector.AddWarning(new ECTextEntry("C2"));
                             }
 
-                            // Answers at or behind the current block repeat the send without using
-                            // up an attempt.
+                            // Answers at or behind the current block repeat the send and use up an
+                            // attempt.
                             if (Delta <= 0)
+                            {
+                                Repeat--;
                                 continue;
+                            }
 
                             ValidCode = true;
                             Flag = 0;
@@ -1008,7 +1016,7 @@ namespace ModbusCommunication
                         return false;
                     case 3:
 
-                        if ((LastProgress == 99) && (UploadProgress != null))
+                        if ((LastProgress < 100) && (UploadProgress != null))
                             UploadProgress(100);
 
                         // After the finish flag the system is returned to measuring mode before
@@ -1064,9 +1072,13 @@ namespace ModbusCommunication
                 SequeceIDBase = SequeceIDBase & 0x3F;
             }
 
-            // Unlike the base download, running out of data without a finish flag returns true
-            // here.
-            return true;
+            // As in the base download, the data ran out without a finish flag from the sensor, which
+            // counts as a failed download.
+            SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
+
+            m_ErrorCollector.AddWarning(new ECTextEntry(String.Format("Received no finish flag from realtime software at end of data")));
+            MessageBox.Show(String.Format("Error loading software to sensor {0}", SensorID), "Warning");
+            return false;
         }
 
         private bool ConnectToLoader(out string VersionString)

@@ -294,6 +294,10 @@ namespace Transducer
 			// Initializing properties
 			m_ModbusID = Convert.ToInt32(m_ModbusIDSelector.ValueControl.SelectedItem);
 			m_COMPort = SSTSystem.TheSystem.Preferences.COMPort;
+			m_ServiceToolBaudIndex = SSTSystem.TheSystem.Preferences.ServiceToolBaudIndex;
+			m_ServiceToolParityIndex = SSTSystem.TheSystem.Preferences.ServiceToolParityIndex;
+			m_ServiceToolStopbitsIndex = SSTSystem.TheSystem.Preferences.ServiceToolStopbitsIndex;
+			m_ServiceToolHostAddress = SSTSystem.TheSystem.Preferences.HostAddress;
 			m_IPAdress = m_IPAdressEditor.Value;
 			m_SensorConnection = (T_SensorConnection)m_ConnectionSelector.Value;
         }
@@ -307,6 +311,7 @@ namespace Transducer
             DiaLogBox.Height = 250;
             DiaLogBox.Width = 1150;
             DiaLogBox.ShowDialog();
+            DiaLogBox.Dispose();
 
             //close open udp socket, hack to get the udp socket using wrong ip address closed each time the dialog window is closed. 
             SSTScanForCentralUnits.CloseUdpPort();
@@ -430,6 +435,7 @@ namespace Transducer
 							m_ConnectButton.SetUserTextID(SSTUserTextManager.UserText, TextID.Disconnect);
 
 							m_CentralUnitUpdateButton.Enabled = true;
+							EnableGUIElements();
 
                             // The proxy is asked to keep the loader link only when the
                             // configuration requests it.
@@ -497,6 +503,7 @@ namespace Transducer
             ConfigCentralUnitDialog.Width = 500;
 
 			ConfigCentralUnitDialog.ShowDialog();
+			ConfigCentralUnitDialog.Dispose();
 		}
 
 		private void m_ServiceToolConfigButton_Click(object sender, EventArgs e)
@@ -515,8 +522,13 @@ namespace Transducer
 				SSTSystem.TheSystem.Preferences.COMPort = STConfig.ServiceToolComPort;
 
 				m_COMPort = SSTSystem.TheSystem.Preferences.COMPort;
+				m_ServiceToolBaudIndex = STConfig.ServiceToolBaudIndex;
+				m_ServiceToolParityIndex = STConfig.ServiceToolParityIndex;
+				m_ServiceToolStopbitsIndex = STConfig.ServiceToolStopbitsIndex;
+				m_ServiceToolHostAddress = STConfig.ServiceToolHostAddress;
 				m_SensorProxy.SerialConfiguration_ValuesChanged();                
 			}
+			DiaLogBox.Dispose();
 		}
 
 		private void m_CentralUnitUpdateButton_Click(object sender, EventArgs e)
@@ -527,6 +539,7 @@ namespace Transducer
 			BCDialog DiaLogBox = new BCDialog(SoftwareUpdate, SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.UPDATE) , BCMessageBoxButtons.OK);
 
 			DiaLogBox.ShowDialog();
+			DiaLogBox.Dispose();
 		}
 		#endregion
 	}

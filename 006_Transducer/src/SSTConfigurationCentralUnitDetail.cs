@@ -414,6 +414,13 @@ namespace Transducer
 
       private void m_ResetCentralUnitButton_Click(Object sender, System.EventArgs e)
       {
+         // As the button text says, the reset needs a double click: a single click only arms it.
+         if ((DateTime.Now - m_ResetCentralUnitClicked).TotalMilliseconds > SystemInformation.DoubleClickTime)
+         {
+            m_ResetCentralUnitClicked = DateTime.Now;
+            return;
+         }
+         m_ResetCentralUnitClicked = DateTime.MinValue;
          using(new BCBusyBee())
          {            
             // This resets the central unit. Settings just written are not read back afterwards.
@@ -496,8 +503,8 @@ namespace Transducer
          char [] Value       = new char[3];
 
          // Digits are gathered in Value, at most three at a time. A byte is written to
-         // IPAdressNr[k] only when three digits are buffered or when the last character of the
-         // string is reached.
+         // IPAdressNr[k] when three digits are buffered, when a dot ends a shorter group or when
+         // the last character of the string is reached.
          while (i != IPAdress.Length)
          {
             //es wurden noch nicht drei Ziffern in den Puffer geschrieben -> also weiter
@@ -509,18 +516,9 @@ namespace Transducer
                //wenn der Verarbeitungspuffer voll ist, oder wenn es die vierte Ziffer war wird in IPAdress[k] rausgeschrieben
                if( (j == 3) || (i == IPAdress.Length-1) )
                {
-                  string StrIPAdress   = new string(Value);
-                  // The three-character buffer is converted as a whole. When fewer than three
-                  // digits were stored, characters left over from an earlier group are still in
-                  // it.
+                  // Only the digits buffered for this group are converted.
+                  string StrIPAdress   = new string(Value, 0, j);
                   IPAdressNr[k]        = (byte) System.Convert.ToInt32(StrIPAdress);
-                  //Wenn der Puffer nicht voll ist muss die Zahl durch 10^(voll - j) -> z.B. 27 wären sonst 270 oder 2700
-                  if (j != 3)
-                  {
-                     // For a shorter group the buffered number is scaled down again, so that a
-                     // two-digit group does not end up as 270 or 2700.
-                     IPAdressNr[k] = (byte)(IPAdressNr[k]/((3 - j)*10));
-                  }
                   
                   j = 0;
                   k++;
@@ -528,7 +526,12 @@ namespace Transducer
             }
             else //if( IPAdress[i] != '.')
             {
-               // A dot only resets the digit count. It does not write a byte.
+               // A dot ends a group of fewer than three digits and writes its byte.
+               if (j != 0)
+               {
+                  IPAdressNr[k] = (byte) System.Convert.ToInt32(new string(Value, 0, j));
+                  k++;
+               }
                j = 0;
             } // if( IPAdress[i] != '.')
 
@@ -597,6 +600,7 @@ namespace Transducer
       private SSTIntegerEditor         m_VoltagePowerGain2Editor;
 
       private BCButton                 m_ResetCentralUnitButton;
+      private DateTime                 m_ResetCentralUnitClicked = DateTime.MinValue;
       private BCButton                 m_FlashProtectionButton;
       #endregion "Controls"     
       /// <summary>

@@ -361,6 +361,7 @@ namespace Transducer
             // the sensor as it was.
             if (Dialog.ShowDialog() == DialogResult.OK)
                 Phase.SetVoltagePhases();
+            Dialog.Dispose();
         }
 
         private void ConfigureSensor_Click(object sender, EventArgs e)
@@ -381,6 +382,7 @@ namespace Transducer
             ByDialog.Width = 500;
 
             ByDialog.ShowDialog();
+            ByDialog.Dispose();
         }
 
         private void UpdateSoftware_Click(object sender, EventArgs e)
@@ -393,6 +395,7 @@ namespace Transducer
                 BCDialog.DialogButtonTypes.OK_Cancel_Reset);
 
             ByDialog.ShowDialog();
+            ByDialog.Dispose();
         }
 
         /// <summary>
@@ -421,6 +424,7 @@ namespace Transducer
             // Cleared after use so a later closing event cannot reach a control that has already
             // been cleaned up.
             m_ConfigurationControl = null;
+            ByDialog.Dispose();
         }
 
         private void GetValuesDialog_FormClosing(object sender, FormClosingEventArgs e)

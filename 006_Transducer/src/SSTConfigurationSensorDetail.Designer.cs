@@ -110,6 +110,7 @@ namespace Transducer
 
       m_SerialNumberEditor = new SSTIntegerEditor(7, SerialNumber, false, m_ConfigurationSensor.Development);
       m_SerialNumberEditor.Location = BasicControls.BCConstants.GetLocation(lOffset, lRow);
+      m_SerialNumberEditor.SetIntegerValue += new SSTIntegerEditor.SetIntegerValueHandler(m_SerialNumberEditor_SetIntegerValue);
       this.Controls.Add(m_SerialNumberEditor);
       lRow++;
 

@@ -61,6 +61,7 @@ namespace Transducer
             m_AutoDetectPhase.SetUserTextID(SSTUserTextManager.UserText,(int)SSTUserTextManager.ID.DETECT);
             m_AutoDetectPhase.Location=BCConstants.GetLocation(5, CurrentCountRow);
             m_AutoDetectPhase.Click+=new EventHandler(m_AutoDetectPhase_Click);
+            Controls.Add(m_AutoDetectPhase);
             CurrentCountRow++;
 
             this.AutoScroll=true;

@@ -426,6 +426,10 @@ namespace Transducer
           System.Threading.Thread.Sleep(1000);
         }
       }
+      catch (ThreadAbortException)
+      {
+        // Cleanup stops the thread this way, which is no error.
+      }
       catch (Exception ex)
       {
         m_ErrorCollector.AddError("Unexpected exception: " + ex.Message);

@@ -110,14 +110,15 @@ namespace Transducer
                 {
                     int Index = GetSelectionIndex();
 
-                    // An index from the handler that the list cannot hold is silently dropped, and
-                    // the previous selection stays.
+                    // An index from the handler that the list cannot hold clears the selection, so
+                    // no earlier value is shown as read.
                     try
                     {
                         m_SelectionEditor.ValueControl.SelectedIndex = Index;
                     }
                     catch
                     {
+                        m_SelectionEditor.ValueControl.SelectedIndex = -1;
                     }
                 }
             }

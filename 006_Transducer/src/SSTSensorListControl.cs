@@ -268,9 +268,9 @@ namespace Transducer
 
 
 				m_AssignedSensors[i].Location = pos;
-                // An error indicator set from a non-normal operating mode is kept; any other
+                // An error indicator is kept while the operating mode is not normal; any other
                 // indicator is reset to normal.
-                if (m_AssignedSensors[i].BlinkIndicatorType != BlinkIndicatorType.Error)
+                if ((m_AssignedSensors[i].BlinkIndicatorType != BlinkIndicatorType.Error) || (m_AssignedSensors[i].SensorOpMode == ModbusCommunication.MCModbusServiceMessageAnswerSensorOperationMode.T_SensorMode.normal))
                     m_AssignedSensors[i].BlinkIndicatorType = BlinkIndicatorType.Normal;
 			}
 

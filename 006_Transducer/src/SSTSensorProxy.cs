@@ -685,7 +685,7 @@ namespace Transducer
                 retryCounter--;
             }
 
-            if(retryCounter == 0)
+            if(getIdentificationResult.Active)
             {
                 return false;
             }
@@ -2177,6 +2177,8 @@ namespace Transducer
                                 continue;
                             }
 
+                            // A sequence at or behind the one sent uses up one of the retries.
+                            retries--;
                             continue;
                         }
 
@@ -2227,9 +2229,9 @@ namespace Transducer
                     }
                     case 3:
                     {
-                        // 100 % is reported here only if the last value reported was 99. Otherwise
-                        // the handler's last value stays below 100.
-                        if(oldPercent == 99)
+                        // The percentage has not counted the last block yet, so 100 % is reported
+                        // here.
+                        if(oldPercent < 100)
                         {
                             if(h != null)
                             {
@@ -2439,6 +2441,8 @@ namespace Transducer
                                 continue;
                             }
 
+                            // A sequence at or behind the one sent uses up one of the retries.
+                            retries--;
                             continue;
                         }
 
@@ -2504,7 +2508,7 @@ namespace Transducer
                         }
                     case 3:
                         {
-                            if(oldPercent == 99)
+                            if(oldPercent < 100)
                             {
                                 if(h != null)
                                 {

@@ -108,13 +108,12 @@ namespace Transducer
 
 		/// <summary>
 		/// Updates are throttled to at most about one per second, but 100 always passes so the bar
-		/// ends full. Delta.Seconds is only the seconds component, so a gap of 1 min 0.5 s also
-		/// counts as under one second.
+		/// ends full.
 		/// </summary>
 		private void UpdateDownloadProgress(int Progress)
 		{
 			TimeSpan Delta=DateTime.Now-m_LastUpdateTime;
-			if(Progress<100 && Delta.Seconds<1)
+			if(Progress<100 && Delta.TotalSeconds<1)
 				return;
 			m_LastUpdateTime=DateTime.Now;
 
@@ -146,21 +145,21 @@ namespace Transducer
 					Transducer.SSTUserTextManager.UserText.GetText(BasicInterfaces.GlobalTextID.MESSAGEWITHCAPTION));
 				return;
 			}
+			// save the automatic refresh setting and set it to false for a moment
+			bool AutoRefresh=Transducer.SSTSystem.TheSystem.Preferences.AutomaticRefresh;
 			try
 			{
-				// save the automatic refresh setting and set it to false for a moment
-				bool AutoRefresh=Transducer.SSTSystem.TheSystem.Preferences.AutomaticRefresh;
-				// Automatic refresh is switched off while uploading. It is restored only on
-				// success, so any early return or failure leaves it off.
+				// Automatic refresh is switched off while uploading. It is restored however the
+				// upload ends.
 				Transducer.SSTSystem.TheSystem.Preferences.AutomaticRefresh=false;
 
 				XmlDocument Document=new XmlDocument();
 				// With no resolver, external entities and DTDs in the update file are not fetched.
 				Document.XmlResolver=null;
 				Document.Load(m_UpdateFile.FilePath);
-				// The first child node must be the Software element, so a file that starts with an
-				// XML declaration or a comment fails this check.
-				XmlNode SoftwareNode=Document.ChildNodes[0];
+				// The root element must be the Software element; an XML declaration or a comment
+				// before it is no matter.
+				XmlNode SoftwareNode=Document.DocumentElement;
 				if(SoftwareNode.Name!="Software")
 				{
 					m_ErrorCollector.AddWarning(new ECTextEntry(String.Format("Missing rootnode")));
@@ -198,8 +197,8 @@ namespace Transducer
 						Transducer.SSTUserTextManager.UserText.GetText(BasicInterfaces.GlobalTextID.MESSAGEWITHCAPTION));
 					return;
 				}
-				// -1 marks an unparsable value. This check and the ones below only log a warning
-				// and show no message box.
+				// -1 marks an unparsable value. This check and the ones below log a warning and
+				// show the format error, as the checks above do.
 				int BoardType=-1;
 				try
 				{
@@ -209,6 +208,8 @@ namespace Transducer
 				if(BoardType==-1)
 				{
 					m_ErrorCollector.AddWarning(new ECTextEntry(String.Format("BoardType attribute has wrong format ({0})",SoftwareNode.Attributes["BoardType"].Value)));
+					MessageBox.Show(Transducer.SSTUserTextManager.UserText.GetText(Transducer.SSTUserTextManager.ID.UPDATEFILEFORMATERROR),
+						Transducer.SSTUserTextManager.UserText.GetText(BasicInterfaces.GlobalTextID.MESSAGEWITHCAPTION));
 					return;
 				}
 				if(SoftwareNode.Attributes["SoftwareKey"]==null)
@@ -229,6 +230,8 @@ namespace Transducer
 				if(SoftwareKey==0)
 				{
 					m_ErrorCollector.AddWarning(new ECTextEntry(String.Format("SoftwareKey attribute has wrong format ({0})",SoftwareNode.Attributes["SoftwareKey"].Value)));
+					MessageBox.Show(Transducer.SSTUserTextManager.UserText.GetText(Transducer.SSTUserTextManager.ID.UPDATEFILEFORMATERROR),
+						Transducer.SSTUserTextManager.UserText.GetText(BasicInterfaces.GlobalTextID.MESSAGEWITHCAPTION));
 					return;
 				}
 				if(SoftwareNode.Attributes["Startaddress"]==null)
@@ -247,6 +250,8 @@ namespace Transducer
 				if(StartAddress==0)
 				{
 					m_ErrorCollector.AddWarning(new ECTextEntry(String.Format("Startaddress attribute has wrong format ({0})",SoftwareNode.Attributes["Startaddress"].Value)));
+					MessageBox.Show(Transducer.SSTUserTextManager.UserText.GetText(Transducer.SSTUserTextManager.ID.UPDATEFILEFORMATERROR),
+						Transducer.SSTUserTextManager.UserText.GetText(BasicInterfaces.GlobalTextID.MESSAGEWITHCAPTION));
 					return;
 				}
 				if(SoftwareNode.Attributes["Endaddress"]==null)
@@ -265,6 +270,8 @@ namespace Transducer
 				if(EndAddress==0)
 				{
 					m_ErrorCollector.AddWarning(new ECTextEntry(String.Format("Endaddress attribute has wrong format ({0})",SoftwareNode.Attributes["Endaddress"].Value)));
+					MessageBox.Show(Transducer.SSTUserTextManager.UserText.GetText(Transducer.SSTUserTextManager.ID.UPDATEFILEFORMATERROR),
+						Transducer.SSTUserTextManager.UserText.GetText(BasicInterfaces.GlobalTextID.MESSAGEWITHCAPTION));
 					return;
 				}
 				if(SoftwareNode.Attributes["CheckSum"]==null)
@@ -283,6 +290,8 @@ namespace Transducer
 				if(CheckSum==0)
 				{
 					m_ErrorCollector.AddWarning(new ECTextEntry(String.Format("CheckSum attribute has wrong format ({0})",SoftwareNode.Attributes["CheckSum"].Value)));
+					MessageBox.Show(Transducer.SSTUserTextManager.UserText.GetText(Transducer.SSTUserTextManager.ID.UPDATEFILEFORMATERROR),
+						Transducer.SSTUserTextManager.UserText.GetText(BasicInterfaces.GlobalTextID.MESSAGEWITHCAPTION));
 					return;
 				}
 				if(SoftwareNode.Attributes["Code"]==null)
@@ -316,10 +325,15 @@ namespace Transducer
 					Transducer.SSTSystem.TheSystem.Preferences.AutomaticRefresh=AutoRefresh;
 				}
 			}
-			catch
+			catch(Exception Ex)
 			{
+				m_ErrorCollector.AddError(new ECTextEntry("Unexpected exception: " + Ex.ToString()));
 				MessageBox.Show(Transducer.SSTUserTextManager.UserText.GetText(Transducer.SSTUserTextManager.ID.UPDATEFILEFORMATERROR),
 					Transducer.SSTUserTextManager.UserText.GetText(BasicInterfaces.GlobalTextID.MESSAGEWITHCAPTION));
+			}
+			finally
+			{
+				Transducer.SSTSystem.TheSystem.Preferences.AutomaticRefresh=AutoRefresh;
 			}
 		}
 	}

@@ -4,6 +4,7 @@ using BasicControls;
 using ErrorCollector;
 using ModbusCommunication;
 using BasicData;
+using BasicInterfaces;
 
 
 
@@ -208,21 +209,21 @@ namespace Transducer
                 {
                 // Reading needs a connection, a worksheet and at least one register. Each missing
                 // one shows its own message and returns.
-                System.Windows.Forms.MessageBox.Show(BCUserTextManager.UserTextManager.GetText(134), SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.TITLE_ERROR));
+                System.Windows.Forms.MessageBox.Show(BCUserTextManager.UserTextManager.GetText(134), SSTUserTextManager.UserText.GetText(GlobalTextID.Error));
                 return;
                 }
 
 
             if (m_Worksheet == null)
                 {
-                System.Windows.Forms.MessageBox.Show(BCUserTextManager.UserTextManager.GetText(104), SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.TITLE_ERROR));
+                System.Windows.Forms.MessageBox.Show(BCUserTextManager.UserTextManager.GetText(104), SSTUserTextManager.UserText.GetText(GlobalTextID.Error));
                 return;
                 }
 
 
             if (m_ConfigurationBase.Registers.Count == 0)
                 {
-                System.Windows.Forms.MessageBox.Show(BCUserTextManager.UserTextManager.GetText(153), SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.TITLE_ERROR));
+                System.Windows.Forms.MessageBox.Show(BCUserTextManager.UserTextManager.GetText(153), SSTUserTextManager.UserText.GetText(GlobalTextID.Error));
                 return;
                 }
 
@@ -312,6 +313,12 @@ namespace Transducer
                     }
                 catch
                     { 
+                    // A failed pass waits its interval as well, so the loop does not spin.
+                    if (!m_StopThread)
+                        {
+                        StartTime = DateTime.Now;
+                        System.Threading.Thread.Sleep(s_Delay * 1000);
+                        }
                     }
                 }
             }
@@ -345,8 +352,9 @@ namespace Transducer
                     ModbusMessageReadMeasure.RegisterCount = 2;
 
                     ModbusCommunication.MCModbusMessageReadRegisterAnswer ModbusMessageReadMeasureAnswer = new ModbusCommunication.MCModbusMessageReadRegisterAnswer(m_ErrorCollector);
+                    // A failed read leaves only this cell empty; the other registers are still read.
                     if (!m_SensorProxy.ProcessTransparentDiagnosisMessage(ModbusMessageReadMeasure, ModbusMessageReadMeasureAnswer, true))
-                        break;
+                        continue;
 
                     int i1 = ModbusMessageReadMeasureAnswer.MeasureValue(0);
                     int i2 = ModbusMessageReadMeasureAnswer.MeasureValue(2);

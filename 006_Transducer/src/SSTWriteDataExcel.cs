@@ -238,6 +238,12 @@ namespace Transducer
                 }
                 catch
                 {
+                    // A failed pass waits its interval as well, so the loop does not spin.
+                    if (!m_StopThread)
+                    {
+                        NextMeasure = DateTime.Now;
+                        Thread.Sleep(s_Delay * 1000);
+                    }
                 }
             }
         }
@@ -248,8 +254,10 @@ namespace Transducer
 
             // write values in an excel array, and write the array at once, since it takes too much time to write single excel cells
             Object[,] oarray = new Object[1, m_ConfigurationBase.Registers.Count + 2];
-            oarray[0, 0] = System.DateTime.Now.ToShortDateString();
-            oarray[0, 1] = System.DateTime.Now.ToLongTimeString();
+            // Date and time come from one reading of the clock, so they agree at midnight.
+            DateTime Now = System.DateTime.Now;
+            oarray[0, 0] = Now.ToShortDateString();
+            oarray[0, 1] = Now.ToLongTimeString();
 
 
             // read registers, and write it in the excel array
@@ -272,10 +280,10 @@ namespace Transducer
 
                     MCModbusMessageReadRegisterAnswer answer = new MCModbusMessageReadRegisterAnswer(m_ErrorCollector);
 
-                    // On a failed read the loop stops, so this and all later columns stay empty
-                    // for this row, but the partial row is still written below.
+                    // A failed read leaves only this column empty for this row; the later
+                    // registers are still read.
                     if (!m_SensorProxy.ProcessTransparentDiagnosisMessage(readregister, answer, true))
-                        break;
+                        continue;
 
                     int high = answer.MeasureValue(0);
                     int low = answer.MeasureValue(2);

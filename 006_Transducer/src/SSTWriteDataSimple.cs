@@ -58,7 +58,6 @@ namespace Transducer
 
 				//For reading purpose (allow the generation of the right comma-separate values file).
 				m_CurrentCulture.NumberFormat.NumberDecimalSeparator = SSTSystem.TheSystem.Preferences.DecimalPoint;
-				DefaultProcess = System.Diagnostics.Process.Start("notepad.exe", DefaultFile);
 				//comma-separate values file preparation
 
 				System.Text.StringBuilder csvRow = new System.Text.StringBuilder();
@@ -101,6 +100,8 @@ namespace Transducer
 					file.Write(csvRow_String3);
 					file.Write(Environment.NewLine);
 				}
+				// The editor is started once the header is written, so it shows the fresh file.
+				DefaultProcess = System.Diagnostics.Process.Start("notepad.exe", DefaultFile);
 			}
 			catch { }
 
@@ -250,7 +251,15 @@ namespace Transducer
 						trigger = DateTime.Now;
 					}
 				}
-				catch { }
+				catch
+				{
+					// A failed pass waits its interval as well, so the loop does not spin.
+					if (!m_StopThread)
+					{
+						trigger = DateTime.Now;
+						System.Threading.Thread.Sleep(s_Delay * 1000);
+					}
+				}
 			}
 		}
 
@@ -265,8 +274,8 @@ namespace Transducer
 			{
 				SSTConfigurationRegister Reg = m_ConfigurationBase.Registers[iRegister];
 				int divider = Reg.Divider;
-				// Only addresses from 0 to 2031 are polled; other registers write no column, so
-				// later values shift left under the header.
+				// Only addresses from 0 to 2031 are polled; other registers write an empty column,
+				// so later values stay under their header.
 				if ((Reg.Address >= 0) && (Reg.Address < 2048-16))
 				{
 					// Each configured address takes two Modbus registers from base 0xC000, e.g.
@@ -280,9 +289,10 @@ namespace Transducer
 					ModbusCommunication.MCModbusMessageReadRegisterAnswer RegisterQueryAnswer = new ModbusCommunication.MCModbusMessageReadRegisterAnswer(m_ErrorCollector);
 					if (!m_SensorProxy.ProcessTransparentDiagnosisMessage(RegisterQuery, RegisterQueryAnswer, true))
 					{
-						// One failed query stops the row, but the line is still appended with only
-						// the values read so far.
-						break;
+						// A failed query leaves its column empty, and the later registers are
+						// still read.
+						FileData.Append(m_Delimiter);
+						continue;
 					}
 
 					// the query is ok
@@ -315,6 +325,10 @@ namespace Transducer
 					string valueString = value.ToString(m_CurrentCulture.NumberFormat);
 
 					FileData.Append(valueString + m_Delimiter);
+				}
+				else
+				{
+					FileData.Append(m_Delimiter);
 				}
 			}
 			FileData.Append(Environment.NewLine);

@@ -154,7 +154,7 @@ namespace CentralUnitStandIn
                     case 0x5D:
                         a[8] = 0x5E; PutVersion(a, FirmwareVersion); break;
                     case 0x41:
-                        BoardVersion = LE(m, 10, 2); BoardType = LE(m, 12, 2); goto case 0x42;
+                        BoardVersion = LE(m, 10, 2); BoardType = LE(m, 12, 2); ConfigVersion = LE(m, 14, 2); goto case 0x42;
                     case 0x42:
                         a[8] = 0x43; PutLE(a, 10, BoardVersion, 2); PutLE(a, 12, BoardType, 2); PutLE(a, 14, ConfigVersion, 2); break;
                     case 0x29:
@@ -260,6 +260,7 @@ namespace CentralUnitStandIn
                 case 0x5F: a[8] = 0x60; PutVersion(a, s.FirmwareVersion); return true;
                 case 0x3F: a[8] = 0x40; PutLE(a, 10, s.BoardVersion, 2); PutLE(a, 12, s.BoardType, 2); PutLE(a, 14, s.ConfigVersion, 2); return true;
                 case 0x77: a[8] = 0x78; PutLE(a, 10, s.HardwareProvider, 2); return true;
+                case 0x04: s.SerialNumber = LE(m, 13, 4); a[8] = 0x2A; return true;
                 case 0x11: a[8] = 0x12; PutArticle(a, s.ArticleNumber, s.ArticlePrefix); a[17] = (byte)s.SensorID; return true;
                 case 0x0F: a[8] = 0x10; a[13] = (byte)s.Day; a[14] = (byte)s.Month; a[15] = (byte)s.Year; return true;
                 case 0x0B:
