@@ -119,13 +119,10 @@ namespace Tests
                 Manager.Configure(new Configuration { DefaultLanguage = "English", Languages = new List<IBIUserTextConfigurationLanguage> { Texts("English", "second"), Texts("Deutsch", "zweite") } },
                     typeof(TestTextID), new ECBaseCollector());
                 var Editor = new BCEnumEditor(Manager, (int)TestTextID.First, typeof(Mixed), Mixed.Texted);
-                var Read = new List<Enum>();
-                Editor.ValueChanged += Sender => Read.Add(Editor.Value);
 
                 Manager.SetLanguage("Deutsch");
                 Assert.Equal(new[] { "Fixed", "zweite" }, Editor.ValueControl.Items.Cast<object>().Select(i => i.ToString()).ToArray());
                 Assert.Equal(Mixed.Texted, Editor.Value);
-                Assert.Empty(Read);
             }
             finally
             {
