@@ -20,6 +20,7 @@ namespace Tests
     {
         public string Folder;
         Thread m_Thread;
+        System.Collections.Generic.Dictionary<Form, IAsyncResult> m_Openers = new System.Collections.Generic.Dictionary<Form, IAsyncResult>();
 
         public App()
         {
@@ -79,10 +80,11 @@ namespace Tests
         public Form OpenDialog(Action Open, string TypeName = null)
         {
             Form[] Before = UI(() => Application.OpenForms.Cast<Form>().ToArray());
-            MainForm.BeginInvoke(Open);
+            IAsyncResult Opener = MainForm.BeginInvoke(Open);
             Form Dialog = null;
             WaitFor(() => (Dialog = UI(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => !Before.Contains(f) && f.Visible
                 && (TypeName == null || f.GetType().Name == TypeName)))) != null);
+            m_Openers[Dialog] = Opener;
             Thread.Sleep(300);
             return Dialog;
         }
@@ -95,8 +97,10 @@ namespace Tests
         {
             if (UI(() => Application.OpenForms.Cast<Form>().Contains(Dialog))) Dialog.Invoke(new Action(Dialog.Close));
             WaitFor(() => UI(() => !Application.OpenForms.Cast<Form>().Contains(Dialog)));
-            // Queued behind the rest of the handler that opened the dialog.
-            UI(() => { });
+            // The handler that opened the dialog has run to its end.
+            IAsyncResult Opener;
+            if (m_Openers.TryGetValue(Dialog, out Opener)) WaitFor(() => Opener.IsCompleted, 60);
+            m_Openers.Remove(Dialog);
         }
 
         /// <summary>
