@@ -281,35 +281,29 @@ namespace ErrorCollector
             get { return m_Warnings.Count > 0; }
         }
 
+        /// <summary>
+        /// Copied under the lock, so an entry added meanwhile cannot disturb the copy.
+        /// </summary>
+        private IECEntry[] CopyOf(ICollection<IECEntry> Entries)
+        {
+            mutex.WaitOne();
+            try { return Entries.ToArray(); }
+            finally { mutex.ReleaseMutex(); }
+        }
+
         public IECEntry[] ErrorEntries
         {
-            get
-            {
-                // Copied under the lock, so an entry added meanwhile cannot disturb the copy.
-                mutex.WaitOne();
-                try { return m_Errors.ToArray(); }
-                finally { mutex.ReleaseMutex(); }
-            }
+            get { return CopyOf(m_Errors); }
         }
 
         public IECEntry[] WarningEntries
         {
-            get
-            {
-                mutex.WaitOne();
-                try { return m_Warnings.ToArray(); }
-                finally { mutex.ReleaseMutex(); }
-            }
+            get { return CopyOf(m_Warnings); }
         }
 
         public IECEntry[] LogEntries
         {
-            get
-            {
-                mutex.WaitOne();
-                try { return m_Logs.ToArray(); }
-                finally { mutex.ReleaseMutex(); }
-            }
+            get { return CopyOf(m_Logs); }
         }
 
         /// <summary>

@@ -321,8 +321,6 @@ namespace Transducer
 					// After a successful upload the configuration is scanned again so the new
 					// versions are shown.
 					m_SensorProxy.ScanConfiguration(false);
-					// restore the automatic refresh setting
-					Transducer.SSTSystem.TheSystem.Preferences.AutomaticRefresh=AutoRefresh;
 				}
 			}
 			catch(Exception Ex)
@@ -333,6 +331,7 @@ namespace Transducer
 			}
 			finally
 			{
+				// restore the automatic refresh setting
 				Transducer.SSTSystem.TheSystem.Preferences.AutomaticRefresh=AutoRefresh;
 			}
 		}

@@ -75,16 +75,19 @@ namespace BasicControls
                 Type TestType = e.Value.GetType();
                 if (TestType == typeof(byte[]))
                 {
-                    Bitmap TestBitmap = (s_ByteArrayBitmap != null) ? s_ByteArrayBitmap : new Bitmap(10, 10);
-                    for (int x = 0; x < 10; x++)
+                    if (s_ByteArrayBitmap == null)
                     {
-                        TestBitmap.SetPixel(0, x, Color.Black);
-                        TestBitmap.SetPixel(9, x, Color.Black);
-                        TestBitmap.SetPixel(x, 0, Color.Black);
-                        TestBitmap.SetPixel(x, 9, Color.Black);
+                        Bitmap TestBitmap = new Bitmap(10, 10);
+                        for (int x = 0; x < 10; x++)
+                        {
+                            TestBitmap.SetPixel(0, x, Color.Black);
+                            TestBitmap.SetPixel(9, x, Color.Black);
+                            TestBitmap.SetPixel(x, 0, Color.Black);
+                            TestBitmap.SetPixel(x, 9, Color.Black);
+                        }
+                        s_ByteArrayBitmap = TestBitmap;
                     }
-                    s_ByteArrayBitmap = TestBitmap;
-                    e.Value = TestBitmap;
+                    e.Value = s_ByteArrayBitmap;
                     e.FormattingApplied = true;
                 }
             }

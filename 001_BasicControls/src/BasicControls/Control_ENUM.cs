@@ -171,20 +171,8 @@ namespace BasicControls
             // The rebuild keeps the value, so it raises no ValueChanged.
             m_Value.SelectedValueChanged -= new EventHandler(m_Value_SelectedValueChanged);
             m_Value.Items.Clear();
-            Array Values = Enum.GetValues(m_EnumType);
-            foreach (Enum value in Values)
-            {
-                // A value with a CaptionAttribute keeps its fixed caption, as at construction time.
-                string Caption = value.GetAttributeValue<CaptionAttribute, string>(x => x.Caption);
-                if (Caption != null)
-                {
-                    m_Value.Items.Add(new ListElement(Caption, value));
-                    continue;
-                }
-                int TextID = (int)value.GetAttributeValue<TextIDAttribute, int>(x => x.TextID);
-                // Uses the global manager, not the instance passed to the constructor.
-                m_Value.Items.Add(new ListElement(BCUserTextManager.UserTextManager, TextID, value));
-            }
+            // The items are built as at construction time, with the global manager.
+            AddListElements(m_EnumType);
 
             m_Value.SelectedIndex = SelectedIndex_Backup;
             m_Value.SelectedValueChanged += new EventHandler(m_Value_SelectedValueChanged);
@@ -201,6 +189,25 @@ namespace BasicControls
             m_Value = new BCComboBox();
             m_Value.Location = new Point(150, 0);
 
+            AddListElements(EnumType);
+
+            // Set before the change handler is attached, so the initial selection raises no
+            // ValueChanged.
+            Value = SelectedValue;
+            
+        
+            m_Value.SelectedValueChanged += new EventHandler(m_Value_SelectedValueChanged);
+
+            Controls.Add(m_Description);
+            Controls.Add(m_Value);
+
+            m_Description.TabStop = false;
+            this.TabStop = false;
+
+        }
+
+        private void AddListElements(Type EnumType)
+        {
             Array Values = Enum.GetValues(EnumType);
             foreach (Enum value in Values)
             {
@@ -219,20 +226,6 @@ namespace BasicControls
                     m_Value.Items.Add(new ListElement(BCUserTextManager.UserTextManager, TextID, value));
                 }
             }
-
-            // Set before the change handler is attached, so the initial selection raises no
-            // ValueChanged.
-            Value = SelectedValue;
-            
-        
-            m_Value.SelectedValueChanged += new EventHandler(m_Value_SelectedValueChanged);
-
-            Controls.Add(m_Description);
-            Controls.Add(m_Value);
-
-            m_Description.TabStop = false;
-            this.TabStop = false;
-
         }
 
         void m_Value_SelectedValueChanged(object sender, EventArgs e)
