@@ -32,13 +32,13 @@ namespace Transducer
       int lDCount = m_ConfigurationBase.Devices.Count;
 
       string[] lDevices = new string[lDCount + 1];
-      lDevices[0] = "*** " + BasicControls.BCUserTextManager.UserTextManager.GetText(BasicControls.BCUserTextManager.ID.Text193) + " ***";
+      lDevices[0] = "*** " + BasicControls.BCUserTextManager.UserTextManager.GetText(BasicControls.BCUserTextManager.ID.ALL_DEVICES) + " ***";
       for (int lI = 1; lI <= lDCount; lI++)
       {
         lDevices[lI] = m_ConfigurationBase.Devices[lI - 1].Name;
       }
 
-      m_DeviceSelector = new BasicControls.BCSelectionEditor(BasicControls.BCUserTextManager.UserTextManager.GetText(BasicControls.BCUserTextManager.ID.Text146), lDevices, 0);
+      m_DeviceSelector = new BasicControls.BCSelectionEditor(BasicControls.BCUserTextManager.UserTextManager.GetText(BasicControls.BCUserTextManager.ID.CONF_COLUMN_DEVICE), lDevices, 0);
       m_DeviceSelector.Location = BasicControls.BCConstants.GetLocation(0, lRow);
       m_DeviceSelector.Width = 450;
       m_DeviceSelector.ValueControl.Width = 300;

@@ -71,8 +71,8 @@ namespace BasicControls
             }
             else
             {
-                Width = 470;
-                Height = 250;
+                Width = BCConstants.STANDARD_DIALOG_WIDTH;
+                Height = BCConstants.STANDARD_DIALOG_HEIGHT;
             }
             FormClosed += new FormClosedEventHandler(BCDialog_FormClosed);
         }
@@ -99,8 +99,8 @@ namespace BasicControls
             }
             else
             {
-                Width = 470;
-                Height = 250;
+                Width = BCConstants.STANDARD_DIALOG_WIDTH;
+                Height = BCConstants.STANDARD_DIALOG_HEIGHT;
             }
             FormClosed += new FormClosedEventHandler(BCDialog_FormClosed);
         }
@@ -164,23 +164,23 @@ namespace BasicControls
 	void m_ButtonPanel_Resize(object sender, EventArgs e)
 	{
 		int width = m_ButtonPanel.Width;
-	   	int s = 90;
+	   	int SlotWidth = 90;
 		if(m_CancelButton != null)
 	    	{
-	    		m_CancelButton.Location = new Point(width - s, 10);
-			width -= s;
+	    		m_CancelButton.Location = new Point(width - SlotWidth, 10);
+			width -= SlotWidth;
 	    	}
 		if (m_OKButton != null)
 	    	{
-	    		m_OKButton.Location = new Point(width - s, 10);
-			width -= s;		
+	    		m_OKButton.Location = new Point(width - SlotWidth, 10);
+			width -= SlotWidth;		
 	    	}
 		if(m_AdditionalButtons != null)
 		    {
 			    for (int x = 0; x < m_AdditionalButtons.Length; x++)
 			    {
-				    m_AdditionalButtons[x].Location = new Point(width - s, 10);
-				    width -= s;
+				    m_AdditionalButtons[x].Location = new Point(width - SlotWidth, 10);
+				    width -= SlotWidth;
 			    }
 		    }
 	}

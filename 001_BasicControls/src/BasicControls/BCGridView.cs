@@ -72,20 +72,19 @@ namespace BasicControls
         {
             if (e.Value != null)
             {
-                Type TestType = e.Value.GetType();
-                if (TestType == typeof(byte[]))
+                if (e.Value.GetType() == typeof(byte[]))
                 {
                     if (s_ByteArrayBitmap == null)
                     {
-                        Bitmap TestBitmap = new Bitmap(10, 10);
+                        Bitmap ByteArrayBitmap = new Bitmap(10, 10);
                         for (int x = 0; x < 10; x++)
                         {
-                            TestBitmap.SetPixel(0, x, Color.Black);
-                            TestBitmap.SetPixel(9, x, Color.Black);
-                            TestBitmap.SetPixel(x, 0, Color.Black);
-                            TestBitmap.SetPixel(x, 9, Color.Black);
+                            ByteArrayBitmap.SetPixel(0, x, Color.Black);
+                            ByteArrayBitmap.SetPixel(9, x, Color.Black);
+                            ByteArrayBitmap.SetPixel(x, 0, Color.Black);
+                            ByteArrayBitmap.SetPixel(x, 9, Color.Black);
                         }
-                        s_ByteArrayBitmap = TestBitmap;
+                        s_ByteArrayBitmap = ByteArrayBitmap;
                     }
                     e.Value = s_ByteArrayBitmap;
                     e.FormattingApplied = true;

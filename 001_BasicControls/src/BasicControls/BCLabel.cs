@@ -17,7 +17,7 @@ namespace BasicControls
         int m_UserTextID = -1;
         public BCLabel()
         {
-            Width = 143;
+            Width = BCConstants.STANDARD_LABEL_WIDTH;
             m_ToolTip = new ToolTip();
         }
         /// <summary>

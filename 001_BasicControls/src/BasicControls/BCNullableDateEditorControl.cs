@@ -309,12 +309,12 @@ namespace BasicControls
 			m_Description = new Label();
 			m_Description.Text = Description;
 			m_Description.Location = new Point(0,0);
-			m_Description.Width = 143;
+			m_Description.Width = BCConstants.STANDARD_LABEL_WIDTH;
 
 			m_Value = new NullableDateTimePicker();
 			// The picker sits at 150, which is the 143 label width plus the 7 column gap.
 			m_Value.Location = new Point(150,0);
-			m_Value.Width = 143;
+			m_Value.Width = BCConstants.STANDARD_TEXTBOX_WIDTH;
 			m_Value.Format = DateTimePickerFormat.Short;
 			// ValueChanged is raised on every text change, including when the field is emptied.
 			m_Value.TextChanged += new EventHandler(m_Value_TextChanged);

@@ -83,11 +83,11 @@ namespace BasicControls
             m_PWOKButton.Click += new EventHandler(PWOKButton_Click);
             MainPanel.Controls.Add(m_PWOKButton);
 
-            BCButton m_PWCANCELButton = new BCButton();
-            m_PWCANCELButton.Text = BCUserTextManager.UserTextManager.GetText(BasicInterfaces.GlobalTextID.Cancel, "Cancel");
-            m_PWCANCELButton.Location = BCConstants.GetLocation(6, row);
-            m_PWCANCELButton.Click += new EventHandler(PWCancelButton_Click);
-            MainPanel.Controls.Add(m_PWCANCELButton);
+            BCButton PWCancelButton = new BCButton();
+            PWCancelButton.Text = BCUserTextManager.UserTextManager.GetText(BasicInterfaces.GlobalTextID.Cancel, "Cancel");
+            PWCancelButton.Location = BCConstants.GetLocation(6, row);
+            PWCancelButton.Click += new EventHandler(PWCancelButton_Click);
+            MainPanel.Controls.Add(PWCancelButton);
 
             this.Text = "Authentication required";
             AutoSize = true;
@@ -103,9 +103,9 @@ namespace BasicControls
         {
             // Needs a reachable domain. Without one, this constructor throws instead of reporting
             // a wrong password.
-            PrincipalContext p = new PrincipalContext(ContextType.Domain);
-            bool valid = p.ValidateCredentials(m_UserBox.Text, m_PWBox.Text);
-            p.Dispose();
+            PrincipalContext Context = new PrincipalContext(ContextType.Domain);
+            bool valid = Context.ValidateCredentials(m_UserBox.Text, m_PWBox.Text);
+            Context.Dispose();
             if (valid)
             {
                 m_Result = DialogResult.OK;

@@ -22,7 +22,7 @@ namespace BasicControls
         ToolTip m_ToolTip;
         public BCRadioButton()
         {
-            Width = 83;
+            Width = BCConstants.STANDARD_BUTTON_WIDTH;
             m_ToolTip = new ToolTip();
             // The colour is captured only here. None and the off phase of a blink restore it, so a
             // BackColor set after construction is not restored.

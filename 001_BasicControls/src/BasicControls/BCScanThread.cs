@@ -22,8 +22,7 @@ namespace BasicControls
 
 		private void StartThread()
 		{
-			ThreadStart ThreadFunction = new ThreadStart(ScanThreadFunction);
-			Thread Thread = new Thread(ThreadFunction);
+			Thread Thread = new Thread(new ThreadStart(ScanThreadFunction));
 			Thread.IsBackground = true;
 
 			Thread.Start();

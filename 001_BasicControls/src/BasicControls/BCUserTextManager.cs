@@ -39,8 +39,8 @@ namespace BasicControls
         /// </summary>
         public enum ID
         {
-            Text146 = 146,
-            Text193 = 193,
+            CONF_COLUMN_DEVICE = 146,
+            ALL_DEVICES = 193,
             NOT_CONNECTED = 162,
             EXCEL_NOT_AVAILABLE = 115,
             NO_REGISTER_OPENED = 232

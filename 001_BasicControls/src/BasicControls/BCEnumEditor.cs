@@ -211,8 +211,6 @@ namespace BasicControls
             Array Values = Enum.GetValues(EnumType);
             foreach (Enum value in Values)
             {
-                string EnumTypeName = Enum.GetName(EnumType, value);
-
                 // A CaptionAttribute wins over a TextIDAttribute. If neither is present, the text
                 // ID becomes 0.
                 string Caption = value.GetAttributeValue<CaptionAttribute, string>(x => x.Caption);
