@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    [BDObject("TestDocument", BDObjectType.Global)]
+    [BDObject("TestDocument", BDObjectType.Root)]
     public class TestDocument : BDNode
     {
         [BDAttribute("Name")]
@@ -23,7 +23,7 @@ namespace Tests
         public TestDocument(BDXMLManager XMLManager) : base(XMLManager) { }
     }
 
-    [BDObject("TestItem", BDObjectType.Table)]
+    [BDObject("TestItem", BDObjectType.Node)]
     public class TestItem : BDNode
     {
         [BDAttribute("Value")]

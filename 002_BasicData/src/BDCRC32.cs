@@ -41,7 +41,7 @@ namespace BasicData
                 // Uses the low byte of the running CRC combined with the next input byte as the
                 // table index.
                 byte index = (byte)(crc ^ bytes[i]);
-                crc = (uint)((crc >> 8) ^ table[index]);
+                crc = (crc >> 8) ^ table[index];
             }
             return ~crc;
         }

@@ -33,18 +33,17 @@ namespace BasicData
         public static string UnsignedToString(UInt32 IPAdress)
         {
             byte[] ByteIPAdress = new byte[4];
-            UInt32 tempIPadress = IPAdress;
 
             // Unpacks from the lowest byte, so the array ends up in network order again; this
             // inverts StringToUnsigned.
-            ByteIPAdress[3] = Convert.ToByte(tempIPadress & 0xFF);
-            tempIPadress >>= 8;
-            ByteIPAdress[2] = Convert.ToByte(tempIPadress & 0xFF);
-            tempIPadress >>= 8;
-            ByteIPAdress[1] = Convert.ToByte(tempIPadress & 0xFF);
-            tempIPadress >>= 8;
-            ByteIPAdress[0] = Convert.ToByte(tempIPadress & 0xFF);
-            tempIPadress >>= 8;
+            ByteIPAdress[3] = Convert.ToByte(IPAdress & 0xFF);
+            IPAdress >>= 8;
+            ByteIPAdress[2] = Convert.ToByte(IPAdress & 0xFF);
+            IPAdress >>= 8;
+            ByteIPAdress[1] = Convert.ToByte(IPAdress & 0xFF);
+            IPAdress >>= 8;
+            ByteIPAdress[0] = Convert.ToByte(IPAdress & 0xFF);
+            IPAdress >>= 8;
 
             return (new IPAddress(ByteIPAdress)).ToString();
         }

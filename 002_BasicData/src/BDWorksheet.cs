@@ -154,7 +154,7 @@ namespace BasicData
         /// <param name="WithHeader">Mit oder ohne Header?</param>
         public void SetCellValues(int Column, int Row, DataTable Values, bool WithHeader = false)
         {
-            int rw = 0;
+            int HeaderRows = 0;
             // Header names go one per cell in the start row, and the data then starts one row
             // lower.
             if (WithHeader)
@@ -163,20 +163,20 @@ namespace BasicData
                 {
                     SetCellValue(Column + columncount, Row, Values.Columns[columncount].ColumnName);
                 }
-                rw++;
+                HeaderRows++;
             }
 
             // Cells are copied into an object array first so that the data block is written with a
             // single range assignment.
-            object[,] temp = new object[Values.Rows.Count, Values.Columns.Count];
+            object[,] CellValues = new object[Values.Rows.Count, Values.Columns.Count];
             for (int rowcount = 0; rowcount < Values.Rows.Count; rowcount++)
             {
                 for (int columncount = 0; columncount < Values.Columns.Count; columncount++)
                 {
-                    temp[rowcount, columncount] = Values.Rows[rowcount][columncount];
+                    CellValues[rowcount, columncount] = Values.Rows[rowcount][columncount];
                 }
             }
-            SetCellValues(Column, Row + rw, temp);
+            SetCellValues(Column, Row + HeaderRows, CellValues);
 
         }
 

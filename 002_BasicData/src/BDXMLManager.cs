@@ -77,8 +77,6 @@ namespace BasicData
             {
                 XmlNode current = Node.ChildNodes[i];
 
-                bool found = true;
-
                 // Only private and protected fields of the runtime type are scanned; the flags do
                 // not include base-class private fields.
                 FieldInfo[] fieldInfos = Object.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
@@ -87,7 +85,6 @@ namespace BasicData
                     var childNodeAttribute = fieldInfos[j].GetCustomAttributes(typeof(BDChildNodeAttribute), false).Cast<BDChildNodeAttribute>().SingleOrDefault();
                     if (childNodeAttribute != null && current.Name == childNodeAttribute.Caption)
                     {
-                        found = true;
                         BDNode childObject = m_NodeManager.ConstructObject(m_Log, current, this);
                         FieldInfo fieldInfo = fieldInfos[j];
                         fieldInfo.SetValue(Object, childObject);
@@ -99,8 +96,6 @@ namespace BasicData
                     var childCollectionAttribute = fieldInfos[j].GetCustomAttributes(typeof(BDChildCollectionAttribute), false).Cast<BDChildCollectionAttribute>().SingleOrDefault();
                     if (childCollectionAttribute != null && current.Name == childCollectionAttribute.Caption)
                     {
-                        found = false;
-
                         for (int k = 0; k < current.ChildNodes.Count; k++)
                         {
                             BDNode childObject = m_NodeManager.ConstructObject(m_Log, current.ChildNodes[k], this);
@@ -273,14 +268,14 @@ namespace BasicData
 
         private void Save(BDNode Object, XmlNode ParentNode)
         {
-            string unusedName = BDHelper.GetObjectValue<BDObjectAttribute, string>(Object, x => x.Caption);
-            BDObjectType unusedType = BDHelper.GetObjectValue<BDObjectAttribute, BDObjectType>(Object, x => x.ObjectType);
+            string Caption = BDHelper.GetObjectValue<BDObjectAttribute, string>(Object, x => x.Caption);
+            BDObjectType ObjectType = BDHelper.GetObjectValue<BDObjectAttribute, BDObjectType>(Object, x => x.ObjectType);
             // Only an object whose BDObject attribute has type Root may be the document element.
-            if (ParentNode == null && unusedType != BDObjectType.Root)
+            if (ParentNode == null && ObjectType != BDObjectType.Root)
             {
                 throw new Exception("Save is not possible, no Root object");
             }
-            XmlNode Node = m_Document.CreateElement(unusedName);
+            XmlNode Node = m_Document.CreateElement(Caption);
             if (ParentNode == null)
             {
                 m_Document.AppendChild(Node);
@@ -301,8 +296,8 @@ namespace BasicData
                 var attribute = fieldInfos[i].GetCustomAttributes(typeof(BDChildNodeAttribute), false).Cast<BDChildNodeAttribute>().SingleOrDefault();
                 if (attribute != null)
                 {
-                    FieldInfo fieldInto = fieldInfos[i];
-                    BDNode ChildObject = (BDNode)fieldInto.GetValue(Object);
+                    FieldInfo fieldInfo = fieldInfos[i];
+                    BDNode ChildObject = (BDNode)fieldInfo.GetValue(Object);
 
                     Save(ChildObject, ParentNode);
                 }
@@ -314,8 +309,8 @@ namespace BasicData
                     XmlNode NewParentNode = m_Document.CreateElement(attributeList.Caption);
                     ParentNode.AppendChild(NewParentNode);
 
-                    FieldInfo fieldInto = fieldInfos[i];
-                    IList list = (IList)fieldInto.GetValue(Object);
+                    FieldInfo fieldInfo = fieldInfos[i];
+                    IList list = (IList)fieldInfo.GetValue(Object);
 
                     for (int j = 0; j < list.Count; j++)
                     {
@@ -332,10 +327,10 @@ namespace BasicData
                 var attribute = fieldInfos[i].GetCustomAttributes(typeof(BDAttributeAttribute), false).Cast<BDAttributeAttribute>().SingleOrDefault();
                 if (attribute != null)
                 {
-                    FieldInfo fieldInto = fieldInfos[i];
+                    FieldInfo fieldInfo = fieldInfos[i];
 
                     string name = attribute.Caption;
-                    SaveAttribute(Node, name, fieldInto.FieldType, fieldInto.GetValue(Object));
+                    SaveAttribute(Node, name, fieldInfo.FieldType, fieldInfo.GetValue(Object));
                 }
             }
         }

@@ -7,7 +7,7 @@ namespace ControlFramework
     /// Root element of CFConfiguration.xml; "CF_Plugins" holds the "CF_Plugin" entries, of which
     /// the host uses only the first.
     /// </summary>
-    [BDObject("CF_Configuration", BDObjectType.AlwaysCreate)]
+    [BDObject("CF_Configuration", BDObjectType.Root)]
     public class CFConfiguration : BDNode
     {
         [BDChildCollection ("CF_Plugins", typeof(CFConfigurationPlugin))]
@@ -53,7 +53,7 @@ namespace ControlFramework
     /// One plugin: the DLL file, relative to the base directory, and the namespace of its
     /// PluginStart type.
     /// </summary>
-    [BDObject("CF_Plugin", BDObjectType.NameValue)]
+    [BDObject("CF_Plugin", BDObjectType.Node)]
     public class CFConfigurationPlugin : BDNode
     {
         [BDAttribute("DLLName")]

@@ -13,7 +13,7 @@ namespace Transducer
 	/// Data record that assigns up to twelve current inputs to a phase; the attribute names below
 	/// are the persisted column keys, so renaming one breaks reading stored data.
 	/// </summary>
-	[BDObjectAttribute("ConfigurationMeasuringSensor", BDObjectType.DATA)]
+	[BDObjectAttribute("ConfigurationMeasuringSensor", BDObjectType.Node)]
 	public class SSTConfigurationMeasuringSensor : BDNode
 	{
 		#region Constant definitions

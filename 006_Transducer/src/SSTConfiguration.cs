@@ -10,7 +10,7 @@ namespace Transducer
     /// This class provides some parameters for the persistence of the configuration.
     /// Generaly this class provides interfaces to the real application configuration XML-file
     /// </summary>
-    [BDObject("SST_Configuration", BDObjectType.Global)]
+    [BDObject("SST_Configuration", BDObjectType.Root)]
     public class SSTConfiguration : BDNode
     {
         [BDAttribute("LoaderCommunication")]

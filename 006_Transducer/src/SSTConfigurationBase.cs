@@ -15,7 +15,7 @@ namespace Transducer
 	/// Root element of the XML file; fields marked with BDAttribute and BDChildCollection are what
 	/// gets saved and loaded.
 	/// </summary>
-	[BDObject("Configuration",BDObjectType.root)]
+	[BDObject("Configuration",BDObjectType.Root)]
 	public class SSTConfigurationBase : BDNode
 	{
 		public enum T_RegisterType

@@ -6,7 +6,7 @@ using BasicData;
 
 namespace Transducer
 {
-    [BDObject("ConfigurationDevice", BDObjectType.Branch)]
+    [BDObject("ConfigurationDevice", BDObjectType.Node)]
     public class SSTConfigurationDevice : BDNode
     {
         #region Constants

@@ -8,7 +8,7 @@ namespace Transducer
   /// <summary>
   /// Defines the database object SSTConfigurationRegister like own text 
   /// </summary>
-  [BDObject("ConfigurationRegister", BDObjectType.Table)]
+  [BDObject("ConfigurationRegister", BDObjectType.Node)]
   public class SSTConfigurationRegister : BDNode
   {
     #region Enum

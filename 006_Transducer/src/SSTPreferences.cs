@@ -9,7 +9,7 @@ namespace Transducer
     /// Each BDAttribute name is the key under which a field is saved, so renaming a key loses the
     /// value already stored under it.
     /// </summary>
-    [BDObject("SSTPreferences", BDObjectType.Global)]
+    [BDObject("SSTPreferences", BDObjectType.Root)]
     internal class SSTPreferences : BDNode
     {
         [BDAttribute("COMPort")]

@@ -74,10 +74,10 @@ namespace BasicData
         {
             // Types without a BDObjectAttribute are ignored silently; SingleOrDefault throws if
             // the attribute is applied more than once.
-            BDObjectAttribute oa = ObjectType.GetCustomAttributes(typeof(BDObjectAttribute), false).Cast<BDObjectAttribute>().SingleOrDefault();
-            if (oa != null)
+            BDObjectAttribute ObjectAttribute = ObjectType.GetCustomAttributes(typeof(BDObjectAttribute), false).Cast<BDObjectAttribute>().SingleOrDefault();
+            if (ObjectAttribute != null)
             {
-                string Caption = oa.Caption;
+                string Caption = ObjectAttribute.Caption;
                 // A type is skipped if it or another type with the same XML caption is already
                 // registered, so the first registration of a caption wins.
                 for (int i = 0; i < m_ObjectTypes.Count; i++)
@@ -93,13 +93,13 @@ namespace BasicData
                 }
                 // Only types with a public constructor taking a BDXMLManager are registered,
                 // because ConstructObject always invokes that constructor.
-                ConstructorInfo CI = ObjectType.GetConstructor(new Type[] { typeof(BDXMLManager) });
-                if (CI != null)
+                ConstructorInfo Constructor = ObjectType.GetConstructor(new Type[] { typeof(BDXMLManager) });
+                if (Constructor != null)
                 {
                     ObjectManager Entry = new ObjectManager();
                     Entry.ObjectType = ObjectType;
                     Entry.ObjectXMLName = Caption;
-                    Entry.Constructor = CI;
+                    Entry.Constructor = Constructor;
                     m_ObjectTypes.Add(Entry);
                 }
             }
