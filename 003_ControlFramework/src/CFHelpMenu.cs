@@ -73,7 +73,7 @@ namespace ControlFramework
 
             IBCEditor[] Editors = EditorList.ToArray();
 
-            string BoxTitle = BCUserTextManager.UserTextManager.GetText((GlobalTextID)100007, "All Versions");
+            string BoxTitle = BCUserTextManager.UserTextManager.GetText(100007, "All Versions");
 
             BCDialog VersionBox = new BCDialog(Editors, BoxTitle, BCDialogButtonType.OK);
 

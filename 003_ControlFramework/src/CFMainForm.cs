@@ -71,8 +71,7 @@ namespace ControlFramework
                 // Invoke.
                 if (this.InvokeRequired)
                 {
-                    SetStringDelegate TmpDelegate = SetStatus;
-                    this.Invoke(TmpDelegate, new object[] { value });
+                    this.Invoke(new SetStringDelegate(SetStatus), new object[] { value });
                 
                 }
                 else
@@ -93,8 +92,7 @@ namespace ControlFramework
                 // the form's control collection.
                 if (this.InvokeRequired)
                 {
-                    SetBoolDelegate TmpDelegate = DisplayStatus;
-                    this.Invoke(TmpDelegate, new object[] { value });
+                    this.Invoke(new SetBoolDelegate(DisplayStatus), new object[] { value });
                 
                 }
                 else

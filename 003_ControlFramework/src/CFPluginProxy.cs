@@ -59,9 +59,7 @@ namespace ControlFramework
                 // public parameterless constructor.
                 Type TypeToLoad = PluginDLL.GetType(m_PluginName + ".PluginStart");
 
-                object TmpPS = Activator.CreateInstance(TypeToLoad);
-
-                m_TypedPluginStarter = TmpPS as ICFPluginStarter;
+                m_TypedPluginStarter = Activator.CreateInstance(TypeToLoad) as ICFPluginStarter;
 
                 if (m_TypedPluginStarter != null)
                 {
@@ -78,7 +76,7 @@ namespace ControlFramework
                 {
                     MessageBox.Show("No correct plugin starter class available", "Exception loading DLL: " + m_DllName);
                     return false;
-                };
+                }
 
             }
             catch (Exception ex)
