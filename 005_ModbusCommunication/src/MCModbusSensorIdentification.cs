@@ -681,11 +681,11 @@ namespace ModbusCommunication
         {
             get
             {
-                return (uint)GetLittleEndienData(m_MessageData, 10, 1);
+                return (uint)GetLittleEndienData(m_MessageData, MODBUS_DATA_INDEX, 1);
             }
             set
             {
-                SetLittleEndienData(m_MessageData, 10, (int)value & 0xFF, 1);
+                SetLittleEndienData(m_MessageData, MODBUS_DATA_INDEX, (int)value & 0xFF, 1);
             }
         }
 
@@ -727,11 +727,11 @@ namespace ModbusCommunication
         {
             get
             {
-                return (uint)GetLittleEndienData(m_MessageData, 10, 1);
+                return (uint)GetLittleEndienData(m_MessageData, MODBUS_DATA_INDEX, 1);
             }
             set
             {
-                SetLittleEndienData(m_MessageData, 10, (int)value & 0xFF, 1);
+                SetLittleEndienData(m_MessageData, MODBUS_DATA_INDEX, (int)value & 0xFF, 1);
             }
         }
 

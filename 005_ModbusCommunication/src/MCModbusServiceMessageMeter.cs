@@ -359,7 +359,7 @@ namespace ModbusCommunication
                 // are discarded.
                 for (int Position = 0; Position < 6; Position++)
                 {
-                    l_MACByte = (byte)(l_MAC & (int)0xFF);
+                    l_MACByte = (byte)(l_MAC & 0xFF);
                     l_MAC >>= 8;
                     m_MessageData[5 + MODBUS_METERMAC_INDEX - Position] = l_MACByte;
                 }

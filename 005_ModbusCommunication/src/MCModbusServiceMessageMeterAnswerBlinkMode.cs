@@ -9,7 +9,7 @@ namespace ModbusCommunication
 
         public int SerialNumber
         {
-            get { return (int)GetLittleEndienData(m_MessageData, MODBUS_CENTRAL_UNIT_SERIAL_NUMBER_INDEX, 4); }
+            get { return GetLittleEndienData(m_MessageData, MODBUS_CENTRAL_UNIT_SERIAL_NUMBER_INDEX, 4); }
             set { SetLittleEndienData(m_MessageData, MODBUS_CENTRAL_UNIT_SERIAL_NUMBER_INDEX, value, 4); }
         }
 
@@ -18,7 +18,7 @@ namespace ModbusCommunication
         /// </summary>
         public int BlinkMode
         {
-            get { return (int)GetLittleEndienData(m_MessageData, MODBUS_SENSOR_BLINK_MODE_INDEX, 1); }
+            get { return GetLittleEndienData(m_MessageData, MODBUS_SENSOR_BLINK_MODE_INDEX, 1); }
             set { SetLittleEndienData(m_MessageData, MODBUS_SENSOR_BLINK_MODE_INDEX, value, 1); }
         }
         public MCModbusServiceMessageMeterAnswerBlinkMode(IECCollector ErrorCollector) : base(ErrorCollector)

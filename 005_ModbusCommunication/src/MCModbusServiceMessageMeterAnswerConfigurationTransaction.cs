@@ -6,8 +6,8 @@ namespace ModbusCommunication
 	{
 		public uint Status
 		{
-            get { return (uint)GetLittleEndienData(m_MessageData, 0 + 10, 1); }
-            set { SetLittleEndienData(m_MessageData, 0 + 10, (int)value & 0xFF, 1); }
+            get { return (uint)GetLittleEndienData(m_MessageData, MODBUS_DATA_INDEX, 1); }
+            set { SetLittleEndienData(m_MessageData, MODBUS_DATA_INDEX, (int)value & 0xFF, 1); }
         }
 
         /// <summary>
@@ -15,8 +15,8 @@ namespace ModbusCommunication
         /// </summary>
         public ushort Checksum
         {
-            get { return (ushort)GetLittleEndienData(m_MessageData, 0 + 11, 2); }
-            set { SetLittleEndienData(m_MessageData, 0 + 11, value & 0xFFFF, 2); }
+            get { return (ushort)GetLittleEndienData(m_MessageData, 1 + MODBUS_DATA_INDEX, 2); }
+            set { SetLittleEndienData(m_MessageData, 1 + MODBUS_DATA_INDEX, value & 0xFFFF, 2); }
         }
 
 

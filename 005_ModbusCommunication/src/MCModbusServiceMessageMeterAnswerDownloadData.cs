@@ -6,8 +6,8 @@ namespace ModbusCommunication
 	{
 		public byte AddressOffset
 		{
-            get { return (byte)GetLittleEndienData(m_MessageData, 0 + 10, 1); }
-            set { SetLittleEndienData(m_MessageData, 0 + 10, value, 1); }
+            get { return (byte)GetLittleEndienData(m_MessageData, MODBUS_DATA_INDEX, 1); }
+            set { SetLittleEndienData(m_MessageData, MODBUS_DATA_INDEX, value, 1); }
         }
 
         public MCModbusServiceMessageMeterAnswerDownloadData(IECCollector ErrorCollector)
@@ -29,7 +29,7 @@ namespace ModbusCommunication
                 // end of the target.
                 if (TargetIndex < Data.Length)
                 {
-                    Data[TargetIndex] = m_MessageData[n + 10 + 1];
+                    Data[TargetIndex] = m_MessageData[n + MODBUS_DATA_INDEX + 1];
                     TargetIndex++;
                 }
             }

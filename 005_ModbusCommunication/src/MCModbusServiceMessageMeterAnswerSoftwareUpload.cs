@@ -9,8 +9,8 @@ namespace ModbusCommunication
 		/// </summary>
 		public uint Status
 		{
-            get { return (uint)GetLittleEndienData(m_MessageData, 0 + 10, 1); }
-            set { SetLittleEndienData(m_MessageData, 0 + 10, (int)value & 0xFF, 1); }
+            get { return (uint)GetLittleEndienData(m_MessageData, MODBUS_DATA_INDEX, 1); }
+            set { SetLittleEndienData(m_MessageData, MODBUS_DATA_INDEX, (int)value & 0xFF, 1); }
         }
 
         public MCModbusServiceMessageMeterAnswerSoftwareUpload(IECCollector ErrorCollector)

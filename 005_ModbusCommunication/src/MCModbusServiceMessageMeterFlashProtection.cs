@@ -15,9 +15,9 @@ namespace ModbusCommunication
         // Properties
         public char FlashProtectionStatus
         {
-            get { return (char)GetLittleEndienData(m_MessageData, FLASH_PROTECTION_STATUS_OFFSET + 10, 1); }
+            get { return (char)GetLittleEndienData(m_MessageData, FLASH_PROTECTION_STATUS_OFFSET + MODBUS_DATA_INDEX, 1); }
             // The char is passed on as its numeric code.
-            set { SetLittleEndienData(m_MessageData, FLASH_PROTECTION_STATUS_OFFSET + 10, value, 1); }
+            set { SetLittleEndienData(m_MessageData, FLASH_PROTECTION_STATUS_OFFSET + MODBUS_DATA_INDEX, value, 1); }
         }
 
         public MCModbusServiceMessageMeterFlashProtection(IECCollector ErrorCollector) : base(ErrorCollector)

@@ -9,8 +9,8 @@ namespace ModbusCommunication
         /// </summary>
         public byte AddressOffset
         {
-            get { return (byte)GetLittleEndienData(m_MessageData, 0 + 10, 1); }
-            set { SetLittleEndienData(m_MessageData, 0 + 10, value, 1); }
+            get { return (byte)GetLittleEndienData(m_MessageData, MODBUS_DATA_INDEX, 1); }
+            set { SetLittleEndienData(m_MessageData, MODBUS_DATA_INDEX, value, 1); }
         }
 
         public MCModbusServiceMessageMeterGetDownloadData(IECCollector ErrorCollector)

@@ -24,30 +24,28 @@ namespace ModbusCommunication
 
 
         // Properties
-        private const int MODBUS_DATA_ = 10;
-
         /// <summary>
         /// SequenceID, OperationMode and the validation type all share byte 10, so one message can
         /// carry only one of them.
         /// </summary>
         public uint SequenceID
         {
-            get { return (uint)GetLittleEndienData(m_MessageData, MODBUS_DATA_, 1); }
+            get { return (uint)GetLittleEndienData(m_MessageData, MODBUS_DATA_INDEX, 1); }
             // Only the low byte is stored, so a value of 0x105 goes out as 0x05.
-            set { SetLittleEndienData(m_MessageData, MODBUS_DATA_, (int)value & 0xFF, 1); }
+            set { SetLittleEndienData(m_MessageData, MODBUS_DATA_INDEX, (int)value & 0xFF, 1); }
         }
 
         public T_OperationMode OperationMode
         {
-            get { return (T_OperationMode)GetLittleEndienData(m_MessageData, MODBUS_DATA_, 1); }
-            set { SetLittleEndienData(m_MessageData, MODBUS_DATA_, (int)value, 1); }
+            get { return (T_OperationMode)GetLittleEndienData(m_MessageData, MODBUS_DATA_INDEX, 1); }
+            set { SetLittleEndienData(m_MessageData, MODBUS_DATA_INDEX, (int)value, 1); }
         }
 
         public T_SyncState SyncState
         {
             // The sync state sits four bytes after the first data byte, at byte 14.
-            get { return (T_SyncState)GetLittleEndienData(m_MessageData, MODBUS_DATA_ +4, 1); }
-            set { SetLittleEndienData(m_MessageData, MODBUS_DATA_ +4, (int)value, 1); }
+            get { return (T_SyncState)GetLittleEndienData(m_MessageData, MODBUS_DATA_INDEX +4, 1); }
+            set { SetLittleEndienData(m_MessageData, MODBUS_DATA_INDEX +4, (int)value, 1); }
         }
 
         public enum T_ValidationType
@@ -73,7 +71,7 @@ namespace ModbusCommunication
         public int ValidationValue
         {
             // The four bytes are read least significant first, so bytes 01 00 00 00 give 1.
-            get { return (int)GetLittleEndienData(m_MessageData, MODBUS_VALIDATION_VALUE, 4); }
+            get { return GetLittleEndienData(m_MessageData, MODBUS_VALIDATION_VALUE, 4); }
             set { SetLittleEndienData(m_MessageData, MODBUS_VALIDATION_VALUE, value, 4); }
         }
 

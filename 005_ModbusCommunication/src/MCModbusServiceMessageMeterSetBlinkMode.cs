@@ -27,7 +27,7 @@ namespace ModbusCommunication
 
         public int SerialNumber
         {
-            get { return (int)GetLittleEndienData(m_MessageData, MODBUS_CENTRAL_UNIT_SERIAL_NUMBER_INDEX, 4); }
+            get { return GetLittleEndienData(m_MessageData, MODBUS_CENTRAL_UNIT_SERIAL_NUMBER_INDEX, 4); }
             set { SetLittleEndienData(m_MessageData, MODBUS_CENTRAL_UNIT_SERIAL_NUMBER_INDEX, value, 4); }
         }
 

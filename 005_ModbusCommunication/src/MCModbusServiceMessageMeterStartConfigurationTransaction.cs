@@ -16,15 +16,15 @@ namespace ModbusCommunication
         }
         public T_ConfigurationDownloadFunctionType FunctionType
         {
-            get { return (T_ConfigurationDownloadFunctionType)GetLittleEndienData(m_MessageData, 0 + 10, 1); }
-            set { SetLittleEndienData(m_MessageData, 0 + 10, (int)value, 1); }
+            get { return (T_ConfigurationDownloadFunctionType)GetLittleEndienData(m_MessageData, MODBUS_DATA_INDEX, 1); }
+            set { SetLittleEndienData(m_MessageData, MODBUS_DATA_INDEX, (int)value, 1); }
         }
 
         public uint ConfigurationPage
         {
-            get { return (uint)GetLittleEndienData(m_MessageData, 1 + 10, 1); }
+            get { return (uint)GetLittleEndienData(m_MessageData, 1 + MODBUS_DATA_INDEX, 1); }
             // Pages are limited to 0 to 255 by the mask; a page of 256 is sent as 0.
-            set { SetLittleEndienData(m_MessageData, 1 + 10, (int)value & 0xFF, 1); }
+            set { SetLittleEndienData(m_MessageData, 1 + MODBUS_DATA_INDEX, (int)value & 0xFF, 1); }
         }
 
 

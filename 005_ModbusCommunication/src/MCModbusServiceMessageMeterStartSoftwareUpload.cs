@@ -10,16 +10,16 @@ namespace ModbusCommunication
         /// </summary>
         public uint Startaddress
         {
-            get { return (uint)GetLittleEndienData(m_MessageData, 0 + 10, 4); }
+            get { return (uint)GetLittleEndienData(m_MessageData, MODBUS_DATA_INDEX, 4); }
             // The cast to int keeps the bit pattern, so an address above 0x7FFFFFFF is still
             // written as four bytes.
-            set { SetLittleEndienData(m_MessageData, 0 + 10, (int)value, 4); }
+            set { SetLittleEndienData(m_MessageData, MODBUS_DATA_INDEX, (int)value, 4); }
         }
 
         public uint Endaddress
         {
-            get { return (uint)GetLittleEndienData(m_MessageData, 4 + 10, 4); }
-            set { SetLittleEndienData(m_MessageData, 4 + 10, (int)value, 4); }
+            get { return (uint)GetLittleEndienData(m_MessageData, 4 + MODBUS_DATA_INDEX, 4); }
+            set { SetLittleEndienData(m_MessageData, 4 + MODBUS_DATA_INDEX, (int)value, 4); }
         }
 
         public MCModbusServiceMessageMeterStartSoftwareUpload(IECCollector ErrorCollector)

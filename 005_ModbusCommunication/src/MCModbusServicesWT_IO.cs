@@ -54,8 +54,8 @@ namespace ModbusCommunication
 
       // Byte 6 holds the unit id 0x01 and byte 7 the function code, following the Modbus TCP
       // header.
-      m_MessageData[6] = 0x01;
-      m_MessageData[7] = Command;
+      m_MessageData[MODBUS_ADDRESS_INDEX] = 0x01;
+      m_MessageData[MODBUS_FUNCTIONINDEX] = Command;
 		}
 	}
 
@@ -103,7 +103,7 @@ namespace ModbusCommunication
         {
             // Reads the two bytes at offset 9 little-endian, which differs from the big-endian
             // encoding used for the other fields of this device.
-            get { return (int)GetLittleEndienData(m_MessageData, 9, 2); }
+            get { return GetLittleEndienData(m_MessageData, 9, 2); }
         }
     }  
 }
