@@ -25,7 +25,7 @@ namespace Transducer
          //First initialize member variables...
          m_ErrorCollector = ErrorCollector;
          // Both members must be set before Init runs, because Init reads
-         // m_SensorProxy.Developmnent and binds editor delegates to methods of m_SensorProxy.
+         // m_SensorProxy.Development and binds editor delegates to methods of m_SensorProxy.
          m_SensorProxy    = SensorProxy;
 
          Init();
@@ -166,8 +166,8 @@ namespace Transducer
          Zeile++;
 
          // The identification editors from here on are bound straight to getters of m_SensorProxy.
-         // The Developmnent flag is passed through as it stands.
-         m_ArticleNumberEditor            = new SSTStringEditor(TextIDs.SSTArticleNumber, "",     true, m_SensorProxy.Developmnent);
+         // The Development flag is passed through as it stands.
+         m_ArticleNumberEditor            = new SSTStringEditor(TextIDs.SSTArticleNumber, "",     true, m_SensorProxy.Development);
          m_ArticleNumberEditor.Location   = BCConstants.GetLocation(0, Zeile);
          m_ArticleNumberEditor.GetStringValue += new SSTStringEditor.GetStringValueHandler(m_SensorProxy.GetCentralUnitArticleNumber);
          this.Controls.Add(m_ArticleNumberEditor);
@@ -185,25 +185,25 @@ namespace Transducer
          this.Controls.Add(m_SoftwareVersionEditor);
          Zeile++;
          
-         m_ConfigurationVersionEditor           = new SSTIntegerEditor(TextIDs.SSTConfigurationVersion, 1, true, m_SensorProxy.Developmnent);
+         m_ConfigurationVersionEditor           = new SSTIntegerEditor(TextIDs.SSTConfigurationVersion, 1, true, m_SensorProxy.Development);
          m_ConfigurationVersionEditor.Location  = BCConstants.GetLocation(0, Zeile);
          m_ConfigurationVersionEditor.GetIntegerValue += new SSTIntegerEditor.GetIntegerValueHandler(m_SensorProxy.GetCentralUnitConfigVersion);
          this.Controls.Add(m_ConfigurationVersionEditor);
          Zeile++;
 
-         m_BoardTypeEditor                    = new SSTIntegerEditor(TextIDs.SSTBoardType, 1, true, m_SensorProxy.Developmnent);
+         m_BoardTypeEditor                    = new SSTIntegerEditor(TextIDs.SSTBoardType, 1, true, m_SensorProxy.Development);
          m_BoardTypeEditor.Location           = BCConstants.GetLocation(0, Zeile);
          m_BoardTypeEditor.GetIntegerValue   += new SSTIntegerEditor.GetIntegerValueHandler(m_SensorProxy.GetCentralUnitBoardType);
          this.Controls.Add(m_BoardTypeEditor);
          Zeile++;
 
-         m_BoardVersionEditor                 = new SSTIntegerEditor(TextIDs.SSTBoardVersion, 1, true, m_SensorProxy.Developmnent);
+         m_BoardVersionEditor                 = new SSTIntegerEditor(TextIDs.SSTBoardVersion, 1, true, m_SensorProxy.Development);
          m_BoardVersionEditor.Location        = BCConstants.GetLocation(0, Zeile);
          m_BoardVersionEditor.GetIntegerValue+= new SSTIntegerEditor.GetIntegerValueHandler(m_SensorProxy.GetCentralUnitBoardVersion);
          this.Controls.Add(m_BoardVersionEditor);
          Zeile++;
 
-         m_OperationModeEditor                 = new SSTIntegerEditor(TextIDs.OperationMode, 0, true, m_SensorProxy.Developmnent);
+         m_OperationModeEditor                 = new SSTIntegerEditor(TextIDs.OperationMode, 0, true, m_SensorProxy.Development);
          m_OperationModeEditor.Location        = BCConstants.GetLocation(0, Zeile);
          // Operation mode is read through a diagnosis message in this class instead of a proxy
          // getter.
@@ -211,13 +211,13 @@ namespace Transducer
          this.Controls.Add(m_OperationModeEditor);
          Zeile++;
 
-         m_SerialNumberEditor                 = new SSTIntegerEditor(TextIDs.SSTSerialNumber, 0, true, m_SensorProxy.Developmnent);
+         m_SerialNumberEditor                 = new SSTIntegerEditor(TextIDs.SSTSerialNumber, 0, true, m_SensorProxy.Development);
          m_SerialNumberEditor.Location        = BCConstants.GetLocation(0, Zeile);
          m_SerialNumberEditor.GetIntegerValue +=new SSTIntegerEditor.GetIntegerValueHandler(m_SensorProxy.GetCentralUnitSerialNumber);
          this.Controls.Add(m_SerialNumberEditor);
          Zeile++;
 
-         m_DateCodeEditor              = new SSTDateCodeEditor(TextIDs.SSTDateCode, true, m_SensorProxy.Developmnent);
+         m_DateCodeEditor              = new SSTDateCodeEditor(TextIDs.SSTDateCode, true, m_SensorProxy.Development);
          m_DateCodeEditor.Location     = BCConstants.GetLocation(0, Zeile);
          m_DateCodeEditor.GetDateCode  += new SSTDateCodeEditor.GetDateCodeHandler(m_SensorProxy.GetCentralUnitDateCode);
          this.Controls.Add(m_DateCodeEditor);

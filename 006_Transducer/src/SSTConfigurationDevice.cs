@@ -30,7 +30,7 @@ namespace Transducer
 
         public int ID
         {
-            set { m_ID = (Int32)value; }
+            set { m_ID = value; }
             get { return m_ID; }
         }
 

@@ -318,7 +318,7 @@ namespace Transducer
                     cMenu.MenuItems.Add(mValues);
 
                     // Flash protection is offered only when the proxy is in development mode.
-                    if (m_SensorProxy.Developmnent == true)
+                    if (m_SensorProxy.Development == true)
                     {
                         MenuItem mFlashProtect = new MenuItem();
                         mFlashProtect.Text = SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.FLASHPROTECT);
@@ -374,7 +374,7 @@ namespace Transducer
                 BCDialog.DialogButtonTypes.OK_Cancel_Reset);
 
             // Development mode needs a taller dialog for its extra settings.
-            if (m_SensorProxy.Developmnent)
+            if (m_SensorProxy.Development)
                 ByDialog.Height = 610;
             else
                 ByDialog.Height = 400;
@@ -511,8 +511,7 @@ namespace Transducer
         {
             if (SSTSystem.TheSystem.Preferences.AutomaticRefresh)
             {
-                bool bRes = m_SensorProxy.ScanConfiguration(false);
-                if (bRes == false)
+                if (m_SensorProxy.ScanConfiguration(false) == false)
                     SSTSystem.TheSystem.Preferences.AutomaticRefresh = false;
             }
         }

@@ -96,13 +96,13 @@ namespace Transducer
       this.Controls.Add(m_ConfigurationVersionEditor);
       lRow++;
 
-      m_BoardTypeEditor                  = new SSTIntegerEditor(87, 1, true, m_SensorProxy.Developmnent);
+      m_BoardTypeEditor                  = new SSTIntegerEditor(87, 1, true, m_SensorProxy.Development);
       m_BoardTypeEditor.Location         = BasicControls.BCConstants.GetLocation(lOffset, lRow);
       m_BoardTypeEditor.GetIntegerValue += new SSTIntegerEditor.GetIntegerValueHandler(m_BoardTypeEditor_GetBoardType);
       this.Controls.Add(m_BoardTypeEditor);
       lRow++;
 
-      m_BoardVersionEditor                  = new SSTIntegerEditor(88, 1, true, m_SensorProxy.Developmnent);
+      m_BoardVersionEditor                  = new SSTIntegerEditor(88, 1, true, m_SensorProxy.Development);
       m_BoardVersionEditor.Location         = BasicControls.BCConstants.GetLocation(lOffset, lRow);
       m_BoardVersionEditor.GetIntegerValue += new SSTIntegerEditor.GetIntegerValueHandler(m_BoardVersionEditor_GetBoardVersion);
       this.Controls.Add(m_BoardVersionEditor);

@@ -39,7 +39,7 @@ namespace Transducer
 
 		private void About_Click(object sender, EventArgs e)
 		{
-			MessageBox.Show(String.Format("{0}: {1}", (string)SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.VERSION), "V1.07.000"), SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.VERSION));
+			MessageBox.Show(String.Format("{0}: {1}", SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.VERSION), SSTSystem.PROGRAMVERSION), SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.VERSION));
 		}
 
 		/// <summary>

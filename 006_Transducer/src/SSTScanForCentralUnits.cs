@@ -438,12 +438,12 @@ namespace Transducer
 							// anything else shows the answer-error status.
 							if (Response[0x0a] == 0x00) { UploadStatus = true; } else { UploadStatus = false; }
 							// Byte 0x0B reserved
-							int HardwareProvider = (int)SSTHelpers.GetLittleEndienValue(Response, 0x0c, 4);
+							int HardwareProvider = SSTHelpers.GetLittleEndienValue(Response, 0x0c, 4);
 
 							if (HardwareProvider == 0) { DispHardwareVersion = "iPSensor"; }
 							if (HardwareProvider == 1) { DispHardwareVersion = "ipsensor"; }
 							if (HardwareProvider == 2) { DispHardwareVersion = "ENERGYSENS"; }
-							serialnumber = (int)SSTHelpers.GetLittleEndienValue(Response, 0x10, 4);
+							serialnumber = SSTHelpers.GetLittleEndienValue(Response, 0x10, 4);
 							// The address shown is the sender's address, taken from the packet
 							// rather than from its payload.
 							DispIPAdress = m_udpCommandBoardcastAnswer.Address.ToString();

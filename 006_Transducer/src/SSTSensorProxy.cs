@@ -30,37 +30,9 @@ namespace Transducer
 
         public delegate void ProgressHandler(int Progress);
 
-        private ProgressHandler h = null;
+        public event ProgressHandler UploadProgress;
 
-        /// <summary>
-        /// The handler is added and removed lock-free. CompareExchange retries until no other
-        /// thread changed h in between, so concurrent subscribers are not lost.
-        /// </summary>
-        public event ProgressHandler UploadProgress
-        {
-            add
-            {
-                ProgressHandler ph;
-
-                do
-                {
-                    ph = h;
-                }
-                while (ph != System.Threading.Interlocked.CompareExchange<ProgressHandler>(ref h, (ProgressHandler)Delegate.Combine(ph, value), ph));
-            }
-            remove
-            {
-                ProgressHandler ph;
-
-                do
-                {
-                    ph = h;
-                }
-                while (ph != System.Threading.Interlocked.CompareExchange<ProgressHandler>(ref h, (ProgressHandler)Delegate.Remove(ph, value), ph));
-            }
-        }
-
-        public bool Developmnent
+        public bool Development
         {
             get { return m_Development; }
         }
@@ -1509,9 +1481,7 @@ namespace Transducer
             {
                 GetCentralUnitHardwareProvider();
 
-                string s = GetExternalArticleNumber(GetCentralUnitHardwareProvider(), answerArticle.GetArticle());
-
-                return s;
+                return GetExternalArticleNumber(GetCentralUnitHardwareProvider(), answerArticle.GetArticle());
             }
 
             ShowConnectionError();
@@ -1992,9 +1962,7 @@ namespace Transducer
             uint[] firmwareVersion = new uint[3];
             for(int i = 0; i < 3; i++)
             {
-                string t = Regex.Replace(elements[i], "^[a-zA-Z]*", "");
-
-                firmwareVersion[i] = System.Convert.ToUInt32(t);
+                firmwareVersion[i] = System.Convert.ToUInt32(Regex.Replace(elements[i], "^[a-zA-Z]*", ""));
             }
 
             // Firmware with a major version below 2 is rejected. The sensor is sent back to its
@@ -2233,9 +2201,9 @@ namespace Transducer
                         // here.
                         if(oldPercent < 100)
                         {
-                            if(h != null)
+                            if(UploadProgress != null)
                             {
-                                h(100);
+                                UploadProgress(100);
                             }
                         }
 
@@ -2279,9 +2247,9 @@ namespace Transducer
 
                 if(actualPercent != oldPercent)
                 {
-                    if(h != null)
+                    if(UploadProgress != null)
                     {
-                        h(actualPercent);
+                        UploadProgress(actualPercent);
                     }
                     oldPercent = actualPercent;
                 }
@@ -2510,9 +2478,9 @@ namespace Transducer
                         {
                             if(oldPercent < 100)
                             {
-                                if(h != null)
+                                if(UploadProgress != null)
                                 {
-                                    h(100);
+                                    UploadProgress(100);
                                 }
                             }
 
@@ -2534,9 +2502,9 @@ namespace Transducer
 
                 if(actualPercent != oldPercent)
                 {
-                    if(h != null)
+                    if(UploadProgress != null)
                     {
-                        h(actualPercent);
+                        UploadProgress(actualPercent);
                     }
                     oldPercent = actualPercent;
                 }
@@ -2644,9 +2612,7 @@ namespace Transducer
             uint[] firmwareVersion = new uint[3];
             for(int i = 0; i < 3; i++)
             {
-                string t = Regex.Replace(elements[i], "^[a-zA-Z]*", "");
-
-                firmwareVersion[i] = System.Convert.ToUInt32(t);
+                firmwareVersion[i] = System.Convert.ToUInt32(Regex.Replace(elements[i], "^[a-zA-Z]*", ""));
             }
 
             // Firmware with a major version below 2 is rejected, and the central unit is switched

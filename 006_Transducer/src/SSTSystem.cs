@@ -154,7 +154,7 @@ namespace Transducer
 			{
 				m_Preferences=new SSTPreferences();
 			}
-			m_PluginInterface.ControlInterface.PluginHeader=String.Format("Transducer Control");
+			m_PluginInterface.ControlInterface.PluginHeader="Transducer Control";
 			// get the configuration
 			m_ConfigurationFile=m_PluginInterface.BaseDirectory+"\\SSTConfiguration.xml";
 			// Unlike the preferences, the configuration file is mandatory. If it is missing or

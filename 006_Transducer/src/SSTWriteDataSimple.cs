@@ -70,8 +70,7 @@ namespace Transducer
 				// add the registers that are to be read
 				for (int iRegister = 0; iRegister < m_ConfigurationBase.Registers.Count; iRegister++)
 				{
-					int Di = m_ConfigurationBase.Registers[iRegister].Device;
-					int DeviceIndex = m_ConfigurationBase.GetDeviceIndex(Di);
+					int DeviceIndex = m_ConfigurationBase.GetDeviceIndex(m_ConfigurationBase.Registers[iRegister].Device);
 					string DeviceName = "";
 					if (DeviceIndex >= 0)
 					{
@@ -88,16 +87,13 @@ namespace Transducer
 				csvRow.Append(Environment.NewLine);
 				csvRow2.Append(Environment.NewLine);
 				csvRow3.Append(Environment.NewLine);
-				string csvRow_String = csvRow.ToString();
-				string csvRow_String2 = csvRow2.ToString();
-				string csvRow_String3 = csvRow3.ToString();
 				// Creating the writer overwrites DefaultFile, so each new control starts a fresh
 				// log.
 				using (StreamWriter file = new StreamWriter(DefaultFile))
 				{
-					file.Write(csvRow_String);
-					file.Write(csvRow_String2);
-					file.Write(csvRow_String3);
+					file.Write(csvRow.ToString());
+					file.Write(csvRow2.ToString());
+					file.Write(csvRow3.ToString());
 					file.Write(Environment.NewLine);
 				}
 				// The editor is started once the header is written, so it shows the fresh file.
@@ -332,10 +328,9 @@ namespace Transducer
 				}
 			}
 			FileData.Append(Environment.NewLine);
-			string FinalT = FileData.ToString();
 			using (StreamWriter w = File.AppendText(DefaultFile))
 			{
-				w.Write(FinalT);
+				w.Write(FileData.ToString());
 			}
 		}
 		

@@ -224,9 +224,9 @@ namespace Transducer
             // Configure AutomaticReloadConfiguration
             m_AutomaticCheckboxLabel = new BCLabel();
             m_AutomaticCheckboxLabel.SetUserTextID(SSTUserTextManager.UserText, TextID.AutomaticScan);
-            // Placed by hand using the same 10 + 30 per row spacing as the grid, with 5 extra
-            // pixels to line the label up with the checkbox.
-            m_AutomaticCheckboxLabel.Location = new System.Drawing.Point(100, ((10 + (30 * ly)) + 5));
+            // Placed by hand using the row spacing of the grid, with 5 extra pixels to line the
+            // label up with the checkbox.
+            m_AutomaticCheckboxLabel.Location = new System.Drawing.Point(100, BCConstants.STANDARD_ROW_FIRST_POSITION + BCConstants.STANDARD_ROW_DISTANCE * ly + 5);
             m_AutomaticCheckboxLabel.Width = 30;
             this.Controls.Add(m_AutomaticCheckboxLabel);
             m_AutomaticRefreshConfigCheckbox = new CheckBox();
@@ -308,7 +308,7 @@ namespace Transducer
 
             BCDialog DiaLogBox = new BCDialog(scanControl, SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.FIND_BASE_UNITS), BCMessageBoxButtons.OK);
 
-            DiaLogBox.Height = 250;
+            DiaLogBox.Height = BCConstants.STANDARD_DIALOG_HEIGHT;
             DiaLogBox.Width = 1150;
             DiaLogBox.ShowDialog();
             DiaLogBox.Dispose();
@@ -495,7 +495,7 @@ namespace Transducer
             BCDialog ConfigCentralUnitDialog = new BCDialog(configDetail, SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.BASECONFIGURATION), BCMessageBoxButtons.OK);
 		
 			// The dialog is taller in development mode, presumably for extra fields.
-			if (m_SensorProxy.Developmnent == true)
+			if (m_SensorProxy.Development == true)
 				ConfigCentralUnitDialog.Height = 980;
 			else
 				ConfigCentralUnitDialog.Height = 590;

@@ -19,9 +19,9 @@ namespace Transducer
             // write handler.
             if (m_SensorProxy.GetSerialConfig(out Baud, out ParityType, out Stopbits))
             {
-               m_SerialBaudEditor.Value     = (T_Baudrate)(int)Baud;
-               m_SerialParityEditor.Value   = (T_Parity)(int)ParityType;
-               m_SerialStopbitsEditor.Value = (T_Stopbits)(int)Stopbits;
+               m_SerialBaudEditor.Value     = (T_Baudrate)Baud;
+               m_SerialParityEditor.Value   = (T_Parity)ParityType;
+               m_SerialStopbitsEditor.Value = (T_Stopbits)Stopbits;
             }
          } // using
       } // m_ReadSerialConfigButton_Click
