@@ -24,8 +24,7 @@ namespace BasicControls
 		{
 			// The row for the current Index is returned and Index is then incremented. For
 			// example, Index 0 gives 10, then Index 1 gives 40.
-			int y = BCConstants.STANDARD_ROW_FIRST_POSITION + BCConstants.STANDARD_ROW_DISTANCE * Index++;
-			return y;
+			return BCConstants.STANDARD_ROW_FIRST_POSITION + BCConstants.STANDARD_ROW_DISTANCE * Index++;
 		}
 
 		/// <summary>
