@@ -93,7 +93,7 @@ namespace Tests
             m_App.ConnectTCP(m_Server.TcpPort);
 
             Assert.Equal(SSTSensorProxy.T_ConnectionType.Application, m_App.Proxy.ConnectionAvailable);
-            Assert.Equal((int)MCModbusServiceMessageMeterSetBlinkMode.T_BlinkMode.ShowPassive, m_Server.Unit.BlinkRequests[0][1]);
+            Assert.Equal((int)MCModbusServiceMessageMeterSetBlinkMode.T_BlinkMode.BlinkMode_Standard, m_Server.Unit.BlinkRequests[0][1]);
             Assert.Equal(new[] { 1, 2, 3 }, Assigned().Select(s => s.SensorID).ToArray());
             Assert.Equal(new[] { 20000012 }, Unassigned().Select(s => s.SerialNumber).ToArray());
             Point Place = m_App.UI(() => App.Field<SSTConfigurationSensorPlace[]>(m_List, "m_SensorPlaces")[1].Location);
@@ -279,9 +279,9 @@ namespace Tests
             MethodInfo Enter = typeof(SSTConfigurationSensor).GetMethod("SSTConfigurationSensor_MouseEnter", BindingFlags.Instance | BindingFlags.NonPublic);
             MethodInfo Leave = typeof(SSTConfigurationSensor).GetMethod("SSTConfigurationSensor_MouseLeave", BindingFlags.Instance | BindingFlags.NonPublic);
             m_App.UI(() => Enter.Invoke(Tile, new object[] { Tile, EventArgs.Empty }));
-            Assert.Equal(new[] { 20000002, (int)MCModbusServiceMessageMeterSetBlinkMode.T_BlinkMode.ShowActive }, m_Server.Unit.BlinkRequests.Last());
+            Assert.Equal(new[] { 20000002, (int)MCModbusServiceMessageMeterSetBlinkMode.T_BlinkMode.BlinkMode_Identification }, m_Server.Unit.BlinkRequests.Last());
             m_App.UI(() => Leave.Invoke(Tile, new object[] { Tile, EventArgs.Empty }));
-            Assert.Equal((int)MCModbusServiceMessageMeterSetBlinkMode.T_BlinkMode.ShowPassive, m_Server.Unit.BlinkRequests.Last()[1]);
+            Assert.Equal((int)MCModbusServiceMessageMeterSetBlinkMode.T_BlinkMode.BlinkMode_Standard, m_Server.Unit.BlinkRequests.Last()[1]);
         }
 
         /// <summary>

@@ -617,8 +617,7 @@ namespace ModbusCommunication
         public enum T_ValidationType
         {
             CheckSum = 1,
-            SoftwareKey = 2,
-            Key = SoftwareKey
+            SoftwareKey = 2
         }
 
         public T_ValidationType ValidationType

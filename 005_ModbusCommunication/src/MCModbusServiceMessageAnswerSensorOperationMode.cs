@@ -26,12 +26,6 @@ namespace ModbusCommunication
             Undefined = 3,
             UnableToSynchronize = 4,
             NotResponding=5,
-            /// <summary>
-            /// The sensor measures: synchronized with the central unit.
-            /// </summary>
-            Operation = SynchronizedMode,
-            normal = SynchronizedMode,
-            SensorMode_OperationMode = SynchronizedMode,
             SensorMode_AdjustmentMode = 6,
      
        };

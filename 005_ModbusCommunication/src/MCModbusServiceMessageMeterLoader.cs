@@ -12,8 +12,6 @@ namespace ModbusCommunication
         {
             OperationModeMeasuring = 0x00,
             OperationModeUpdate    = 0x01,
-            Operation              = OperationModeMeasuring,
-            Identification         = OperationModeUpdate,
         }
 
         public enum T_SyncState
@@ -52,7 +50,6 @@ namespace ModbusCommunication
         {
             CheckSum    = 0x1,
             SoftwareKey = 0x02,
-            Key         = SoftwareKey,
         }
 
         /// <summary>

@@ -11,8 +11,6 @@ namespace ModbusCommunication
             BlinkMode_Identification = 3,
             BlinkMode_Off = 4,
             BlinkMode_On = 5,
-            ShowPassive = BlinkMode_Standard,
-            ShowActive = BlinkMode_Identification,
             /// <summary>
             /// Ends the display and makes the central unit keep the changed configuration.
             /// </summary>

@@ -535,7 +535,7 @@ namespace Transducer
                         if (true == m_SensorAssigned)
                         {
                             if (m_SensorOperationMode ==
-                                MCModbusServiceMessageAnswerSensorOperationMode.T_SensorMode.SensorMode_OperationMode)
+                                MCModbusServiceMessageAnswerSensorOperationMode.T_SensorMode.SynchronizedMode)
                                 BackColor = Color.Green;
                             else
                                 if (m_SensorOperationMode ==

@@ -270,7 +270,7 @@ namespace Transducer
 				m_AssignedSensors[i].Location = pos;
                 // An error indicator is kept while the operating mode is not normal; any other
                 // indicator is reset to normal.
-                if ((m_AssignedSensors[i].BlinkIndicatorType != BlinkIndicatorType.Error) || (m_AssignedSensors[i].SensorOpMode == ModbusCommunication.MCModbusServiceMessageAnswerSensorOperationMode.T_SensorMode.normal))
+                if ((m_AssignedSensors[i].BlinkIndicatorType != BlinkIndicatorType.Error) || (m_AssignedSensors[i].SensorOpMode == ModbusCommunication.MCModbusServiceMessageAnswerSensorOperationMode.T_SensorMode.SynchronizedMode))
                     m_AssignedSensors[i].BlinkIndicatorType = BlinkIndicatorType.Normal;
 			}
 
@@ -487,7 +487,7 @@ namespace Transducer
 						if (m_AssignedSensors[i].SerialNumber == serialNumber)
 						{
 							m_AssignedSensors[i].SensorOpMode = mode;
-							if (mode != ModbusCommunication.MCModbusServiceMessageAnswerSensorOperationMode.T_SensorMode.normal)
+							if (mode != ModbusCommunication.MCModbusServiceMessageAnswerSensorOperationMode.T_SensorMode.SynchronizedMode)
 							{
 								m_AssignedSensors[i].BlinkIndicatorType = BlinkIndicatorType.Error;
 							}
@@ -504,7 +504,7 @@ namespace Transducer
 						if (m_UnassignedSensors[i].SerialNumber == serialNumber)
 						{
 							m_UnassignedSensors[i].SensorOpMode = mode;
-							if (mode != ModbusCommunication.MCModbusServiceMessageAnswerSensorOperationMode.T_SensorMode.normal)
+							if (mode != ModbusCommunication.MCModbusServiceMessageAnswerSensorOperationMode.T_SensorMode.SynchronizedMode)
 							{
 								m_UnassignedSensors[i].BlinkIndicatorType = BlinkIndicatorType.Error;
 							}

@@ -430,7 +430,7 @@ namespace Transducer
 
                 MCModbusServiceMessageMeterSetBlinkMode setBlinkMode = new MCModbusServiceMessageMeterSetBlinkMode(m_ErrorCollector);
                 MCModbusServiceMessageMeterAnswerBlinkMode encBlinkMode = new MCModbusServiceMessageMeterAnswerBlinkMode(m_ErrorCollector);
-                setBlinkMode.BlinkMode = MCModbusServiceMessageMeterSetBlinkMode.T_BlinkMode.ShowPassive;
+                setBlinkMode.BlinkMode = MCModbusServiceMessageMeterSetBlinkMode.T_BlinkMode.BlinkMode_Standard;
                 // If the blink request fails, the link is closed again through
                 // DisconnectFromCentralUnit.
                 if(!m_SensorInterface.CallSensor(setBlinkMode, encBlinkMode, 5000, 5000))
@@ -502,7 +502,7 @@ namespace Transducer
             {
                 if(RestartIdentification)
                 {
-                    this.SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.Identification);
+                    this.SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeUpdate);
                 }
                 scanSensors = this.ScanHardwareConfiguration(out serialNumbers, RestartIdentification);
 
@@ -518,7 +518,7 @@ namespace Transducer
 
                 if(RestartIdentification)
                 {
-                    this.SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.Operation);
+                    this.SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
                 }
 
                 return configSensors;
@@ -722,7 +722,7 @@ namespace Transducer
                         {
                             configurationSensor.SensorOpMode = opMode;
 
-                            if (opMode != MCModbusServiceMessageAnswerSensorOperationMode.T_SensorMode.Operation)
+                            if (opMode != MCModbusServiceMessageAnswerSensorOperationMode.T_SensorMode.SynchronizedMode)
                             {
                                 configurationSensor.BlinkIndicatorType = BlinkIndicatorType.Signal;
                             }
@@ -767,11 +767,11 @@ namespace Transducer
 
             if(ActiveSensor)
             {
-                blinkMessage.BlinkMode = MCModbusServiceMessageMeterSetBlinkMode.T_BlinkMode.ShowActive;
+                blinkMessage.BlinkMode = MCModbusServiceMessageMeterSetBlinkMode.T_BlinkMode.BlinkMode_Identification;
             }
             else
             {
-                blinkMessage.BlinkMode = MCModbusServiceMessageMeterSetBlinkMode.T_BlinkMode.ShowPassive;
+                blinkMessage.BlinkMode = MCModbusServiceMessageMeterSetBlinkMode.T_BlinkMode.BlinkMode_Standard;
             }
 
             m_SensorInterface.CallSensor(blinkMessage, blinkMessageAnswer,5000,5000);
@@ -1866,7 +1866,7 @@ namespace Transducer
 
             //********** requests loader mode
 
-            if(!SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.Identification))
+            if(!SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeUpdate))
             {
                 ShowConnectionError();
                 return false;
@@ -1902,7 +1902,7 @@ namespace Transducer
             if(!LoaderOK)
             {
                 MessageBox.Show(SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.ERROR_SENSOR_LOADER_ACCESS) + identString, SSTUserTextManager.UserText.GetText(GlobalTextID.Error));
-                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.Operation);
+                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
                 return false;
             }
 
@@ -1926,7 +1926,7 @@ namespace Transducer
                 switchApplicationType.SensorID = ConfigurationSensor.SensorID;
                 this.m_SensorInterface.CallSensor(switchApplicationType, null, 5000, 5000);
 
-                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.Operation);
+                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
 
                 this.m_ErrorCollector.AddWarning("Board type in file (" + BoardType + ") is different to board type (" + encBoardType.BoardType + ")");
                 
@@ -1973,7 +1973,7 @@ namespace Transducer
                 switchApplicationType.SensorID = ConfigurationSensor.SensorID;
                 this.m_SensorInterface.CallSensor(switchApplicationType, null, 5000, 5000);
 
-                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.Operation);
+                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
 
                 this.m_ErrorCollector.AddWarning("Firmware is outdated (" + encgetFirmwareVersion.GetVersion() + ").");
 
@@ -1996,7 +1996,7 @@ namespace Transducer
                 switchApplicationType.SensorID = ConfigurationSensor.SensorID;
                 this.m_SensorInterface.CallSensor(switchApplicationType, null, 5000, 5000);
 
-                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.Operation);
+                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
 
                 return false;
             }
@@ -2018,13 +2018,13 @@ namespace Transducer
             {
                 ShowConnectionError();
 
-                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.Operation);
+                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
 
                 return false;
             }
 
             //********** send key
-            isSoftwareValid = new MCModbusServiceMessageSensorIsSoftwareValid(MCModbusServiceMessageSensorLoader.T_ValidationType.Key, (int)SoftwareKey, this.m_ErrorCollector);
+            isSoftwareValid = new MCModbusServiceMessageSensorIsSoftwareValid(MCModbusServiceMessageSensorLoader.T_ValidationType.SoftwareKey, (int)SoftwareKey, this.m_ErrorCollector);
             isSoftwareValid.SensorID = ConfigurationSensor.SensorID;
             softwareValid = new MCModbusServiceMessageSensorSoftwareValid(this.m_ErrorCollector);
 
@@ -2032,7 +2032,7 @@ namespace Transducer
             {
                 ShowConnectionError();
 
-                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.Operation);
+                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
                 return false;
             }
 
@@ -2047,7 +2047,7 @@ namespace Transducer
 
             if(!this.m_SensorInterface.CallSensor(startSoftwareUpload, encStartSoftwareUpload, 5000, 5000))
             {
-                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.Operation);
+                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
 
                 ShowConnectionError();
                 return false;
@@ -2057,7 +2057,7 @@ namespace Transducer
             // fit this device. Both restore operation mode and end the upload.
             if(encStartSoftwareUpload.Status == 1)
             {
-                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.Operation);
+                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
 
                 this.m_ErrorCollector.AddWarning(new ECTextEntry("Received error flag from realtime software when starting download"));
                 MessageBox.Show(SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.ERROR_SENSOR_SOFTWAREDOWNLOAD) + identString, SSTUserTextManager.UserText.GetText(GlobalTextID.Error));
@@ -2066,7 +2066,7 @@ namespace Transducer
 
             if(encStartSoftwareUpload.Status == 2)
             {
-                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.Operation);
+                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
 
                 this.m_ErrorCollector.AddWarning(new ECTextEntry("Software is not valid for this device."));
                 MessageBox.Show(SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.ERROR_SENSOR_SOFTWARE_INVALID) + identString, SSTUserTextManager.UserText.GetText(GlobalTextID.Error));
@@ -2167,7 +2167,7 @@ namespace Transducer
 
                 if(!messageSuccess)
                 {
-                    SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.Operation);
+                    SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
                     this.m_ErrorCollector.AddWarning(new ECTextEntry("Error during software download"));
                     MessageBox.Show(SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.ERROR_SENSOR_SOFTWAREDOWNLOAD) + identString, SSTUserTextManager.UserText.GetText(GlobalTextID.Error));
 
@@ -2180,7 +2180,7 @@ namespace Transducer
                 {
                     case 1:
                     {
-                        SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.Operation);
+                        SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
 
                         this.m_ErrorCollector.AddWarning(new ECTextEntry("Received error flag from realtime software during download"));
                         MessageBox.Show(SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.ERROR_SENSOR_SOFTWAREDOWNLOAD) + identString, SSTUserTextManager.UserText.GetText(GlobalTextID.Error));
@@ -2188,7 +2188,7 @@ namespace Transducer
                     }
                     case 2:
                     {
-                        SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.Operation);
+                        SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
 
                         this.m_ErrorCollector.AddWarning(new ECTextEntry("Received error flag from realtime software during download"));
                         MessageBox.Show(SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.ERROR_SENSOR_SOFTWAREDOWNLOAD) + identString, SSTUserTextManager.UserText.GetText(GlobalTextID.Error));
@@ -2207,7 +2207,7 @@ namespace Transducer
                             }
                         }
 
-                        SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.Operation);
+                        SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
 
                         // A short pause after returning to operation mode comes before the flash
                         // protection request is sent.
@@ -2261,7 +2261,7 @@ namespace Transducer
             }
 
             // All the data went out without a finish flag, so the upload counts as failed.
-            SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.Operation);
+            SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
             
             this.m_ErrorCollector.AddWarning(new ECTextEntry("Received no fininsh flag from realtime software at end of data"));
             MessageBox.Show(SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.ERROR_SENSOR_SOFTWAREDOWNLOAD) + identString, SSTUserTextManager.UserText.GetText(GlobalTextID.Error));
@@ -2429,7 +2429,7 @@ namespace Transducer
                 {
                     if(SwitchBase)
                     {
-                        SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.Operation);
+                        SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
                     }
 
                     this.m_ErrorCollector.AddWarning(new ECTextEntry("Error during data upload"));
@@ -2448,7 +2448,7 @@ namespace Transducer
                         {
                             if(SwitchBase)
                             {
-                                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.Operation);
+                                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
                             }
 
                             this.m_ErrorCollector.AddWarning(new ECTextEntry("Received error flag from realtime software during download"));
@@ -2463,7 +2463,7 @@ namespace Transducer
                         {
                             if(SwitchBase)
                             {
-                                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.Operation);
+                                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
                             }
 
                             this.m_ErrorCollector.AddWarning(new ECTextEntry("Received error flag from realtime software during download"));
@@ -2491,7 +2491,7 @@ namespace Transducer
 
                             if(SwitchBase)
                             {
-                                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.Operation);
+                                SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
                             }
 
                             return true;
@@ -2680,7 +2680,7 @@ namespace Transducer
             }
 
             //********** send key
-            isSoftwareValid = new MCModbusServiceMessageMeterIsSoftwareValid(MCModbusServiceMessageMeterLoader.T_ValidationType.Key, (int)SoftwareKey, this.m_ErrorCollector);
+            isSoftwareValid = new MCModbusServiceMessageMeterIsSoftwareValid(MCModbusServiceMessageMeterLoader.T_ValidationType.SoftwareKey, (int)SoftwareKey, this.m_ErrorCollector);
             softwareValid = new MCModbusServiceMessageMeterSoftwareValid(this.m_ErrorCollector);
 
             if(!this.m_SensorInterface.CallSensor(isSoftwareValid, softwareValid, 5000, 5000))
@@ -2752,7 +2752,7 @@ namespace Transducer
 
             // This runs when UploadData returned false. In error cases UploadData has already
             // shown a message, and another one follows here.
-            SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.Operation);
+            SwitchToOperationMode(MCModbusServiceMessageMeterLoader.T_OperationMode.OperationModeMeasuring);
 
             this.m_ErrorCollector.AddWarning(new ECTextEntry("Received no fininsh flag from realtime software at end of data"));
             MessageBox.Show(SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.ERROR_SENSOR_SOFTWAREDOWNLOAD) + IDSTring, SSTUserTextManager.UserText.GetText(GlobalTextID.Error));
