@@ -75,7 +75,7 @@ namespace ControlFramework
 
             string BoxTitle = BCUserTextManager.UserTextManager.GetText(100007, "All Versions");
 
-            BCDialog VersionBox = new BCDialog(Editors, BoxTitle, BCDialogButtonType.OK);
+            BCDialog VersionBox = new BCDialog(Editors, BoxTitle, BCDialog.OK);
 
             VersionBox.ShowDialog();
             VersionBox.Dispose();

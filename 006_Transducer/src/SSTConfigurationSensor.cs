@@ -526,7 +526,7 @@ namespace Transducer
             // Adjust background color based on sensor status
             if (!m_MouseOn)
             {
-                if (m_BlinkIndicatorType == BlinkIndicatorType.None)
+                if (m_BlinkIndicatorType == BlinkIndicatorType.NoBlinking)
                     BackColor = Color.White;
                 else
                 {

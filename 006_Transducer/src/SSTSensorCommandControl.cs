@@ -306,7 +306,7 @@ namespace Transducer
         {
             SSTScanForCentralUnits scanControl = new SSTScanForCentralUnits(m_ErrorCollector, m_SensorProxy, null);
 
-            BCDialog DiaLogBox = new BCDialog(scanControl, SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.FIND_BASE_UNITS), BCMessageBoxButtons.OK);
+            BCDialog DiaLogBox = new BCDialog(scanControl, SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.FIND_BASE_UNITS), BCDialog.OK);
 
             DiaLogBox.Height = BCConstants.STANDARD_DIALOG_HEIGHT;
             DiaLogBox.Width = 1150;
@@ -492,7 +492,7 @@ namespace Transducer
 		{
 			SSTConfigurationCentralUnitDetail configDetail = new SSTConfigurationCentralUnitDetail(m_ErrorCollector, m_SensorProxy);
 
-            BCDialog ConfigCentralUnitDialog = new BCDialog(configDetail, SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.BASECONFIGURATION), BCMessageBoxButtons.OK);
+            BCDialog ConfigCentralUnitDialog = new BCDialog(configDetail, SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.BASECONFIGURATION), BCDialog.OK);
 		
 			// The dialog is taller in development mode, presumably for extra fields.
 			if (m_SensorProxy.Development == true)
@@ -509,7 +509,7 @@ namespace Transducer
 		private void m_ServiceToolConfigButton_Click(object sender, EventArgs e)
 		{
 			SSTServiceToolConfig STConfig = new SSTServiceToolConfig(m_ErrorCollector, m_SensorProxy, null);
-			BCDialog DiaLogBox = new BCDialog(STConfig, SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.ST_CONFIG), BCMessageBoxButtons.OK);
+			BCDialog DiaLogBox = new BCDialog(STConfig, SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.ST_CONFIG), BCDialog.OK);
 
 			// Settings are saved only when the dialog closes with OK; the proxy is then told that
 			// the serial values changed so it picks them up.
@@ -536,7 +536,7 @@ namespace Transducer
             
 			SSTSoftwareUpdate SoftwareUpdate = new SSTSoftwareUpdate(m_ErrorCollector, m_SensorProxy, null);
             
-			BCDialog DiaLogBox = new BCDialog(SoftwareUpdate, SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.UPDATE) , BCMessageBoxButtons.OK);
+			BCDialog DiaLogBox = new BCDialog(SoftwareUpdate, SSTUserTextManager.UserText.GetText(SSTUserTextManager.ID.UPDATE) , BCDialog.OK);
 
 			DiaLogBox.ShowDialog();
 			DiaLogBox.Dispose();

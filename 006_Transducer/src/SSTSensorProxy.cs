@@ -724,7 +724,7 @@ namespace Transducer
 
                             if (opMode != MCModbusServiceMessageAnswerSensorOperationMode.T_SensorMode.SynchronizedMode)
                             {
-                                configurationSensor.BlinkIndicatorType = BlinkIndicatorType.Signal;
+                                configurationSensor.BlinkIndicatorType = BlinkIndicatorType.Warning;
                             }
                         }
                     }

@@ -24,7 +24,7 @@ namespace BasicControls
         {
             Width = BCConstants.STANDARD_BUTTON_WIDTH;
             m_ToolTip = new ToolTip();
-            // The colour is captured only here. None and the off phase of a blink restore it, so a
+            // The colour is captured only here. NoBlinking and the off phase of a blink restore it, so a
             // BackColor set after construction is not restored.
             m_DefaultBackgroundColor = this.BackColor;
         }
@@ -36,7 +36,7 @@ namespace BasicControls
         Color m_DefaultBackgroundColor;
         public virtual void BlinkActivation(bool BlinkState)
         {
-            if (m_BlinkIndicatorType == BlinkIndicatorType.None)
+            if (m_BlinkIndicatorType == BlinkIndicatorType.NoBlinking)
             {
                 BackColor = m_DefaultBackgroundColor;
                 return;

@@ -23,12 +23,10 @@ namespace BasicControls
 		Error = 2,
 		ACK_Error = 3,
 		ACK_Warning = 4,
-		None = NoBlinking,
 		/// <summary>
 		/// Blinks in the colour of the control's state.
 		/// </summary>
-		Normal = 5,
-		Signal = Warning
+		Normal = 5
 	}
 
 	public interface IBCBlinkable
