@@ -24,8 +24,7 @@ namespace ModbusCommunication
             Baudrate_57600,
             Baudrate_38400,
             Baudrate_19200,
-            Baudrate_9600,
-            Baud19200 = Baudrate_19200
+            Baudrate_9600
         }
         /// <summary>
         /// Parity der seriellen Schnittstelle
@@ -39,8 +38,7 @@ namespace ModbusCommunication
             Undefined,
             Parity_none,
             Parity_odd,
-            Parity_even,
-            Even = Parity_even
+            Parity_even
         }
         /// <summary>
         /// StopBits der seriellen Schnittstelle
@@ -54,8 +52,7 @@ namespace ModbusCommunication
             Undefined,
             Stopbits_none,
             Stopbits_one,
-            Stopbits_two,
-            Two = Stopbits_two
+            Stopbits_two
         }
         /// <summary>
         /// Kommandoart für NTP-Anfragen
@@ -68,10 +65,7 @@ namespace ModbusCommunication
             /// </summary>
             NTP_OperationMode = 0x0001,
             NTP_Server_1 = 0x0002,
-            NTP_Server_2 = 0x0003,
-            OperationMode = NTP_OperationMode,
-            IP_NTP_Server1 = NTP_Server_1,
-            IP_NTP_Server2 = NTP_Server_2
+            NTP_Server_2 = 0x0003
         }
         public enum T_NTP_OperationMode
         {
@@ -81,8 +75,6 @@ namespace ModbusCommunication
            /// </summary>
            NTP_SynchronisationOff = 0, 
            NTP_SynchronisationOn,
-           NTP_InActive = NTP_SynchronisationOff,
-           NTP_Active = NTP_SynchronisationOn,
            /// <summary>
            /// Neither off nor on: the value before the central unit has answered.
            /// </summary>

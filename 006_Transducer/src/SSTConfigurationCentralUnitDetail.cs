@@ -444,13 +444,13 @@ namespace Transducer
          {
             // This start value is overwritten by the out parameter. It is only used if the read
             // fails, and then it is not shown.
-            MCModbusServiceMessageMeterIdentification.T_NTP_OperationMode OpMode = MCModbusServiceMessageMeterIdentification.T_NTP_OperationMode.NTP_InActive;
+            MCModbusServiceMessageMeterIdentification.T_NTP_OperationMode OpMode = MCModbusServiceMessageMeterIdentification.T_NTP_OperationMode.NTP_SynchronisationOff;
             // Each step runs only if the previous one succeeded. A failed mode read leaves all
             // three NTP fields unchanged, and a failed read of server 1 also skips server 2.
             if (m_SensorProxy.GetNTPServerOperationMode(out OpMode))
             {
-               // Any mode other than NTP_Active is shown as off.
-               if (OpMode == MCModbusServiceMessageMeterIdentification.T_NTP_OperationMode.NTP_Active)
+               // Any mode other than NTP_SynchronisationOn is shown as off.
+               if (OpMode == MCModbusServiceMessageMeterIdentification.T_NTP_OperationMode.NTP_SynchronisationOn)
                   m_NTP_ServerFunctionEditor.Value = true;
                else
                   m_NTP_ServerFunctionEditor.Value = false;
@@ -473,11 +473,11 @@ namespace Transducer
       {
          using (new BCBusyBee())
          {
-            // The checkbox maps to exactly two modes: checked sends NTP_Active, unchecked sends
-            // NTP_InActive.
-            MCModbusServiceMessageMeterIdentification.T_NTP_OperationMode OpMode = MCModbusServiceMessageMeterIdentification.T_NTP_OperationMode.NTP_InActive;
+            // The checkbox maps to exactly two modes: checked sends NTP_SynchronisationOn, unchecked
+            // sends NTP_SynchronisationOff.
+            MCModbusServiceMessageMeterIdentification.T_NTP_OperationMode OpMode = MCModbusServiceMessageMeterIdentification.T_NTP_OperationMode.NTP_SynchronisationOff;
             if(m_NTP_ServerFunctionEditor.Value)
-               OpMode = MCModbusServiceMessageMeterIdentification.T_NTP_OperationMode.NTP_Active;
+               OpMode = MCModbusServiceMessageMeterIdentification.T_NTP_OperationMode.NTP_SynchronisationOn;
 
             // The writes are chained. If the mode is rejected, no address is sent, and server 2 is
             // only sent after server 1 was accepted. A failure part way through can leave the

@@ -348,7 +348,7 @@ namespace Transducer
 
         private bool HardwareConnected()
 		{
-			if (m_SensorProxy.ConnectionAvailable == SSTSensorProxy.T_ConnectionType.Off)
+			if (m_SensorProxy.ConnectionAvailable == SSTSensorProxy.T_ConnectionType.NoConnection)
 			{
 				return false;
 			}
@@ -404,7 +404,7 @@ namespace Transducer
         private void m_ConnectConfigButton_Click(object sender, EventArgs e)
 		{
 			// One button toggles: Off means connect, any other state means disconnect.
-			if (m_SensorProxy.ConnectionAvailable == SSTSensorProxy.T_ConnectionType.Off)
+			if (m_SensorProxy.ConnectionAvailable == SSTSensorProxy.T_ConnectionType.NoConnection)
 			{
 				if (ConnectToCentralUnit != null)
 				{

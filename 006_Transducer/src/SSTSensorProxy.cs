@@ -24,8 +24,7 @@ namespace Transducer
         {
             NoConnection = 0,
             Application,
-            Loader,
-            Off = NoConnection
+            Loader
         }
 
         public delegate void ProgressHandler(int Progress);
@@ -807,7 +806,7 @@ namespace Transducer
                 return false;
             }
 
-            MCModbusServiceMessageMeterGetNTPServerData getNTPServerData = new MCModbusServiceMessageMeterGetNTPServerData(MCModbusServiceMessageMeterIdentification.T_NTP_Service_Function.OperationMode, m_ErrorCollector);
+            MCModbusServiceMessageMeterGetNTPServerData getNTPServerData = new MCModbusServiceMessageMeterGetNTPServerData(MCModbusServiceMessageMeterIdentification.T_NTP_Service_Function.NTP_OperationMode, m_ErrorCollector);
             MCModbusServiceMessageMeterAnswerNTPServerData answerNTPServerData = new MCModbusServiceMessageMeterAnswerNTPServerData(m_ErrorCollector);
 
             if(m_SensorInterface.CallSensor(getNTPServerData, answerNTPServerData, 5000, 5000))
@@ -833,7 +832,7 @@ namespace Transducer
                 return false;
             }
 
-            MCModbusServiceMessageMeterSetNTPServerData setNTPServerData = new MCModbusServiceMessageMeterSetNTPServerData(MCModbusServiceMessageMeterIdentification.T_NTP_Service_Function.OperationMode, (uint)OperationMode, m_ErrorCollector);
+            MCModbusServiceMessageMeterSetNTPServerData setNTPServerData = new MCModbusServiceMessageMeterSetNTPServerData(MCModbusServiceMessageMeterIdentification.T_NTP_Service_Function.NTP_OperationMode, (uint)OperationMode, m_ErrorCollector);
             MCModbusServiceMessageMeterAnswerNTPServerData answerNTPServerData = new MCModbusServiceMessageMeterAnswerNTPServerData(m_ErrorCollector);
 
             if(m_SensorInterface.CallSensor(setNTPServerData, answerNTPServerData, 5000, 5000))
@@ -855,15 +854,15 @@ namespace Transducer
         {
             Address = new IPAddress(0);
 
-            MCModbusServiceMessageMeterIdentification.T_NTP_Service_Function ntp_Service = MCModbusServiceMessageMeterIdentification.T_NTP_Service_Function.IP_NTP_Server1;
+            MCModbusServiceMessageMeterIdentification.T_NTP_Service_Function ntp_Service = MCModbusServiceMessageMeterIdentification.T_NTP_Service_Function.NTP_Server_1;
 
             if(Server == 1)
             {
-                ntp_Service = MCModbusServiceMessageMeterIdentification.T_NTP_Service_Function.IP_NTP_Server1;
+                ntp_Service = MCModbusServiceMessageMeterIdentification.T_NTP_Service_Function.NTP_Server_1;
             }
             else if(Server == 2)
             {
-                ntp_Service = MCModbusServiceMessageMeterIdentification.T_NTP_Service_Function.IP_NTP_Server2;
+                ntp_Service = MCModbusServiceMessageMeterIdentification.T_NTP_Service_Function.NTP_Server_2;
             }
             else
             {
@@ -912,15 +911,15 @@ namespace Transducer
         /// <returns></returns>
         public bool SetNTPServerIpAddress(int Server, IPAddress Address)
         {
-            MCModbusServiceMessageMeterIdentification.T_NTP_Service_Function ntp_Service = MCModbusServiceMessageMeterIdentification.T_NTP_Service_Function.IP_NTP_Server1;
+            MCModbusServiceMessageMeterIdentification.T_NTP_Service_Function ntp_Service = MCModbusServiceMessageMeterIdentification.T_NTP_Service_Function.NTP_Server_1;
 
             if(Server == 1)
             {
-                ntp_Service = MCModbusServiceMessageMeterIdentification.T_NTP_Service_Function.IP_NTP_Server1;
+                ntp_Service = MCModbusServiceMessageMeterIdentification.T_NTP_Service_Function.NTP_Server_1;
             }
             else if(Server == 2)
             {
-                ntp_Service = MCModbusServiceMessageMeterIdentification.T_NTP_Service_Function.IP_NTP_Server2;
+                ntp_Service = MCModbusServiceMessageMeterIdentification.T_NTP_Service_Function.NTP_Server_2;
             }
             else
             {
@@ -1690,9 +1689,9 @@ namespace Transducer
             // (19200 baud, Even parity, two stop bits) are returned as success instead.
             if(!CheckVersionFeatureUpToDate("V1.04.010", 0))
             {
-                Baudrate = MCModbusServiceMessageMeterIdentification.T_Baudrate.Baud19200;
-                Parity = MCModbusServiceMessageMeterIdentification.T_Parity.Even;
-                Stopbits = MCModbusServiceMessageMeterIdentification.T_Stopbits.Two;
+                Baudrate = MCModbusServiceMessageMeterIdentification.T_Baudrate.Baudrate_19200;
+                Parity = MCModbusServiceMessageMeterIdentification.T_Parity.Parity_even;
+                Stopbits = MCModbusServiceMessageMeterIdentification.T_Stopbits.Stopbits_two;
                 return true;
             }
 
