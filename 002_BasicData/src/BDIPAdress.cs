@@ -43,7 +43,6 @@ namespace BasicData
             ByteIPAdress[1] = Convert.ToByte(IPAdress & 0xFF);
             IPAdress >>= 8;
             ByteIPAdress[0] = Convert.ToByte(IPAdress & 0xFF);
-            IPAdress >>= 8;
 
             return (new IPAddress(ByteIPAdress)).ToString();
         }
