@@ -72,49 +72,49 @@ namespace Transducer
       this.Controls.Add(m_SensorIDEditor);
       lRow++;
 
-      m_ArticleNumberEditor = new SSTStringEditor(8, "", true, m_ConfigurationSensor.Development);
+      m_ArticleNumberEditor = new SSTStringEditor(TextIDs.SSTArticleNumber, "", true, m_ConfigurationSensor.Development);
       m_ArticleNumberEditor.Location = BasicControls.BCConstants.GetLocation(lOffset, lRow);
       m_ArticleNumberEditor.GetStringValue += new SSTStringEditor.GetStringValueHandler(m_ArticleNumberEditor_GetStringValue);
       this.Controls.Add(m_ArticleNumberEditor);
       lRow++;
 
-      m_FirmwareVersionEditor               = new SSTStringEditor(81, "", true, false); // customer can not change firmware version
+      m_FirmwareVersionEditor               = new SSTStringEditor(TextIDs.SSTFirmwareVersion, "", true, false); // customer can not change firmware version
       m_FirmwareVersionEditor.Location      = BasicControls.BCConstants.GetLocation(lOffset, lRow);
       m_FirmwareVersionEditor.GetStringValue += new SSTStringEditor.GetStringValueHandler(m_FirmwareVersion_GetStringValue);
       this.Controls.Add(m_FirmwareVersionEditor);
       lRow++;
 
-      m_SoftwareVersionEditor = new SSTStringEditor(80, "", true, false); // customer can not change software version
+      m_SoftwareVersionEditor = new SSTStringEditor(TextIDs.SSTSoftwareVersion, "", true, false); // customer can not change software version
       m_SoftwareVersionEditor.Location = BasicControls.BCConstants.GetLocation(lOffset, lRow);
       m_SoftwareVersionEditor.GetStringValue += new SSTStringEditor.GetStringValueHandler(m_SoftwareVersion_GetStringValue);
       this.Controls.Add(m_SoftwareVersionEditor);
       lRow++;
 
-      m_ConfigurationVersionEditor = new SSTIntegerEditor(86, 1, true, m_ConfigurationSensor.Development);
+      m_ConfigurationVersionEditor = new SSTIntegerEditor(TextIDs.SSTConfigurationVersion, 1, true, m_ConfigurationSensor.Development);
       m_ConfigurationVersionEditor.Location = BasicControls.BCConstants.GetLocation(lOffset, lRow);
       m_ConfigurationVersionEditor.GetIntegerValue += new SSTIntegerEditor.GetIntegerValueHandler(m_ConfigurationVersionEditor_GetConfigVersion);
       this.Controls.Add(m_ConfigurationVersionEditor);
       lRow++;
 
-      m_BoardTypeEditor                  = new SSTIntegerEditor(87, 1, true, m_SensorProxy.Development);
+      m_BoardTypeEditor                  = new SSTIntegerEditor(TextIDs.SSTBoardType, 1, true, m_SensorProxy.Development);
       m_BoardTypeEditor.Location         = BasicControls.BCConstants.GetLocation(lOffset, lRow);
       m_BoardTypeEditor.GetIntegerValue += new SSTIntegerEditor.GetIntegerValueHandler(m_BoardTypeEditor_GetBoardType);
       this.Controls.Add(m_BoardTypeEditor);
       lRow++;
 
-      m_BoardVersionEditor                  = new SSTIntegerEditor(88, 1, true, m_SensorProxy.Development);
+      m_BoardVersionEditor                  = new SSTIntegerEditor(TextIDs.SSTBoardVersion, 1, true, m_SensorProxy.Development);
       m_BoardVersionEditor.Location         = BasicControls.BCConstants.GetLocation(lOffset, lRow);
       m_BoardVersionEditor.GetIntegerValue += new SSTIntegerEditor.GetIntegerValueHandler(m_BoardVersionEditor_GetBoardVersion);
       this.Controls.Add(m_BoardVersionEditor);
       lRow++;
 
-      m_SerialNumberEditor = new SSTIntegerEditor(7, SerialNumber, false, m_ConfigurationSensor.Development);
+      m_SerialNumberEditor = new SSTIntegerEditor(TextIDs.SSTSerialNumber, SerialNumber, false, m_ConfigurationSensor.Development);
       m_SerialNumberEditor.Location = BasicControls.BCConstants.GetLocation(lOffset, lRow);
       m_SerialNumberEditor.SetIntegerValue += new SSTIntegerEditor.SetIntegerValueHandler(m_SerialNumberEditor_SetIntegerValue);
       this.Controls.Add(m_SerialNumberEditor);
       lRow++;
 
-      m_DateCodeEditor = new SSTDateCodeEditor(75, true, m_ConfigurationSensor.Development);
+      m_DateCodeEditor = new SSTDateCodeEditor(TextIDs.SSTDateCode, true, m_ConfigurationSensor.Development);
       m_DateCodeEditor.Location = BasicControls.BCConstants.GetLocation(lOffset, lRow);
       m_DateCodeEditor.GetDateCode += new SSTDateCodeEditor.GetDateCodeHandler(m_DateCodeEditor_GetDateCode);
       this.Controls.Add(m_DateCodeEditor);

@@ -173,7 +173,7 @@ namespace Transducer
       row++;
 
       BCLabel sensorLabel = new BCLabel();
-      sensorLabel.SetUserTextID(SSTUserTextManager.UserText, 51);
+      sensorLabel.SetUserTextID(SSTUserTextManager.UserText, (int)SSTUserTextManager.ID.VOLTAGE);
       sensorLabel.Location = BCConstants.GetLocation(0, row);
       Controls.Add(sensorLabel);
       row++;
@@ -230,7 +230,7 @@ namespace Transducer
       row++;
 
       BCLabel channelLabel = new BCLabel();
-      channelLabel.SetUserTextID(SSTUserTextManager.UserText, 5);
+      channelLabel.SetUserTextID(SSTUserTextManager.UserText, (int)SSTUserTextManager.ID.METERINGPOINT);
       channelLabel.Location = BCConstants.GetLocation(0, row);
       Controls.Add(channelLabel);
       row++;

@@ -69,12 +69,12 @@ namespace Transducer
 			int activeRow = 0;
 
 			m_AssignedSensorsLabel = new BCLabel();
-			m_AssignedSensorsLabel.SetUserTextID(SSTUserTextManager.UserText, 2);
+			m_AssignedSensorsLabel.SetUserTextID(SSTUserTextManager.UserText, (int)SSTUserTextManager.ID.ASSIGNED);
 			m_AssignedSensorsLabel.Location = BCConstants.GetLocation(SENSORPLACECOLUMN, activeRow);
 			this.Controls.Add(m_AssignedSensorsLabel);
 
 			m_UnassignedSensorsLabel = new BCLabel();
-			m_UnassignedSensorsLabel.SetUserTextID(SSTUserTextManager.UserText, 3);
+			m_UnassignedSensorsLabel.SetUserTextID(SSTUserTextManager.UserText, (int)SSTUserTextManager.ID.UNASSIGNED);
 			m_UnassignedSensorsLabel.Location = BCConstants.GetLocation(UNASSIGNEDSENSORCOLUMN, activeRow);
 			this.Controls.Add(m_UnassignedSensorsLabel);
 

@@ -36,7 +36,7 @@ namespace Transducer
             if (Read)
             {
                 m_ReadStringButton = new BCButton();
-                m_ReadStringButton.SetUserTextID(SSTUserTextManager.UserText, 49);
+                m_ReadStringButton.SetUserTextID(SSTUserTextManager.UserText, (int)SSTUserTextManager.ID.READ);
                 m_ReadStringButton.Location = new Point(300, 0);
                 m_ReadStringButton.Click += new EventHandler(m_ReadStringButton_Click);
                 this.Controls.Add(m_ReadStringButton);
@@ -45,7 +45,7 @@ namespace Transducer
             if (Write)
             {
                 m_WriteStringButton = new BCButton();
-                m_WriteStringButton.SetUserTextID(SSTUserTextManager.UserText, 50);
+                m_WriteStringButton.SetUserTextID(SSTUserTextManager.UserText, (int)SSTUserTextManager.ID.WRITE);
                 m_WriteStringButton.Location = new Point(390, 0);
                 m_WriteStringButton.Click += new EventHandler(m_WriteStringButton_Click);
                 this.Controls.Add(m_WriteStringButton);
